@@ -1,0 +1,11 @@
+namespace SyriTec
+{
+	public unsafe class CNetwork
+	{
+		SyriTec_UNMANAGED.CConRecvWrapper* m_pConRecvWrapper = null;
+
+		public CNetwork()
+		{
+		}
+	}
+}
