@@ -97,7 +97,7 @@ namespace GalleTra
                 // If the file has nothing after record 1, the index starts at 1 and is written
                 // back so the next start finds it.
                 GewListe.aktgrwz = 1;
-                FileSystem.FilePut(1, (object)GewListe.aktgrwz, 1L);
+                FileSystem.FilePut(1, GewListe.aktgrwz, 1L);
             }
             FileSystem.FileClose(new int[1] { 1 });
             // One slot (index 0 only) means no entries yet. save_grw skips writing while Length <=
@@ -135,7 +135,7 @@ namespace GalleTra
             GewListe.aktgrwz = GewListe.sizeofgrwfeld;
             GewListe.grwfeld[GewListe.sizeofgrwfeld] = GewListe.aktgrw;
             FileSystem.FileOpen(1, Settings.projektverzeichnis + "agrw.dat", OpenMode.Random, OpenAccess.Default, OpenShare.Default, 4);
-            FileSystem.FilePut(1, (object)GewListe.aktgrwz, 1L);
+            FileSystem.FilePut(1, GewListe.aktgrwz, 1L);
             FileSystem.FileClose(new int[1] { 1 });
         }
 
@@ -148,7 +148,7 @@ namespace GalleTra
             ++GewListe.aktgrwz;
             GewListe.aktgrw = GewListe.grwfeld[GewListe.aktgrwz];
             FileSystem.FileOpen(1, Settings.projektverzeichnis + "agrw.dat", OpenMode.Random, OpenAccess.Default, OpenShare.Default, 4);
-            FileSystem.FilePut(1, (object)GewListe.aktgrwz, 1L);
+            FileSystem.FilePut(1, GewListe.aktgrwz, 1L);
             FileSystem.FileClose(new int[1] { 1 });
         }
         [MethodImpl(MethodImplOptions.NoOptimization | MethodImplOptions.NoInlining)]
@@ -160,7 +160,7 @@ namespace GalleTra
             --GewListe.aktgrwz;
             GewListe.aktgrw = GewListe.grwfeld[GewListe.aktgrwz];
             FileSystem.FileOpen(1, Settings.projektverzeichnis + "agrw.dat", OpenMode.Random, OpenAccess.Default, OpenShare.Default, 4);
-            FileSystem.FilePut(1, (object)GewListe.aktgrwz, 1L);
+            FileSystem.FilePut(1, GewListe.aktgrwz, 1L);
             FileSystem.FileClose(new int[1] { 1 });
         }
 

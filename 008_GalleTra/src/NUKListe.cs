@@ -218,7 +218,7 @@ namespace GalleTra
                         var MAT = MatListe.matfeld[index2];
                         // File name is "<trimmed m_DateiFN>_<m_revmat>.rsf" under rpsf_dat. For
                         // example, DateiFN "co60" with m_revmat 3 gives "co60_3.rsf".
-                        var pfad = Settings.basisdatenpfad + "rpsf_dat\\" + Strings.Trim(NUK.m_DateiFN) + "_" + Strings.Trim(Conversions.ToString(MAT.m_revmat)) + ".rsf";
+                        var pfad = Settings.basisdatenpfad + "rpsf_dat" + Path.DirectorySeparatorChar + Strings.Trim(NUK.m_DateiFN) + "_" + Strings.Trim(Conversions.ToString(MAT.m_revmat)) + ".rsf";
                         NUKListe.FIO.Open(pfad, FileMode.Open);
                         // An empty file leaves all 91 cells for this pair as null.
                         if (!NUKListe.FIO.EOF())
