@@ -157,10 +157,12 @@ namespace SyriTec
 
 		private void ParseVec3List( string sID, CDDObject pObj )
 		{
+			pObj.SetVec3List( sID, ToVec3List( InternalParseFloatList() ) );
 		}
 
 		private void ParseVec4List( string sID, CDDObject pObj )
 		{
+			pObj.SetVec4List( sID, ToVec4List( InternalParseFloatList() ) );
 		}
 
 		private void ParseUnknown( string sType, string sID, CDDObject pObj )

@@ -154,6 +154,7 @@ namespace SyriTec
 			if (null == m_pInstance)
 			{
 				m_pWriter = new StreamWriter(sFile);
+				m_bIncludeTime = bIncludeTime;
 
 				m_pInstance = this;
 				ms_pReceiveLogHandler = new ReceiveLogHandler(m_pInstance.ReceiveLog);
