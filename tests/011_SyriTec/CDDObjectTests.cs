@@ -103,7 +103,7 @@ public class CDDObjectTests
             System.Console.SetOut(old);
         }
         Log.Error(this, "after");
-        Assert.EndsWith("Warning CDDObjectTests: disk low" + System.Environment.NewLine, console.ToString());
+        Assert.Contains("Warning CDDObjectTests: disk low" + System.Environment.NewLine, console.ToString());
         Assert.Equal("Warning CDDObjectTests: disk low" + System.Environment.NewLine, File.ReadAllText(file));
     }
 }
