@@ -453,6 +453,7 @@ namespace LanvoRio.Script
 						s += m_sourceScript[m_sourceScriptPosition].ToString();
 						m_sourceScriptPosition++;
 					}
+					continue;
 				}
 				s += m_sourceScript[m_sourceScriptPosition].ToString();
 				m_sourceScriptPosition++;
@@ -1604,7 +1605,7 @@ namespace LanvoRio.Script
 			int I;
 			if (N < 0)
 			{
-				m_nameTable[m_ptrNameTable++] = new NameData(nameDT + "(" + S + ")");
+				m_nameTable[m_ptrNameTable++] = new NameData(nameDT + "(" + S + ")", 0.0);
 				return;
 			}
 			// Inner dimensions are numbered from 1 up to their declared size. For dim a(2,3) this
@@ -1628,7 +1629,7 @@ namespace LanvoRio.Script
 			// A plain "dim x" has no ArgEnd or sizes, so only one scalar name is created.
 			if (DT.type == "*dimStart")
 			{
-				m_nameTable[m_ptrNameTable++] = new NameData(DT.name);
+				m_nameTable[m_ptrNameTable++] = new NameData(DT.name, 0.0);
 				return;
 			}
 			N = 0;
@@ -1712,7 +1713,7 @@ namespace LanvoRio.Script
 			// An unknown name is registered at first read and evaluates to 0.
 			if (I < 0)
 			{
-				m_nameTable[m_ptrNameTable] = NM;
+				m_nameTable[m_ptrNameTable] = new NameData(NM.name, 0.0);
 				m_ptrNameTable++;
 				return new NameData(NM.name, 0.0);
 			}
@@ -2040,7 +2041,7 @@ namespace LanvoRio.Script
 				}
 				return retI;
 			}
-			m_nameTable[m_ptrNameTable] = P;
+			m_nameTable[m_ptrNameTable] = new NameData(P.name, 0.0);
 			retI = m_ptrNameTable++;
 			return retI;
 		}
