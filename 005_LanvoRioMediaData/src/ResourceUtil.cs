@@ -1,6 +1,7 @@
 using System.IO;
 using System.Reflection;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 
 namespace LanvoRio.Media.Data

@@ -5,6 +5,7 @@ namespace LanvoRio.Media.Visual
     using System.Collections.Generic;
     using Mogre;
     using log4net;
+    using LogManager = log4net.LogManager;
     using LanvoRio.Data;
     
     public class Background

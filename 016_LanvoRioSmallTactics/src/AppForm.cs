@@ -17,6 +17,7 @@ using LanvoRio.SmallTactics.Audio;
 using Mogre;
 using MOIS;
 using log4net;
+using LogManager = log4net.LogManager;
 
 namespace LanvoRio.SmallTactics
 {

@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using System.IO;
 using Mogre;
 using log4net;
+using LogManager = log4net.LogManager;
 using LanvoRio.Math;
 using LanvoRio.Data;
 using LanvoRio.Media.MogreForms;

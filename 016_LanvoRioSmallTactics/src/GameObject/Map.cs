@@ -10,6 +10,7 @@ using System.Xml.Serialization;
 using LanvoRio.Data;
 using System.Reflection;
 using log4net;
+using LogManager = log4net.LogManager;
 
 namespace LanvoRio.SmallTactics.GameObject
 {

@@ -3,6 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Reflection;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 using LanvoRio.Data;
 using LanvoRio.Media.Data;

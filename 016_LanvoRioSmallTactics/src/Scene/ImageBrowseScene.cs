@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.Collections.Generic;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 using SdlDotNet.Audio;
 using LanvoRio.Media.Data;

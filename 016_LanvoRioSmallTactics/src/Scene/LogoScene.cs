@@ -4,6 +4,7 @@ using LanvoRio.Media.RealTimeScene;
 using Mogre;
 using LanvoRio.SmallTactics.Visual;
 using log4net;
+using LogManager = log4net.LogManager;
 using System.Reflection;
 using LanvoRio.SmallTactics.Audio;
 using LanvoRio.SmallTactics.Input;

@@ -13,6 +13,7 @@ using LanvoRio.SmallTactics.GameObject.MovableUnits;
 using LanvoRio.SmallTactics.GameObject.Production;
 using LanvoRio.SmallTactics.GameObject.Upgrade;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 
 using LanvoRio.Media.RealTimeScene;

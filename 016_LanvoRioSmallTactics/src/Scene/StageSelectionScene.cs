@@ -4,6 +4,7 @@ namespace LanvoRio.SmallTactics.Scene
     using System.Collections.Generic;
     using System.Windows.Forms;
     using log4net;
+    using LogManager = log4net.LogManager;
     using Mogre;
     using MOIS;
     using Ca = LanvoRio.SmallTactics.Audio.AppAudioContext;

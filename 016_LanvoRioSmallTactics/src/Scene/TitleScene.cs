@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Resources;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 using MOIS;
 using LanvoRio.Data;

@@ -1,5 +1,6 @@
 using System.Reflection;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 using MOIS;
 using LanvoRio.SmallTactics.Core;

@@ -1,5 +1,6 @@
 using System;
 using log4net;
+using LogManager = log4net.LogManager;
 using Mogre;
 using System.Reflection;
 

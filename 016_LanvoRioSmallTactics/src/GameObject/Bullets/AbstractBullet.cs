@@ -2,6 +2,7 @@ using System.Reflection;
 using Mogre;
 using LanvoRio.SmallTactics.GameObject.MovableUnits;
 using log4net;
+using LogManager = log4net.LogManager;
 
 namespace LanvoRio.SmallTactics.GameObject.Bullets
 {

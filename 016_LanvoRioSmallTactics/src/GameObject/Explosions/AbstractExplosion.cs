@@ -2,6 +2,7 @@ using System;
 using Mogre;
 using LanvoRio.SmallTactics.GameObject.MovableUnits;
 using log4net;
+using LogManager = log4net.LogManager;
 using System.Reflection;
 
 namespace LanvoRio.SmallTactics.GameObject.Explosions

@@ -5,6 +5,7 @@ using LanvoRio.SmallTactics.Audio;
 using LanvoRio.SmallTactics.Core;
 using LanvoRio.SmallTactics.UI;
 using log4net;
+using LogManager = log4net.LogManager;
 using System.Reflection;
 
 namespace LanvoRio.SmallTactics.GameObject.Upgrade

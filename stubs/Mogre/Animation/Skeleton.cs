@@ -1,0 +1,143 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System.Collections.Generic;
+
+namespace Mogre
+{
+    /// <summary>A bone of a skeleton (a node with a handle).</summary>
+    public class Bone : Node
+    {
+        internal Bone(string name, ushort handle) : base(name) { Handle = handle; }
+
+        internal ushort Handle { get; private set; }
+    }
+
+    /// <summary>A point on a bone that an object is attached to; its world transform goes through the entity's node.</summary>
+    public class TagPoint : Bone
+    {
+        internal TagPoint(Entity parentEntity) : base(null, 0) { ParentEntity = parentEntity; }
+
+        internal Entity ParentEntity { get; private set; }
+        internal MovableObject ChildObject { get; set; }
+
+        internal override void _getWorldTransform(out Vector3 position, out Quaternion orientation, out Vector3 scale)
+        {
+            Vector3 pos = _getDerivedPosition(), sc = _getDerivedScale();
+            Quaternion ori = _getDerivedOrientation();
+            SceneNode node = ParentEntity.ParentSceneNode;
+            if (node == null)
+            {
+                position = pos; orientation = ori; scale = sc;
+                return;
+            }
+            Vector3 npos, nscale;
+            Quaternion nori;
+            node._getWorldTransform(out npos, out nori, out nscale);
+            position = nori * (nscale * pos) + npos;
+            orientation = nori * ori;
+            scale = nscale * sc;
+        }
+    }
+
+    /// <summary>A skeleton: bones (by handle and name) and animations.</summary>
+    public class Skeleton : ResourcePtr
+    {
+        public class BoneIterator : Implementation.VectorIterator<Bone>
+        {
+            internal BoneIterator(IEnumerable<Bone> items) : base(items) { }
+        }
+
+        private readonly List<Bone> mBones = new List<Bone>();
+        internal readonly List<Animation> mAnimations = new List<Animation>();
+
+        internal Skeleton(string name, string group) : base(name, group) { }
+
+        internal Bone CreateBone(string name, ushort handle)
+        {
+            if (mBones.Exists(b => b.Name == name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "A bone with the name " + name + " already exists", "Skeleton::createBone");
+            Bone bone = new Bone(name, handle);
+            mBones.Add(bone);
+            return bone;
+        }
+
+        internal Bone GetBone(string name)
+        {
+            Bone bone = mBones.Find(b => b.Name == name);
+            if (bone == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Bone named '" + name + "' not found.", "Skeleton::getBone");
+            return bone;
+        }
+
+        public BoneIterator GetBoneIterator() { return new BoneIterator(mBones); }
+
+        internal Animation CreateAnimation(string name, float length)
+        {
+            if (HasAnimation(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "An animation with the name " + name + " already exists", "Skeleton::createAnimation");
+            Animation anim = new Animation(name, length);
+            mAnimations.Add(anim);
+            return anim;
+        }
+
+        public ushort NumAnimations { get { return (ushort)mAnimations.Count; } }
+        public Animation GetAnimation(ushort index) { return mAnimations[index]; }
+        internal bool HasAnimation(string name) { return mAnimations.Exists(a => a.Name == name); }
+
+        public Animation GetAnimation(string name)
+        {
+            Animation anim = mAnimations.Find(a => a.Name == name);
+            if (anim == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "No animation entry found named " + name, "Skeleton::getAnimation");
+            return anim;
+        }
+
+        internal IList<Animation> Animations { get { return mAnimations; } }
+    }
+
+    /// <summary>The handle callers hold on a skeleton (the skeleton itself here).</summary>
+    internal class SkeletonPtr : Skeleton
+    {
+        internal SkeletonPtr(string name, string group) : base(name, group) { }
+    }
+
+    /// <summary>An entity's own copy of a skeleton's bones (same names, handles, hierarchy and pose); animations are shared.</summary>
+    public class SkeletonInstance : Skeleton
+    {
+        internal SkeletonInstance(Skeleton master) : base(master.Name, master.Group)
+        {
+            foreach (Bone b in master.GetBoneIterator())
+            {
+                Bone copy = CreateBone(b.Name, b.Handle);
+                copy.Position = b.Position;
+                copy.Orientation = b.Orientation;
+                copy.SetScale(b.GetScale());
+                copy.SetInitialState();
+            }
+            foreach (Bone b in master.GetBoneIterator())
+                if (b.Parent is Bone) GetBone(b.Parent.Name).AddChild(GetBone(b.Name));
+            mAnimations.AddRange(master.Animations);
+        }
+    }
+
+    /// <summary>Skeletons by name; a skeleton file is not read yet and gives a skeleton without bones.</summary>
+    internal class SkeletonManager : ResourceManager
+    {
+        private static SkeletonManager sSingleton;
+
+        internal SkeletonManager() : base("Skeleton") { sSingleton = this; }
+
+        internal static SkeletonManager Singleton { get { return sSingleton ?? new SkeletonManager(); } }
+
+        internal new SkeletonPtr GetByName(string name) { return (SkeletonPtr)Find(name); }
+
+        internal SkeletonPtr Load(string name, string group)
+        {
+            SkeletonPtr skel = GetByName(name);
+            if (skel != null) return skel;
+            using (ResourceGroupManager.Singleton.OpenResource(name, group))
+                skel = new SkeletonPtr(name, group);
+            Register(skel).Load();
+            return skel;
+        }
+    }
+}

@@ -1,0 +1,37 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+namespace Mogre
+{
+    public enum SceneBlendType { SBT_TRANSPARENT_ALPHA, SBT_TRANSPARENT_COLOUR, SBT_ADD, SBT_MODULATE, SBT_REPLACE }
+
+    public enum SceneBlendFactor
+    {
+        SBF_ONE, SBF_ZERO, SBF_DEST_COLOUR, SBF_SOURCE_COLOUR, SBF_ONE_MINUS_DEST_COLOUR, SBF_ONE_MINUS_SOURCE_COLOUR,
+        SBF_DEST_ALPHA, SBF_SOURCE_ALPHA, SBF_ONE_MINUS_DEST_ALPHA, SBF_ONE_MINUS_SOURCE_ALPHA
+    }
+
+    public enum CompareFunction
+    {
+        CMPF_ALWAYS_FAIL, CMPF_ALWAYS_PASS, CMPF_LESS, CMPF_LESS_EQUAL, CMPF_EQUAL, CMPF_NOT_EQUAL, CMPF_GREATER_EQUAL, CMPF_GREATER
+    }
+
+    public enum LayerBlendOperationEx
+    {
+        LBX_SOURCE1, LBX_SOURCE2, LBX_MODULATE, LBX_MODULATE_X2, LBX_MODULATE_X4, LBX_ADD, LBX_ADD_SIGNED, LBX_ADD_SMOOTH,
+        LBX_SUBTRACT, LBX_BLEND_DIFFUSE_ALPHA, LBX_BLEND_TEXTURE_ALPHA, LBX_BLEND_CURRENT_ALPHA, LBX_BLEND_MANUAL,
+        LBX_DOTPRODUCT, LBX_BLEND_DIFFUSE_COLOUR
+    }
+
+    public enum LayerBlendSource { LBS_CURRENT, LBS_TEXTURE, LBS_DIFFUSE, LBS_SPECULAR, LBS_MANUAL }
+
+    public enum TextureType { TEX_TYPE_1D = 1, TEX_TYPE_2D = 2, TEX_TYPE_3D = 3, TEX_TYPE_CUBE_MAP = 4 }
+
+    public enum TextureFilterOptions { TFO_NONE, TFO_BILINEAR, TFO_TRILINEAR, TFO_ANISOTROPIC }
+
+    public enum FilterType { FT_MIN, FT_MAG, FT_MIP }
+
+    public enum FilterOptions { FO_NONE, FO_POINT, FO_LINEAR, FO_ANISOTROPIC }
+
+    internal enum GpuProgramType { GPT_VERTEX_PROGRAM, GPT_FRAGMENT_PROGRAM }
+
+    internal enum FontType { FT_TRUETYPE = 1, FT_IMAGE = 2 }
+}

@@ -1,0 +1,34 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System.IO;
+
+namespace Mogre
+{
+    /// <summary>A texture; its size comes from its image file (or the values it was created with).</summary>
+    public class Texture : ResourcePtr
+    {
+        internal Texture(string name, string group) : base(name, group) { }
+
+        public uint Width { get; internal set; }
+        public uint Height { get; internal set; }
+        internal uint Depth { get; set; } = 1;
+        internal TextureType TextureType { get; set; }
+        internal int NumMipmaps { get; set; }
+        internal override uint Size { get { return Width * Height * 4; } }
+
+        /// <summary>Reads the image's width and height (formats System.Drawing knows).</summary>
+        internal void ReadSize(Stream stream)
+        {
+            using (System.Drawing.Image img = System.Drawing.Image.FromStream(stream, false, false))
+            {
+                Width = (uint)img.Width;
+                Height = (uint)img.Height;
+            }
+        }
+    }
+
+    /// <summary>The handle callers hold on a texture (the texture itself here).</summary>
+    public class TexturePtr : Texture
+    {
+        internal TexturePtr(string name, string group) : base(name, group) { }
+    }
+}

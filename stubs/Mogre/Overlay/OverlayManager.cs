@@ -1,0 +1,133 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System.Collections.Generic;
+
+namespace Mogre
+{
+    /// <summary>
+    /// Overlays and overlay elements (and element templates) by name, from .overlay scripts or
+    /// code; duplicates and missing names fail as in Ogre (a missing overlay gives null).
+    /// </summary>
+    public class OverlayManager
+    {
+        private static OverlayManager sSingleton;
+        private readonly Dictionary<string, Overlay> mOverlays = new Dictionary<string, Overlay>();
+        private readonly Dictionary<string, OverlayElement> mInstances = new Dictionary<string, OverlayElement>();
+        private readonly Dictionary<string, OverlayElement> mTemplates = new Dictionary<string, OverlayElement>();
+
+        internal OverlayManager() { sSingleton = this; }
+
+        public static OverlayManager Singleton { get { return sSingleton ?? new OverlayManager(); } }
+
+        // ---- viewport the overlays were last shown on ----
+
+        internal int ViewportWidth { get; private set; }
+        internal int ViewportHeight { get; private set; }
+
+        internal void _notifyViewport(Viewport vp)
+        {
+            if (!vp.OverlaysEnabled) return;
+            ViewportWidth = vp.ActualWidth;
+            ViewportHeight = vp.ActualHeight;
+        }
+
+        // ---- overlays ----
+
+        public Overlay Create(string name)
+        {
+            if (mOverlays.ContainsKey(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "Overlay with name '" + name + "' already exists!", "OverlayManager::create");
+            Overlay o = new Overlay(name);
+            mOverlays.Add(name, o);
+            return o;
+        }
+
+        public Overlay GetByName(string name)
+        {
+            Overlay o;
+            return name != null && mOverlays.TryGetValue(name, out o) ? o : null;
+        }
+
+        internal void Destroy(string name)
+        {
+            if (!mOverlays.Remove(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Overlay with name '" + name + "' not found.", "OverlayManager::destroy");
+        }
+
+        public void Destroy(Overlay overlay) { Destroy(overlay.Name); }
+        public void DestroyAll() { mOverlays.Clear(); }
+
+        /// <summary>The overlays (a copy).</summary>
+        internal List<Overlay> Overlays { get { return new List<Overlay>(mOverlays.Values); } }
+
+        // ---- elements ----
+
+        private Dictionary<string, OverlayElement> Elements(bool isTemplate) { return isTemplate ? mTemplates : mInstances; }
+
+        /// <summary>A new element of type "Panel", "BorderPanel" or "TextArea".</summary>
+        public OverlayElement CreateOverlayElement(string typeName, string instanceName, bool isTemplate = false)
+        {
+            Dictionary<string, OverlayElement> map = Elements(isTemplate);
+            if (map.ContainsKey(instanceName))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "OverlayElement with name " + instanceName + " already exists.", "OverlayManager::createOverlayElement");
+            OverlayElement e;
+            switch (typeName)
+            {
+                case "Panel": e = new PanelOverlayElement(instanceName); break;
+                case "BorderPanel": e = new BorderPanelOverlayElement(instanceName); break;
+                case "TextArea": e = new TextAreaOverlayElement(instanceName); break;
+                default:
+                    throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot locate factory for element type " + typeName, "OverlayManager::createOverlayElement");
+            }
+            map.Add(instanceName, e);
+            return e;
+        }
+
+        /// <summary>A new element copied from a template (children too, named "instance/child").</summary>
+        internal OverlayElement CreateOverlayElementFromTemplate(string templateName, string typeName, string instanceName, bool isTemplate = false)
+        {
+            OverlayElement template = string.IsNullOrEmpty(templateName) ? null : GetOverlayElement(templateName, true);
+            OverlayElement e = CreateOverlayElement(string.IsNullOrEmpty(typeName) ? template.TypeName : typeName, instanceName, isTemplate);
+            if (template != null) CopyTemplate(template, e, isTemplate);
+            return e;
+        }
+
+        internal void CopyTemplate(OverlayElement template, OverlayElement target, bool isTemplate)
+        {
+            target.CopyFromTemplate(template);
+            OverlayContainer from = template as OverlayContainer, to = target as OverlayContainer;
+            if (from == null || to == null) return;
+            foreach (OverlayElement child in from.Children)
+            {
+                OverlayElement copy = CreateOverlayElement(child.TypeName, target.Name + "/" + child.Name, isTemplate);
+                CopyTemplate(child, copy, isTemplate);
+                to.AddChild(copy);
+            }
+        }
+
+        public OverlayElement GetOverlayElement(string name, bool isTemplate = false)
+        {
+            OverlayElement e;
+            if (name == null || !Elements(isTemplate).TryGetValue(name, out e))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "OverlayElement with name " + name + " not found.", "OverlayManager::getOverlayElement");
+            return e;
+        }
+
+        internal void DestroyOverlayElement(string name, bool isTemplate = false)
+        {
+            OverlayElement e = GetOverlayElement(name, isTemplate);
+            Elements(isTemplate).Remove(name);
+            if (e.Parent != null) e.Parent.Children.Remove(e);
+            e.Parent = null;
+        }
+
+        public void DestroyOverlayElement(OverlayElement element, bool isTemplate = false) { DestroyOverlayElement(element.Name, isTemplate); }
+
+        public void DestroyAllOverlayElements(bool isTemplate = false) { Elements(isTemplate).Clear(); }
+
+        /// <summary>Reads an .overlay script (a stream of a resource file): its overlays, elements and templates.</summary>
+        public void ParseScript(DataStreamPtr stream, string groupName)
+        {
+            ScriptNames.ParseOverlays(stream, groupName);
+        }
+    }
+}

@@ -1,0 +1,254 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Windows.Forms;
+
+namespace Mogre
+{
+    /// <summary>
+    /// The root: render systems, windows, scene managers and the frame loop. A frame raises
+    /// FrameStarted, updates every render target (viewport pre/post events, scene updates)
+    /// and raises FrameEnded, with the real time between frames.
+    /// </summary>
+    public class Root : Implementation.Wrapper
+    {
+        private static Root sSingleton;
+
+        private readonly string mConfigFileName;
+        private readonly RenderSystemList mRenderSystems = new RenderSystemList();
+        private RenderSystem mActiveRenderer;
+        private readonly List<RenderWindow> mWindows = new List<RenderWindow>();
+        private readonly Dictionary<string, SceneManager> mSceneManagers = new Dictionary<string, SceneManager>();
+        private int mSceneManagerCount;
+        private RenderWindow mAutoWindow;
+        private bool mQueuedEnd;
+        private readonly Stopwatch mClock = Stopwatch.StartNew();
+        private readonly double[] mLastEventTime = { -1, -1 };
+        private double mLastAnyEventTime = -1;
+        private uint mFrameNumber;
+
+        public event FrameListener.FrameStartedHandler FrameStarted;
+        public event FrameListener.FrameEndedHandler FrameEnded;
+
+        public Root() : this("plugins.cfg", "ogre.cfg", "Ogre.log") { }
+
+        internal Root(string pluginFileName, string configFileName, string logFileName)
+        {
+            sSingleton = this;
+            mConfigFileName = configFileName;
+            new LogManager(logFileName);
+            Managers.CreateAll();
+            mRenderSystems.Add(new RenderSystem("Direct3D9 Rendering Subsystem"));
+            mRenderSystems.Add(new RenderSystem("OpenGL Rendering Subsystem"));
+            LogManager.Singleton.LogMessage("*-*-* OGRE Initialising");
+        }
+
+        internal static Root Singleton { get { return sSingleton; } }
+
+        public RenderSystem RenderSystem
+        {
+            get { return mActiveRenderer; }
+            set { mActiveRenderer = value; }
+        }
+
+        public RenderSystemList GetAvailableRenderers() { return mRenderSystems; }
+
+        public RenderSystem GetRenderSystemByName(string name)
+        {
+            foreach (RenderSystem rs in mRenderSystems)
+                if (rs.Name == name) return rs;
+            return null;
+        }
+
+        /// <summary>The renderer's own dialog is not shown: the current (or first) render system and its options are taken as chosen.</summary>
+        public bool ShowConfigDialog()
+        {
+            if (mActiveRenderer == null) mActiveRenderer = mRenderSystems[0];
+            SaveConfig();
+            return true;
+        }
+
+        /// <summary>Reads the config file (Render System and its options); false when there is none.</summary>
+        public bool RestoreConfig()
+        {
+            if (!File.Exists(mConfigFileName)) return false;
+            ConfigFile cfg = new ConfigFile();
+            cfg.Load(mConfigFileName, "\t:=", true);
+            RenderSystem rs = GetRenderSystemByName(cfg.GetSetting("Render System"));
+            if (rs == null) return false;
+            ConfigFile.SectionIterator it = cfg.GetSectionIterator();
+            while (it.MoveNext())
+            {
+                if (it.CurrentKey != rs.Name) continue;
+                foreach (KeyValuePair<string, string> pair in it.Current)
+                    rs.SetConfigOption(pair.Key, pair.Value);
+            }
+            mActiveRenderer = rs;
+            return true;
+        }
+
+        internal void SaveConfig()
+        {
+            if (mActiveRenderer == null) return;
+            try
+            {
+                using (StreamWriter w = new StreamWriter(mConfigFileName))
+                {
+                    w.WriteLine("Render System=" + mActiveRenderer.Name);
+                    foreach (RenderSystem rs in mRenderSystems)
+                    {
+                        w.WriteLine();
+                        w.WriteLine("[" + rs.Name + "]");
+                        foreach (KeyValuePair<string, string> pair in rs.ConfigOptions)
+                            w.WriteLine(pair.Key + "=" + pair.Value);
+                    }
+                }
+            }
+            catch (IOException) { }
+            catch (UnauthorizedAccessException) { }
+        }
+
+        public RenderWindow Initialise(bool autoCreateWindow) { return Initialise(autoCreateWindow, "OGRE Render Window"); }
+
+        public RenderWindow Initialise(bool autoCreateWindow, string windowTitle)
+        {
+            if (mActiveRenderer == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALID_STATE, "Cannot initialise - no render system has been selected.", "Root::initialise");
+            if (!autoCreateWindow) return null;
+            uint w, h;
+            mActiveRenderer.GetVideoMode(out w, out h);
+            bool full = mActiveRenderer.ConfigOptions.ContainsKey("Full Screen") && mActiveRenderer.ConfigOptions["Full Screen"] == "Yes";
+            mAutoWindow = CreateRenderWindow(windowTitle, w, h, full, null);
+            return mAutoWindow;
+        }
+
+        internal RenderWindow AutoCreatedWindow { get { return mAutoWindow; } }
+
+        /// <summary>Opens a plain form as the window, or uses the control whose handle is given in externalWindowHandle (or parentWindowHandle).</summary>
+        public RenderWindow CreateRenderWindow(string name, uint width, uint height, bool fullScreen, NameValuePairList miscParams = null)
+        {
+            if (mActiveRenderer == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALID_STATE, "Cannot create window - no render system has been selected.", "Root::createRenderWindow");
+            foreach (RenderWindow existing in mWindows)
+                if (existing.Name == name && !existing.IsClosed)
+                    throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "Window with name '" + name + "' already exists", "RenderSystem::createRenderWindow");
+            string handle = null;
+            if (miscParams != null && !miscParams.TryGetValue("externalWindowHandle", out handle))
+                miscParams.TryGetValue("parentWindowHandle", out handle);
+            RenderWindow window;
+            if (handle != null)
+            {
+                Control control = Control.FromHandle(new IntPtr(long.Parse(handle)));
+                if (control == null)
+                    throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "No window for handle " + handle, "RenderSystem::createRenderWindow");
+                window = new RenderWindow(name, control, false, fullScreen);
+            }
+            else
+            {
+                Form form = new Form();
+                form.Text = name;
+                form.ClientSize = new System.Drawing.Size((int)width, (int)height);
+                form.Show();
+                window = new RenderWindow(name, form, true, fullScreen);
+            }
+            mWindows.Add(window);
+            return window;
+        }
+
+        public SceneManager CreateSceneManager(SceneType typeMask) { return CreateSceneManager(typeMask, null); }
+
+        public SceneManager CreateSceneManager(SceneType typeMask, string instanceName)
+        {
+            return AddSceneManager(new SceneManager(UniqueSceneManagerName(instanceName), typeMask.ToString()));
+        }
+
+        private string UniqueSceneManagerName(string instanceName)
+        {
+            if (!string.IsNullOrEmpty(instanceName)) return instanceName;
+            return "SceneManagerInstance" + (++mSceneManagerCount);
+        }
+
+        private SceneManager AddSceneManager(SceneManager sm)
+        {
+            if (mSceneManagers.ContainsKey(sm.Name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "SceneManager instance called '" + sm.Name + "' already exists", "SceneManagerEnumerator::createSceneManager");
+            mSceneManagers.Add(sm.Name, sm);
+            return sm;
+        }
+
+        public SceneManager GetSceneManager(string instanceName)
+        {
+            SceneManager sm;
+            if (!mSceneManagers.TryGetValue(instanceName, out sm))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "SceneManager instance with name '" + instanceName + "' not found.", "SceneManagerEnumerator::getSceneManager");
+            return sm;
+        }
+
+        internal bool HasSceneManager(string instanceName) { return mSceneManagers.ContainsKey(instanceName); }
+
+        internal void DestroySceneManager(SceneManager sm)
+        {
+            if (sm == null) return;
+            mSceneManagers.Remove(sm.Name);
+            sm.Dispose();
+        }
+
+        /// <summary>Number of the frame being rendered, starting at 1.</summary>
+        internal uint NextFrameNumber { get { return mFrameNumber + 1; } }
+
+        internal void QueueEndRendering() { mQueuedEnd = true; }
+
+        /// <summary>Runs frames, pumping window events, until a listener returns false, QueueEndRendering is called or every window is closed.</summary>
+        public void StartRendering()
+        {
+            mQueuedEnd = false;
+            while (!mQueuedEnd)
+            {
+                Application.DoEvents();
+                if (mWindows.Count > 0 && mWindows.TrueForAll(w => w.IsClosed)) break;
+                if (!RenderOneFrame()) break;
+            }
+        }
+
+        /// <summary>One frame: FrameStarted, all render targets updated, FrameEnded. False when a listener returned false.</summary>
+        public bool RenderOneFrame()
+        {
+            if (!FireFrameEvent(FrameStarted, 0)) return false;
+            mFrameNumber++;
+            foreach (RenderWindow w in mWindows.ToArray())
+                if (!w.IsClosed) w.Update();
+            return FireFrameEvent(FrameEnded, 1);
+        }
+
+        private bool FireFrameEvent(Delegate handlers, int kind)
+        {
+            double now = mClock.Elapsed.TotalSeconds;
+            FrameEvent evt = new FrameEvent();
+            evt.timeSinceLastEvent = mLastAnyEventTime < 0 ? 0f : (float)(now - mLastAnyEventTime);
+            mLastAnyEventTime = now;
+            evt.timeSinceLastFrame = mLastEventTime[kind] < 0 ? 0f : (float)(now - mLastEventTime[kind]);
+            mLastEventTime[kind] = now;
+            if (handlers == null) return true;
+            foreach (Delegate d in handlers.GetInvocationList())
+            {
+                bool ok = d is FrameListener.FrameStartedHandler ? ((FrameListener.FrameStartedHandler)d)(evt)
+                    : ((FrameListener.FrameEndedHandler)d)(evt);
+                if (!ok) return false;
+            }
+            return true;
+        }
+
+        public override void Dispose()
+        {
+            if (IsDisposed) return;
+            foreach (SceneManager sm in new List<SceneManager>(mSceneManagers.Values)) sm.Dispose();
+            mSceneManagers.Clear();
+            foreach (RenderWindow w in mWindows) w.Destroy();
+            mWindows.Clear();
+            if (sSingleton == this) sSingleton = null;
+            base.Dispose();
+        }
+    }
+}

@@ -1,0 +1,101 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System.Collections.Generic;
+
+namespace Mogre
+{
+    /// <summary>One billboard of a set: position, own size (or the set's default), colour.</summary>
+    public class Billboard
+    {
+        private float mWidth, mHeight;
+
+        internal Billboard(BillboardSet owner, Vector3 position, ColourValue colour)
+        {
+            ParentSet = owner;
+            Position = position;
+        }
+
+        internal BillboardSet ParentSet { get; private set; }
+        public Vector3 Position { get; private set; }
+        internal bool HasOwnDimensions { get; private set; }
+        internal float Width { get { return HasOwnDimensions ? mWidth : ParentSet.DefaultWidth; } }
+        internal float Height { get { return HasOwnDimensions ? mHeight : ParentSet.DefaultHeight; } }
+
+        public void SetDimensions(float width, float height)
+        {
+            HasOwnDimensions = true;
+            mWidth = width;
+            mHeight = height;
+        }
+    }
+
+    /// <summary>A set of billboards sharing a material; bounds cover the billboards' positions and sizes.</summary>
+    public class BillboardSet : MovableObject
+    {
+        private readonly List<Billboard> mBillboards = new List<Billboard>();
+
+        public BillboardSet(string name, uint poolSize = 20, bool externalDataSource = false) : base(name)
+        {
+            PoolSize = poolSize;
+            Autoextend = true;
+            DefaultWidth = 100f;
+            DefaultHeight = 100f;
+            MaterialName = "BaseWhite";
+            BillboardOrigin = BillboardOrigin.BBO_CENTER;
+        }
+
+        public override string MovableType { get { return "BillboardSet"; } }
+
+        public string MaterialName { get; set; }
+        public BillboardOrigin BillboardOrigin { get; set; }
+        public bool CullIndividually { get; set; }
+        public bool UseAccurateFacing { get; set; }
+        internal bool Autoextend { get; set; }
+        internal uint PoolSize { get; set; }
+        internal float DefaultWidth { get; set; }
+        internal float DefaultHeight { get; set; }
+
+        public void SetDefaultDimensions(float width, float height)
+        {
+            DefaultWidth = width;
+            DefaultHeight = height;
+        }
+
+        /// <summary>A new billboard; null when the pool is full and may not grow.</summary>
+        public Billboard CreateBillboard(Vector3 position) { return CreateBillboard(position, ColourValue.White); }
+
+        internal Billboard CreateBillboard(Vector3 position, ColourValue colour)
+        {
+            if (mBillboards.Count >= PoolSize)
+            {
+                if (!Autoextend) return null;
+                PoolSize = System.Math.Max(PoolSize * 2, 1);
+            }
+            Billboard b = new Billboard(this, position, colour);
+            mBillboards.Add(b);
+            return b;
+        }
+
+        public Billboard CreateBillboard(float x, float y, float z) { return CreateBillboard(new Vector3(x, y, z), ColourValue.White); }
+        public Billboard CreateBillboard(float x, float y, float z, ColourValue colour) { return CreateBillboard(new Vector3(x, y, z), colour); }
+
+        public int NumBillboards { get { return mBillboards.Count; } }
+        public Billboard GetBillboard(uint index) { return mBillboards[(int)index]; }
+        public void Clear() { mBillboards.Clear(); }
+
+        public override AxisAlignedBox BoundingBox
+        {
+            get
+            {
+                AxisAlignedBox box = new AxisAlignedBox();
+                foreach (Billboard b in mBillboards)
+                {
+                    float r = System.Math.Max(b.Width, b.Height);
+                    Vector3 adjust = new Vector3(r, r, r);
+                    box.Merge(b.Position - adjust);
+                    box.Merge(b.Position + adjust);
+                }
+                return box;
+            }
+        }
+    }
+}

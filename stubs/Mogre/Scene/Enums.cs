@@ -1,0 +1,33 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+namespace Mogre
+{
+    [System.Flags]
+    public enum SceneType : ushort
+    {
+        ST_GENERIC = 1,
+        ST_EXTERIOR_CLOSE = 2,
+        ST_EXTERIOR_FAR = 4,
+        ST_EXTERIOR_REAL_FAR = 8,
+        ST_INTERIOR = 16
+    }
+
+    public enum ShadowTechnique
+    {
+        SHADOWTYPE_NONE = 0x00,
+        SHADOWTYPE_STENCIL_MODULATIVE = 0x12,
+        SHADOWTYPE_STENCIL_ADDITIVE = 0x11,
+        SHADOWTYPE_TEXTURE_MODULATIVE = 0x22,
+        SHADOWTYPE_TEXTURE_ADDITIVE = 0x21
+    }
+
+    public enum PolygonMode { PM_POINTS = 1, PM_WIREFRAME = 2, PM_SOLID = 3 }
+
+    public enum ProjectionType { PT_ORTHOGRAPHIC, PT_PERSPECTIVE }
+
+    public enum BillboardOrigin
+    {
+        BBO_TOP_LEFT, BBO_TOP_CENTER, BBO_TOP_RIGHT, BBO_CENTER_LEFT, BBO_CENTER, BBO_CENTER_RIGHT,
+        BBO_BOTTOM_LEFT, BBO_BOTTOM_CENTER, BBO_BOTTOM_RIGHT
+    }
+
+}

@@ -1,0 +1,386 @@
+// Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System;
+using System.Collections.Generic;
+
+namespace Mogre
+{
+    /// <summary>
+    /// A scene: the node graph under RootSceneNode, registries of cameras, nodes, movable objects
+    /// (by type), animations and animation states (duplicates and missing names fail as in Ogre),
+    /// and the per-frame updates (scene animations, auto-tracking).
+    /// </summary>
+    public class SceneManager : Implementation.Wrapper
+    {
+        public enum PrefabType { PT_PLANE, PT_CUBE, PT_SPHERE }
+
+        public class MovableObjectIterator : Implementation.MapIterator<string, MovableObject>
+        {
+            internal MovableObjectIterator(IEnumerable<MovableObject> items) : base(Pairs(items, o => o.Name)) { }
+        }
+
+        private readonly string mName;
+        private readonly string mTypeName;
+        private readonly SceneNode mRoot;
+        private readonly Dictionary<string, SceneNode> mSceneNodes = new Dictionary<string, SceneNode>();
+        private readonly Dictionary<string, Camera> mCameras = new Dictionary<string, Camera>();
+        private readonly Dictionary<string, Dictionary<string, MovableObject>> mMovables = new Dictionary<string, Dictionary<string, MovableObject>>();
+        private readonly Dictionary<string, Animation> mAnimations = new Dictionary<string, Animation>();
+        private readonly AnimationStateSet mAnimationStates = new AnimationStateSet();
+        private readonly List<SceneNode> mAutoTrackingNodes = new List<SceneNode>();
+        private readonly List<Camera> mAutoTrackingCameras = new List<Camera>();
+        private readonly Dictionary<string, IntPtr> mOptions = new Dictionary<string, IntPtr>();
+        private uint mLastFrameNumber;
+
+        internal SceneManager(string name, string typeName)
+        {
+            mName = name;
+            mTypeName = typeName;
+            mRoot = CreateSceneNode("Ogre/SceneRoot");
+            AmbientLight = ColourValue.Black;
+            ShadowTechnique = ShadowTechnique.SHADOWTYPE_NONE;
+        }
+
+        internal string Name { get { return mName; } }
+        internal string TypeName { get { return mTypeName; } }
+        public SceneNode RootSceneNode { get { return mRoot; } }
+
+        // ---- scene settings, kept as set ----
+
+        public ColourValue AmbientLight { get; set; }
+        public ShadowTechnique ShadowTechnique { get; set; }
+        public bool ShowBoundingBoxes { get; set; }
+        public bool FindVisibleObjects { get; set; } = true;
+        internal bool IsSkyBoxEnabled { get; private set; }
+        internal string SkyBoxMaterial { get; private set; }
+        internal float SkyBoxDistance { get; private set; }
+
+        public void SetSkyBox(bool enable, string materialName, float distance = 5000f, bool drawFirst = true)
+        {
+            if (enable && MaterialManager.Singleton.GetByName(materialName) == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "Sky box material '" + materialName + "' not found.", "SceneManager::setSkyBox");
+            IsSkyBoxEnabled = enable;
+            SkyBoxMaterial = materialName;
+            SkyBoxDistance = distance;
+        }
+
+        /// <summary>The world geometry file given (a paging landscape stand-in takes it from here).</summary>
+        internal string WorldGeometry { get; private set; }
+
+        public void SetWorldGeometry(string filename) { WorldGeometry = filename; }
+
+        /// <summary>Options are kept by key (pointers as given).</summary>
+        public unsafe bool SetOption(string strKey, void* pValue)
+        {
+            mOptions[strKey] = (IntPtr)pValue;
+            return true;
+        }
+
+        // ---- scene nodes ----
+
+        internal SceneNode CreateSceneNode() { return AddSceneNode(new SceneNode(this, null)); }
+
+        public SceneNode CreateSceneNode(string name)
+        {
+            if (mSceneNodes.ContainsKey(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
+                    "A scene node with the name " + name + " already exists", "SceneManager::createSceneNode");
+            return AddSceneNode(new SceneNode(this, name));
+        }
+
+        private SceneNode AddSceneNode(SceneNode sn)
+        {
+            mSceneNodes[sn.Name] = sn;
+            return sn;
+        }
+
+        public SceneNode GetSceneNode(string name)
+        {
+            SceneNode sn;
+            if (name == null || !mSceneNodes.TryGetValue(name, out sn))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "SceneNode '" + name + "' not found.", "SceneManager::getSceneNode");
+            return sn;
+        }
+
+        public bool HasSceneNode(string name) { return name != null && mSceneNodes.ContainsKey(name); }
+
+        public void DestroySceneNode(SceneNode sn) { DestroySceneNode(sn.Name); }
+
+        /// <summary>Removes the node from the registry and its parent; its objects are detached and its children lose their parent.</summary>
+        public void DestroySceneNode(string name)
+        {
+            SceneNode sn = GetSceneNode(name);
+            foreach (SceneNode other in mAutoTrackingNodes.ToArray())
+                if (other.AutoTrackTarget == sn) other.SetAutoTracking(false);
+            foreach (Camera cam in mAutoTrackingCameras.ToArray())
+                if (cam.AutoTrackTarget == sn) cam.SetAutoTracking(false);
+            mAutoTrackingNodes.Remove(sn);
+            mSceneNodes.Remove(name);
+            if (sn.Parent != null) sn.Parent.RemoveChild(sn);
+            sn.DetachAllObjects();
+            sn.RemoveAllChildren();
+        }
+
+        internal void _notifyAutotrackingSceneNode(SceneNode node, bool autoTrack)
+        {
+            mAutoTrackingNodes.Remove(node);
+            if (autoTrack) mAutoTrackingNodes.Add(node);
+        }
+
+        internal void _notifyAutotrackingCamera(Camera cam, bool autoTrack)
+        {
+            mAutoTrackingCameras.Remove(cam);
+            if (autoTrack) mAutoTrackingCameras.Add(cam);
+        }
+
+        // ---- cameras ----
+
+        public Camera CreateCamera(string name)
+        {
+            if (mCameras.ContainsKey(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "A camera with the name " + name + " already exists", "SceneManager::createCamera");
+            Camera cam = new Camera(name, this);
+            mCameras.Add(name, cam);
+            return cam;
+        }
+
+        public Camera GetCamera(string name)
+        {
+            Camera cam;
+            if (!mCameras.TryGetValue(name, out cam))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find Camera with name " + name, "SceneManager::getCamera");
+            return cam;
+        }
+
+        public void DestroyCamera(Camera cam) { if (cam != null) DestroyCamera(cam.Name); }
+
+        internal void DestroyCamera(string name)
+        {
+            Camera cam;
+            if (!mCameras.TryGetValue(name, out cam)) return;
+            mCameras.Remove(name);
+            mAutoTrackingCameras.Remove(cam);
+            cam.DetachFromParent();
+        }
+
+        public void DestroyAllCameras()
+        {
+            foreach (string name in new List<string>(mCameras.Keys)) DestroyCamera(name);
+        }
+
+        // ---- movable objects, by type ----
+
+        private Dictionary<string, MovableObject> Collection(string typeName)
+        {
+            Dictionary<string, MovableObject> coll;
+            if (!mMovables.TryGetValue(typeName, out coll)) mMovables[typeName] = coll = new Dictionary<string, MovableObject>();
+            return coll;
+        }
+
+        private T AddMovable<T>(T obj) where T : MovableObject
+        {
+            Dictionary<string, MovableObject> coll = Collection(obj.MovableType);
+            if (coll.ContainsKey(obj.Name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
+                    "An object of type '" + obj.MovableType + "' with name '" + obj.Name + "' already exists.", "SceneManager::createMovableObject");
+            obj.Creator = this;
+            coll.Add(obj.Name, obj);
+            return obj;
+        }
+
+        internal MovableObject GetMovableObject(string name, string typeName)
+        {
+            MovableObject obj;
+            if (!Collection(typeName).TryGetValue(name, out obj))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Object named '" + name + "' does not exist.", "SceneManager::getMovableObject");
+            return obj;
+        }
+
+        internal bool HasMovableObject(string name, string typeName) { return Collection(typeName).ContainsKey(name); }
+
+        /// <summary>Removes the object from its collection and detaches it; a name not in the collection is ignored, as in Ogre.</summary>
+        internal void DestroyMovableObject(string name, string typeName)
+        {
+            MovableObject obj;
+            Dictionary<string, MovableObject> coll = Collection(typeName);
+            if (!coll.TryGetValue(name, out obj)) return;
+            coll.Remove(name);
+            obj.DetachFromParent();
+        }
+
+        public void DestroyMovableObject(MovableObject m) { if (m != null) DestroyMovableObject(m.Name, m.MovableType); }
+
+        internal void DestroyAllMovableObjectsByType(string typeName)
+        {
+            foreach (string name in new List<string>(Collection(typeName).Keys)) DestroyMovableObject(name, typeName);
+        }
+
+        public void DestroyAllMovableObjects()
+        {
+            foreach (string typeName in new List<string>(mMovables.Keys)) DestroyAllMovableObjectsByType(typeName);
+        }
+
+        public MovableObjectIterator GetMovableObjectIterator(string typeName) { return new MovableObjectIterator(Collection(typeName).Values); }
+
+        /// <summary>Every movable object of every type (for queries).</summary>
+        internal IEnumerable<MovableObject> _allMovableObjects()
+        {
+            foreach (Dictionary<string, MovableObject> coll in new List<Dictionary<string, MovableObject>>(mMovables.Values))
+                foreach (MovableObject obj in new List<MovableObject>(coll.Values)) yield return obj;
+        }
+
+        public Entity CreateEntity(string entityName, string meshName)
+        {
+            return CreateEntity(entityName, meshName, ResourceGroupManager.AUTODETECT_RESOURCE_GROUP_NAME);
+        }
+
+        internal Entity CreateEntity(string entityName, string meshName, string groupName)
+        {
+            if (HasEntity(entityName))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
+                    "An object of type 'Entity' with name '" + entityName + "' already exists.", "SceneManager::createMovableObject");
+            if (groupName == ResourceGroupManager.AUTODETECT_RESOURCE_GROUP_NAME)
+            {
+                MeshPtr loaded = MeshManager.Singleton.GetByName(meshName);
+                groupName = loaded != null ? loaded.Group : ResourceGroupManager.Singleton.FindGroupContainingResource(meshName);
+            }
+            return AddMovable(new Entity(entityName, MeshManager.Singleton.Load(meshName, groupName)));
+        }
+
+        public Entity CreateEntity(string entityName, PrefabType ptype)
+        {
+            string mesh = ptype == PrefabType.PT_PLANE ? "Prefab_Plane" : (ptype == PrefabType.PT_CUBE ? "Prefab_Cube" : "Prefab_Sphere");
+            return AddMovable(new Entity(entityName, MeshManager.Singleton.GetPrefab(mesh)));
+        }
+
+        public Entity GetEntity(string name) { return (Entity)GetMovableObject(name, "Entity"); }
+        public bool HasEntity(string name) { return HasMovableObject(name, "Entity"); }
+        public void DestroyEntity(Entity ent) { DestroyMovableObject(ent); }
+        public void DestroyEntity(string name) { DestroyMovableObject(name, "Entity"); }
+        public void DestroyAllEntities() { DestroyAllMovableObjectsByType("Entity"); }
+
+        public Light CreateLight(string name) { return AddMovable(new Light(name)); }
+        public void DestroyLight(Light light) { DestroyMovableObject(light); }
+        public void DestroyLight(string name) { DestroyMovableObject(name, "Light"); }
+        public void DestroyAllLights() { DestroyAllMovableObjectsByType("Light"); }
+
+        public ManualObject CreateManualObject(string name) { return AddMovable(new ManualObject(name)); }
+        public void DestroyManualObject(ManualObject obj) { DestroyMovableObject(obj); }
+
+        public BillboardSet CreateBillboardSet(string name, uint poolSize = 20) { return AddMovable(new BillboardSet(name, poolSize)); }
+        public void DestroyBillboardSet(BillboardSet set) { DestroyMovableObject(set); }
+        public void DestroyAllBillboardSets() { DestroyAllMovableObjectsByType("BillboardSet"); }
+
+        public RibbonTrail CreateRibbonTrail(string name) { return AddMovable(new RibbonTrail(name, 20, 1)); }
+        public void DestroyRibbonTrail(RibbonTrail obj) { DestroyMovableObject(obj); }
+
+        /// <summary>A particle system made from a template (missing template: an error, as in Ogre).</summary>
+        public ParticleSystem CreateParticleSystem(string name, string templateName)
+        {
+            ParticleSystem template = ParticleSystemManager.Singleton.GetTemplate(templateName);
+            if (template == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find required template '" + templateName + "'", "ParticleSystemManager::createSystem");
+            ParticleSystem ps = new ParticleSystem(name, template.ResourceGroupName);
+            ps.CopyFrom(template);
+            return AddMovable(ps);
+        }
+
+        public void DestroyParticleSystem(ParticleSystem ps) { DestroyMovableObject(ps); }
+        public void DestroyParticleSystem(string name) { DestroyMovableObject(name, "ParticleSystem"); }
+
+        /// <summary>No static geometry is made here, so there is none to destroy.</summary>
+        public void DestroyAllStaticGeometry() { }
+
+        // ---- queries ----
+
+        public RaySceneQuery CreateRayQuery(Ray ray, uint mask = 0xFFFFFFFF) { return new RaySceneQuery(this, ray, mask); }
+        public void DestroyQuery(RaySceneQuery query) { if (query != null) query.Dispose(); }
+
+        // ---- animations ----
+
+        public Animation CreateAnimation(string name, float length)
+        {
+            if (mAnimations.ContainsKey(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "An animation with the name " + name + " already exists", "SceneManager::createAnimation");
+            Animation anim = new Animation(name, length);
+            mAnimations.Add(name, anim);
+            return anim;
+        }
+
+        internal Animation GetAnimation(string name)
+        {
+            Animation anim;
+            if (!mAnimations.TryGetValue(name, out anim))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find animation with name " + name, "SceneManager::getAnimation");
+            return anim;
+        }
+
+        public void DestroyAnimation(string name)
+        {
+            mAnimationStates.RemoveAnimationState(name);
+            if (!mAnimations.Remove(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find animation with name " + name, "SceneManager::destroyAnimation");
+        }
+
+        public void DestroyAllAnimations()
+        {
+            mAnimationStates.RemoveAllAnimationStates();
+            mAnimations.Clear();
+        }
+
+        public AnimationState CreateAnimationState(string animName)
+        {
+            Animation anim = GetAnimation(animName);
+            return mAnimationStates.CreateAnimationState(animName, 0f, anim.Length);
+        }
+
+        public void DestroyAnimationState(string name) { mAnimationStates.RemoveAnimationState(name); }
+
+        // ---- whole scene ----
+
+        /// <summary>Removes every object, node (but the root), animation and state; cameras stay.</summary>
+        public void ClearScene()
+        {
+            DestroyAllStaticGeometry();
+            DestroyAllMovableObjects();
+            mRoot.RemoveAllChildren();
+            mRoot.DetachAllObjects();
+            foreach (string name in new List<string>(mSceneNodes.Keys))
+                if (name != mRoot.Name) DestroySceneNode(name);
+            DestroyAllAnimations();
+            mAutoTrackingNodes.Clear();
+        }
+
+        /// <summary>
+        /// What a render of the scene for a camera does before drawing, once per frame: scene
+        /// animations are applied (animated nodes reset to their initial state first) and
+        /// auto-tracking nodes and cameras turn to their targets.
+        /// </summary>
+        internal void _renderScene(Camera camera, Viewport vp)
+        {
+            OverlayManager.Singleton._notifyViewport(vp);
+            uint frame = Root.Singleton != null ? Root.Singleton.NextFrameNumber : mLastFrameNumber + 1;
+            if (frame == mLastFrameNumber) return;
+            mLastFrameNumber = frame;
+            _applySceneAnimations();
+            foreach (SceneNode sn in mAutoTrackingNodes.ToArray()) sn._autoTrack();
+            foreach (Camera cam in mAutoTrackingCameras.ToArray()) cam._autoTrack();
+        }
+
+        internal void _applySceneAnimations()
+        {
+            List<AnimationState> enabled = mAnimationStates.EnabledStates;
+            foreach (AnimationState state in enabled)
+                foreach (Node n in GetAnimation(state.AnimationName).AnimatedNodes) n.ResetToInitialState();
+            foreach (AnimationState state in enabled)
+                GetAnimation(state.AnimationName).Apply(state.TimePosition, state.Weight);
+        }
+
+        public override void Dispose()
+        {
+            if (IsDisposed) return;
+            ClearScene();
+            DestroyAllCameras();
+            base.Dispose();
+        }
+    }
+}
