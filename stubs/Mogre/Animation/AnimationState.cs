@@ -68,34 +68,27 @@ namespace Mogre
     /// <summary>The animation states of an entity or a scene manager, by animation name.</summary>
     public class AnimationStateSet
     {
-        private readonly List<AnimationState> mStates = new List<AnimationState>();
+        private readonly NameMap<AnimationState> mStates = new NameMap<AnimationState>();
 
         internal AnimationState CreateAnimationState(string animName, float timePos, float length, float weight = 1f, bool enabled = false)
         {
-            if (HasAnimationState(animName))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
-                    "State for animation named '" + animName + "' already exists.", "AnimationStateSet::createAnimationState");
-            AnimationState s = new AnimationState(this, animName, timePos, length, weight, enabled);
-            mStates.Add(s);
-            return s;
+            return mStates.Add(animName, new AnimationState(this, animName, timePos, length, weight, enabled),
+                "State for animation named '" + animName + "' already exists.", "AnimationStateSet::createAnimationState");
         }
 
-        internal bool HasAnimationState(string name) { return mStates.Exists(s => s.AnimationName == name); }
+        internal bool HasAnimationState(string name) { return mStates.Contains(name); }
 
         internal AnimationState GetAnimationState(string name)
         {
-            AnimationState s = mStates.Find(x => x.AnimationName == name);
-            if (s == null)
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "No animation entry found named " + name, "AnimationStateSet::getAnimationState");
-            return s;
+            return mStates.Get(name, "No animation entry found named " + name, "AnimationStateSet::getAnimationState");
         }
 
-        internal void RemoveAnimationState(string name) { mStates.RemoveAll(s => s.AnimationName == name); }
+        internal void RemoveAnimationState(string name) { mStates.Remove(name); }
 
         internal void RemoveAllAnimationStates() { mStates.Clear(); }
-        internal List<AnimationState> EnabledStates { get { return mStates.FindAll(s => s.Enabled); } }
+        internal List<AnimationState> EnabledStates { get { return mStates.Values.FindAll(s => s.Enabled); } }
 
-        public AnimationStateIterator GetAnimationStateIterator() { return new AnimationStateIterator(mStates); }
+        public AnimationStateIterator GetAnimationStateIterator() { return new AnimationStateIterator(mStates.Values); }
 
         /// <summary>Marks the set changed so the next frame applies it again (frames here apply every time).</summary>
         public void _notifyDirty() { }

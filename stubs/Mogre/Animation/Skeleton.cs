@@ -46,52 +46,29 @@ namespace Mogre
             internal BoneIterator(IEnumerable<Bone> items) : base(items) { }
         }
 
-        private readonly List<Bone> mBones = new List<Bone>();
-        internal readonly List<Animation> mAnimations = new List<Animation>();
+        private readonly NameMap<Bone> mBones = new NameMap<Bone>();
+        internal readonly NameMap<Animation> mAnimations = new NameMap<Animation>();
 
         internal Skeleton(string name, string group) : base(name, group) { }
 
         internal Bone CreateBone(string name, ushort handle)
         {
-            if (mBones.Exists(b => b.Name == name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "A bone with the name " + name + " already exists", "Skeleton::createBone");
-            Bone bone = new Bone(name, handle);
-            mBones.Add(bone);
-            return bone;
+            return mBones.Add(name, new Bone(name, handle), "A bone with the name " + name + " already exists", "Skeleton::createBone");
         }
 
-        internal Bone GetBone(string name)
-        {
-            Bone bone = mBones.Find(b => b.Name == name);
-            if (bone == null)
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Bone named '" + name + "' not found.", "Skeleton::getBone");
-            return bone;
-        }
+        internal Bone GetBone(string name) { return mBones.Get(name, "Bone named '" + name + "' not found.", "Skeleton::getBone"); }
 
-        public BoneIterator GetBoneIterator() { return new BoneIterator(mBones); }
+        public BoneIterator GetBoneIterator() { return new BoneIterator(mBones.Values); }
 
         internal Animation CreateAnimation(string name, float length)
         {
-            if (HasAnimation(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "An animation with the name " + name + " already exists", "Skeleton::createAnimation");
-            Animation anim = new Animation(name, length);
-            mAnimations.Add(anim);
-            return anim;
+            return mAnimations.Add(name, new Animation(name, length), "An animation with the name " + name + " already exists", "Skeleton::createAnimation");
         }
 
         public ushort NumAnimations { get { return (ushort)mAnimations.Count; } }
         public Animation GetAnimation(ushort index) { return mAnimations[index]; }
-        internal bool HasAnimation(string name) { return mAnimations.Exists(a => a.Name == name); }
-
-        public Animation GetAnimation(string name)
-        {
-            Animation anim = mAnimations.Find(a => a.Name == name);
-            if (anim == null)
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "No animation entry found named " + name, "Skeleton::getAnimation");
-            return anim;
-        }
-
-        internal IList<Animation> Animations { get { return mAnimations; } }
+        public Animation GetAnimation(string name) { return mAnimations.Get(name, "No animation entry found named " + name, "Skeleton::getAnimation"); }
+        internal List<Animation> Animations { get { return mAnimations.Values; } }
     }
 
     /// <summary>The handle callers hold on a skeleton (the skeleton itself here).</summary>
@@ -115,7 +92,7 @@ namespace Mogre
             }
             foreach (Bone b in master.GetBoneIterator())
                 if (b.Parent is Bone) GetBone(b.Parent.Name).AddChild(GetBone(b.Name));
-            mAnimations.AddRange(master.Animations);
+            foreach (Animation a in master.Animations) mAnimations.Add(a.Name, a, null, null);
         }
     }
 
@@ -124,7 +101,7 @@ namespace Mogre
     {
         private static SkeletonManager sSingleton;
 
-        internal SkeletonManager() : base("Skeleton") { sSingleton = this; }
+        internal SkeletonManager() { sSingleton = this; }
 
         internal static SkeletonManager Singleton { get { return sSingleton ?? new SkeletonManager(); } }
 

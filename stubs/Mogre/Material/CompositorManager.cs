@@ -35,7 +35,7 @@ namespace Mogre
         private static CompositorManager sSingleton;
         private readonly Dictionary<Viewport, List<CompositorInstance>> mChains = new Dictionary<Viewport, List<CompositorInstance>>();
 
-        internal CompositorManager() : base("Compositor") { sSingleton = this; }
+        internal CompositorManager() { sSingleton = this; }
 
         public static CompositorManager Singleton { get { return sSingleton ?? new CompositorManager(); } }
 

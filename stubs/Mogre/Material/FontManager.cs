@@ -36,7 +36,7 @@ namespace Mogre
     {
         private static FontManager sSingleton;
 
-        internal FontManager() : base("Font") { sSingleton = this; }
+        internal FontManager() { sSingleton = this; }
 
         public static FontManager Singleton { get { return sSingleton ?? new FontManager(); } }
 

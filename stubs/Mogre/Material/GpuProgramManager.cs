@@ -26,7 +26,7 @@ namespace Mogre
     {
         private static GpuProgramManager sSingleton;
 
-        internal GpuProgramManager() : base("GpuProgram") { sSingleton = this; }
+        internal GpuProgramManager() { sSingleton = this; }
 
         public static GpuProgramManager Singleton { get { return sSingleton ?? new GpuProgramManager(); } }
 

@@ -7,7 +7,7 @@ namespace Mogre
         private static MaterialManager sSingleton;
         private FilterOptions mMin = FilterOptions.FO_LINEAR, mMag = FilterOptions.FO_LINEAR, mMip = FilterOptions.FO_POINT;
 
-        internal MaterialManager() : base("Material")
+        internal MaterialManager()
         {
             sSingleton = this;
             DefaultAnisotropy = 1;

@@ -6,7 +6,7 @@ namespace Mogre
     {
         private static TextureManager sSingleton;
 
-        internal TextureManager() : base("Texture")
+        internal TextureManager()
         {
             sSingleton = this;
             DefaultNumMipmaps = 5;

@@ -20,7 +20,7 @@ namespace Mogre
 
         private readonly List<SubMesh> mSubMeshes = new List<SubMesh>();
         private readonly PoseList mPoses = new PoseList();
-        private readonly List<Animation> mAnimations = new List<Animation>();
+        private readonly NameMap<Animation> mAnimations = new NameMap<Animation>();
         private AxisAlignedBox mBounds = new AxisAlignedBox();
         private string mSkeletonName = "";
 
@@ -83,26 +83,14 @@ namespace Mogre
 
         public Animation CreateAnimation(string name, float length)
         {
-            if (HasAnimation(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "An animation with the name " + name + " already exists", "Mesh::createAnimation");
-            Animation anim = new Animation(name, length);
-            mAnimations.Add(anim);
-            return anim;
+            return mAnimations.Add(name, new Animation(name, length), "An animation with the name " + name + " already exists", "Mesh::createAnimation");
         }
 
         internal ushort NumAnimations { get { return (ushort)mAnimations.Count; } }
         internal Animation GetAnimation(ushort index) { return mAnimations[index]; }
-        public bool HasAnimation(string name) { return mAnimations.Exists(a => a.Name == name); }
-
-        public Animation GetAnimation(string name)
-        {
-            Animation anim = mAnimations.Find(a => a.Name == name);
-            if (anim == null)
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "No animation entry found named " + name, "Mesh::getAnimation");
-            return anim;
-        }
-
-        internal bool HasVertexAnimation { get { return mAnimations.Exists(a => a.NumVertexTracks > 0); } }
+        public bool HasAnimation(string name) { return mAnimations.Contains(name); }
+        public Animation GetAnimation(string name) { return mAnimations.Get(name, "No animation entry found named " + name, "Mesh::getAnimation"); }
+        internal bool HasVertexAnimation { get { return mAnimations.Values.Exists(a => a.NumVertexTracks > 0); } }
 
         /// <summary>A copy under another name (geometry buffers shared, sub-mesh settings copied).</summary>
         public MeshPtr Clone(string newName, string newGroup = "")
@@ -122,7 +110,7 @@ namespace Mogre
             copy.mSkeletonName = mSkeletonName;
             copy.IsPlaceholder = IsPlaceholder;
             copy.mPoses.AddRange(mPoses);
-            copy.mAnimations.AddRange(mAnimations);
+            foreach (Animation a in mAnimations.Values) copy.mAnimations.Add(a.Name, a, null, null);
             return copy;
         }
     }

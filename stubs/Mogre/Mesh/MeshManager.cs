@@ -6,7 +6,7 @@ namespace Mogre
     {
         private static MeshManager sSingleton;
 
-        internal MeshManager() : base("Mesh") { sSingleton = this; }
+        internal MeshManager() { sSingleton = this; }
 
         public static MeshManager Singleton { get { return sSingleton ?? new MeshManager(); } }
 

@@ -10,9 +10,9 @@ namespace Mogre
     public class OverlayManager
     {
         private static OverlayManager sSingleton;
-        private readonly Dictionary<string, Overlay> mOverlays = new Dictionary<string, Overlay>();
-        private readonly Dictionary<string, OverlayElement> mInstances = new Dictionary<string, OverlayElement>();
-        private readonly Dictionary<string, OverlayElement> mTemplates = new Dictionary<string, OverlayElement>();
+        private readonly NameMap<Overlay> mOverlays = new NameMap<Overlay>();
+        private readonly NameMap<OverlayElement> mInstances = new NameMap<OverlayElement>();
+        private readonly NameMap<OverlayElement> mTemplates = new NameMap<OverlayElement>();
 
         internal OverlayManager() { sSingleton = this; }
 
@@ -34,40 +34,29 @@ namespace Mogre
 
         public Overlay Create(string name)
         {
-            if (mOverlays.ContainsKey(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "Overlay with name '" + name + "' already exists!", "OverlayManager::create");
-            Overlay o = new Overlay(name);
-            mOverlays.Add(name, o);
-            return o;
+            return mOverlays.Add(name, new Overlay(name), "Overlay with name '" + name + "' already exists!", "OverlayManager::create");
         }
 
-        public Overlay GetByName(string name)
+        public Overlay GetByName(string name) { return mOverlays.Find(name); }
+
+        public void Destroy(Overlay overlay)
         {
-            Overlay o;
-            return name != null && mOverlays.TryGetValue(name, out o) ? o : null;
+            mOverlays.Remove(mOverlays.Get(overlay.Name, "Overlay with name '" + overlay.Name + "' not found.", "OverlayManager::destroy").Name);
         }
 
-        internal void Destroy(string name)
-        {
-            if (!mOverlays.Remove(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Overlay with name '" + name + "' not found.", "OverlayManager::destroy");
-        }
-
-        public void Destroy(Overlay overlay) { Destroy(overlay.Name); }
         public void DestroyAll() { mOverlays.Clear(); }
 
         /// <summary>The overlays (a copy).</summary>
-        internal List<Overlay> Overlays { get { return new List<Overlay>(mOverlays.Values); } }
+        internal List<Overlay> Overlays { get { return mOverlays.Values; } }
 
         // ---- elements ----
 
-        private Dictionary<string, OverlayElement> Elements(bool isTemplate) { return isTemplate ? mTemplates : mInstances; }
+        private NameMap<OverlayElement> Elements(bool isTemplate) { return isTemplate ? mTemplates : mInstances; }
 
         /// <summary>A new element of type "Panel", "BorderPanel" or "TextArea".</summary>
         public OverlayElement CreateOverlayElement(string typeName, string instanceName, bool isTemplate = false)
         {
-            Dictionary<string, OverlayElement> map = Elements(isTemplate);
-            if (map.ContainsKey(instanceName))
+            if (Elements(isTemplate).Contains(instanceName))
                 throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "OverlayElement with name " + instanceName + " already exists.", "OverlayManager::createOverlayElement");
             OverlayElement e;
             switch (typeName)
@@ -78,8 +67,7 @@ namespace Mogre
                 default:
                     throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot locate factory for element type " + typeName, "OverlayManager::createOverlayElement");
             }
-            map.Add(instanceName, e);
-            return e;
+            return Elements(isTemplate).Add(instanceName, e, null, null);
         }
 
         /// <summary>A new element copied from a template (children too, named "instance/child").</summary>
@@ -106,10 +94,7 @@ namespace Mogre
 
         public OverlayElement GetOverlayElement(string name, bool isTemplate = false)
         {
-            OverlayElement e;
-            if (name == null || !Elements(isTemplate).TryGetValue(name, out e))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "OverlayElement with name " + name + " not found.", "OverlayManager::getOverlayElement");
-            return e;
+            return Elements(isTemplate).Get(name, "OverlayElement with name " + name + " not found.", "OverlayManager::getOverlayElement");
         }
 
         internal void DestroyOverlayElement(string name, bool isTemplate = false)

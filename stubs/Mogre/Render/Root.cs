@@ -20,7 +20,7 @@ namespace Mogre
         private readonly RenderSystemList mRenderSystems = new RenderSystemList();
         private RenderSystem mActiveRenderer;
         private readonly List<RenderWindow> mWindows = new List<RenderWindow>();
-        private readonly Dictionary<string, SceneManager> mSceneManagers = new Dictionary<string, SceneManager>();
+        private readonly NameMap<SceneManager> mSceneManagers = new NameMap<SceneManager>();
         private int mSceneManagerCount;
         private RenderWindow mAutoWindow;
         private bool mQueuedEnd;
@@ -172,27 +172,12 @@ namespace Mogre
 
         private SceneManager AddSceneManager(SceneManager sm)
         {
-            if (mSceneManagers.ContainsKey(sm.Name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "SceneManager instance called '" + sm.Name + "' already exists", "SceneManagerEnumerator::createSceneManager");
-            mSceneManagers.Add(sm.Name, sm);
-            return sm;
+            return mSceneManagers.Add(sm.Name, sm, "SceneManager instance called '" + sm.Name + "' already exists", "SceneManagerEnumerator::createSceneManager");
         }
 
         public SceneManager GetSceneManager(string instanceName)
         {
-            SceneManager sm;
-            if (!mSceneManagers.TryGetValue(instanceName, out sm))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "SceneManager instance with name '" + instanceName + "' not found.", "SceneManagerEnumerator::getSceneManager");
-            return sm;
-        }
-
-        internal bool HasSceneManager(string instanceName) { return mSceneManagers.ContainsKey(instanceName); }
-
-        internal void DestroySceneManager(SceneManager sm)
-        {
-            if (sm == null) return;
-            mSceneManagers.Remove(sm.Name);
-            sm.Dispose();
+            return mSceneManagers.Get(instanceName, "SceneManager instance with name '" + instanceName + "' not found.", "SceneManagerEnumerator::getSceneManager");
         }
 
         /// <summary>Number of the frame being rendered, starting at 1.</summary>
@@ -243,7 +228,7 @@ namespace Mogre
         public override void Dispose()
         {
             if (IsDisposed) return;
-            foreach (SceneManager sm in new List<SceneManager>(mSceneManagers.Values)) sm.Dispose();
+            foreach (SceneManager sm in mSceneManagers.Values) sm.Dispose();
             mSceneManagers.Clear();
             foreach (RenderWindow w in mWindows) w.Destroy();
             mWindows.Clear();

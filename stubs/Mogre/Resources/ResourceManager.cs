@@ -11,29 +11,16 @@ namespace Mogre
             internal ResourceMapIterator(IEnumerable<ResourcePtr> items) : base(Pairs(items, r => r.Handle)) { }
         }
 
-        private readonly Dictionary<string, ResourcePtr> mResources = new Dictionary<string, ResourcePtr>();
-        private readonly string mResourceType;
-
-        internal ResourceManager(string resourceType)
-        {
-            mResourceType = resourceType;
-        }
+        private readonly NameMap<ResourcePtr> mResources = new NameMap<ResourcePtr>();
 
         internal T Register<T>(T res) where T : ResourcePtr
         {
-            if (mResources.ContainsKey(res.Name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
-                    "Resource with the name " + res.Name + " already exists.", "ResourceManager::add");
-            mResources.Add(res.Name, res);
+            mResources.Add(res.Name, res, "Resource with the name " + res.Name + " already exists.", "ResourceManager::add");
             return res;
         }
 
         /// <summary>The resource of that name, or null.</summary>
-        internal ResourcePtr Find(string name)
-        {
-            ResourcePtr res;
-            return name != null && mResources.TryGetValue(name, out res) ? res : null;
-        }
+        internal ResourcePtr Find(string name) { return mResources.Find(name); }
 
         public ResourcePtr GetByName(string name) { return Find(name); }
         public bool ResourceExists(string name) { return Find(name) != null; }
@@ -63,7 +50,7 @@ namespace Mogre
         /// <summary>Removes the resources of a group (when the group is cleared or destroyed).</summary>
         internal void RemoveGroup(string group)
         {
-            foreach (ResourcePtr res in new List<ResourcePtr>(mResources.Values))
+            foreach (ResourcePtr res in mResources.Values)
                 if (res.Group == group) mResources.Remove(res.Name);
         }
     }

@@ -133,7 +133,7 @@ namespace Mogre
         }
 
         private static ParticleSystemManager sSingleton;
-        private readonly Dictionary<string, ParticleSystem> mTemplates = new Dictionary<string, ParticleSystem>();
+        private readonly NameMap<ParticleSystem> mTemplates = new NameMap<ParticleSystem>();
 
         internal ParticleSystemManager() { sSingleton = this; }
 
@@ -141,18 +141,11 @@ namespace Mogre
 
         internal ParticleSystem CreateTemplate(string name, string resourceGroup)
         {
-            if (mTemplates.ContainsKey(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "ParticleSystem template with name '" + name + "' already exists.", "ParticleSystemManager::createTemplate");
-            ParticleSystem t = new ParticleSystem(name, resourceGroup);
-            mTemplates.Add(name, t);
-            return t;
+            return mTemplates.Add(name, new ParticleSystem(name, resourceGroup),
+                "ParticleSystem template with name '" + name + "' already exists.", "ParticleSystemManager::createTemplate");
         }
 
-        internal ParticleSystem GetTemplate(string name)
-        {
-            ParticleSystem t;
-            return mTemplates.TryGetValue(name, out t) ? t : null;
-        }
+        internal ParticleSystem GetTemplate(string name) { return mTemplates.Find(name); }
 
         public void RemoveTemplate(string name, bool deleteTemplate = true) { mTemplates.Remove(name); }
 
@@ -166,7 +159,7 @@ namespace Mogre
 
         internal void RemoveGroup(string group)
         {
-            foreach (ParticleSystem t in new List<ParticleSystem>(mTemplates.Values))
+            foreach (ParticleSystem t in mTemplates.Values)
                 if (t.ResourceGroupName == group) mTemplates.Remove(t.Name);
         }
     }

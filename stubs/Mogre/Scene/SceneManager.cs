@@ -21,10 +21,10 @@ namespace Mogre
         private readonly string mName;
         private readonly string mTypeName;
         private readonly SceneNode mRoot;
-        private readonly Dictionary<string, SceneNode> mSceneNodes = new Dictionary<string, SceneNode>();
-        private readonly Dictionary<string, Camera> mCameras = new Dictionary<string, Camera>();
-        private readonly Dictionary<string, Dictionary<string, MovableObject>> mMovables = new Dictionary<string, Dictionary<string, MovableObject>>();
-        private readonly Dictionary<string, Animation> mAnimations = new Dictionary<string, Animation>();
+        private readonly NameMap<SceneNode> mSceneNodes = new NameMap<SceneNode>();
+        private readonly NameMap<Camera> mCameras = new NameMap<Camera>();
+        private readonly Dictionary<string, NameMap<MovableObject>> mMovables = new Dictionary<string, NameMap<MovableObject>>();
+        private readonly NameMap<Animation> mAnimations = new NameMap<Animation>();
         private readonly AnimationStateSet mAnimationStates = new AnimationStateSet();
         private readonly List<SceneNode> mAutoTrackingNodes = new List<SceneNode>();
         private readonly List<Camera> mAutoTrackingCameras = new List<Camera>();
@@ -77,31 +77,17 @@ namespace Mogre
 
         // ---- scene nodes ----
 
-        internal SceneNode CreateSceneNode() { return AddSceneNode(new SceneNode(this, null)); }
+        internal SceneNode CreateSceneNode() { return CreateSceneNode(null); }
 
         public SceneNode CreateSceneNode(string name)
         {
-            if (mSceneNodes.ContainsKey(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
-                    "A scene node with the name " + name + " already exists", "SceneManager::createSceneNode");
-            return AddSceneNode(new SceneNode(this, name));
+            SceneNode sn = new SceneNode(this, name);
+            return mSceneNodes.Add(sn.Name, sn, "A scene node with the name " + name + " already exists", "SceneManager::createSceneNode");
         }
 
-        private SceneNode AddSceneNode(SceneNode sn)
-        {
-            mSceneNodes[sn.Name] = sn;
-            return sn;
-        }
+        public SceneNode GetSceneNode(string name) { return mSceneNodes.Get(name, "SceneNode '" + name + "' not found.", "SceneManager::getSceneNode"); }
 
-        public SceneNode GetSceneNode(string name)
-        {
-            SceneNode sn;
-            if (name == null || !mSceneNodes.TryGetValue(name, out sn))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "SceneNode '" + name + "' not found.", "SceneManager::getSceneNode");
-            return sn;
-        }
-
-        public bool HasSceneNode(string name) { return name != null && mSceneNodes.ContainsKey(name); }
+        public bool HasSceneNode(string name) { return mSceneNodes.Contains(name); }
 
         public void DestroySceneNode(SceneNode sn) { DestroySceneNode(sn.Name); }
 
@@ -136,73 +122,57 @@ namespace Mogre
 
         public Camera CreateCamera(string name)
         {
-            if (mCameras.ContainsKey(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "A camera with the name " + name + " already exists", "SceneManager::createCamera");
-            Camera cam = new Camera(name, this);
-            mCameras.Add(name, cam);
-            return cam;
+            return mCameras.Add(name, new Camera(name, this), "A camera with the name " + name + " already exists", "SceneManager::createCamera");
         }
 
-        public Camera GetCamera(string name)
-        {
-            Camera cam;
-            if (!mCameras.TryGetValue(name, out cam))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find Camera with name " + name, "SceneManager::getCamera");
-            return cam;
-        }
+        public Camera GetCamera(string name) { return mCameras.Get(name, "Cannot find Camera with name " + name, "SceneManager::getCamera"); }
 
-        public void DestroyCamera(Camera cam) { if (cam != null) DestroyCamera(cam.Name); }
-
-        internal void DestroyCamera(string name)
+        public void DestroyCamera(Camera cam)
         {
-            Camera cam;
-            if (!mCameras.TryGetValue(name, out cam)) return;
-            mCameras.Remove(name);
+            if (cam == null || !mCameras.Remove(cam.Name)) return;
             mAutoTrackingCameras.Remove(cam);
             cam.DetachFromParent();
         }
 
         public void DestroyAllCameras()
         {
-            foreach (string name in new List<string>(mCameras.Keys)) DestroyCamera(name);
+            foreach (Camera cam in mCameras.Values) DestroyCamera(cam);
         }
 
         // ---- movable objects, by type ----
 
-        private Dictionary<string, MovableObject> Collection(string typeName)
+        private NameMap<MovableObject> Collection(string typeName)
         {
-            Dictionary<string, MovableObject> coll;
-            if (!mMovables.TryGetValue(typeName, out coll)) mMovables[typeName] = coll = new Dictionary<string, MovableObject>();
+            NameMap<MovableObject> coll;
+            if (!mMovables.TryGetValue(typeName, out coll)) mMovables[typeName] = coll = new NameMap<MovableObject>();
             return coll;
+        }
+
+        private void CheckNewMovable(string name, string typeName)
+        {
+            if (Collection(typeName).Contains(name))
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
+                    "An object of type '" + typeName + "' with name '" + name + "' already exists.", "SceneManager::createMovableObject");
         }
 
         private T AddMovable<T>(T obj) where T : MovableObject
         {
-            Dictionary<string, MovableObject> coll = Collection(obj.MovableType);
-            if (coll.ContainsKey(obj.Name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
-                    "An object of type '" + obj.MovableType + "' with name '" + obj.Name + "' already exists.", "SceneManager::createMovableObject");
+            CheckNewMovable(obj.Name, obj.MovableType);
             obj.Creator = this;
-            coll.Add(obj.Name, obj);
-            return obj;
+            return (T)Collection(obj.MovableType).Add(obj.Name, obj, null, null);
         }
 
         internal MovableObject GetMovableObject(string name, string typeName)
         {
-            MovableObject obj;
-            if (!Collection(typeName).TryGetValue(name, out obj))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Object named '" + name + "' does not exist.", "SceneManager::getMovableObject");
-            return obj;
+            return Collection(typeName).Get(name, "Object named '" + name + "' does not exist.", "SceneManager::getMovableObject");
         }
-
-        internal bool HasMovableObject(string name, string typeName) { return Collection(typeName).ContainsKey(name); }
 
         /// <summary>Removes the object from its collection and detaches it; a name not in the collection is ignored, as in Ogre.</summary>
         internal void DestroyMovableObject(string name, string typeName)
         {
-            MovableObject obj;
-            Dictionary<string, MovableObject> coll = Collection(typeName);
-            if (!coll.TryGetValue(name, out obj)) return;
+            NameMap<MovableObject> coll = Collection(typeName);
+            MovableObject obj = coll.Find(name);
+            if (obj == null) return;
             coll.Remove(name);
             obj.DetachFromParent();
         }
@@ -211,7 +181,7 @@ namespace Mogre
 
         internal void DestroyAllMovableObjectsByType(string typeName)
         {
-            foreach (string name in new List<string>(Collection(typeName).Keys)) DestroyMovableObject(name, typeName);
+            foreach (MovableObject obj in Collection(typeName).Values) DestroyMovableObject(obj);
         }
 
         public void DestroyAllMovableObjects()
@@ -224,8 +194,8 @@ namespace Mogre
         /// <summary>Every movable object of every type (for queries).</summary>
         internal IEnumerable<MovableObject> _allMovableObjects()
         {
-            foreach (Dictionary<string, MovableObject> coll in new List<Dictionary<string, MovableObject>>(mMovables.Values))
-                foreach (MovableObject obj in new List<MovableObject>(coll.Values)) yield return obj;
+            foreach (NameMap<MovableObject> coll in new List<NameMap<MovableObject>>(mMovables.Values))
+                foreach (MovableObject obj in coll.Values) yield return obj;
         }
 
         public Entity CreateEntity(string entityName, string meshName)
@@ -235,9 +205,7 @@ namespace Mogre
 
         internal Entity CreateEntity(string entityName, string meshName, string groupName)
         {
-            if (HasEntity(entityName))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
-                    "An object of type 'Entity' with name '" + entityName + "' already exists.", "SceneManager::createMovableObject");
+            CheckNewMovable(entityName, "Entity");
             if (groupName == ResourceGroupManager.AUTODETECT_RESOURCE_GROUP_NAME)
             {
                 MeshPtr loaded = MeshManager.Singleton.GetByName(meshName);
@@ -253,7 +221,7 @@ namespace Mogre
         }
 
         public Entity GetEntity(string name) { return (Entity)GetMovableObject(name, "Entity"); }
-        public bool HasEntity(string name) { return HasMovableObject(name, "Entity"); }
+        public bool HasEntity(string name) { return Collection("Entity").Contains(name); }
         public void DestroyEntity(Entity ent) { DestroyMovableObject(ent); }
         public void DestroyEntity(string name) { DestroyMovableObject(name, "Entity"); }
         public void DestroyAllEntities() { DestroyAllMovableObjectsByType("Entity"); }
@@ -299,26 +267,15 @@ namespace Mogre
 
         public Animation CreateAnimation(string name, float length)
         {
-            if (mAnimations.ContainsKey(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM, "An animation with the name " + name + " already exists", "SceneManager::createAnimation");
-            Animation anim = new Animation(name, length);
-            mAnimations.Add(name, anim);
-            return anim;
+            return mAnimations.Add(name, new Animation(name, length), "An animation with the name " + name + " already exists", "SceneManager::createAnimation");
         }
 
-        internal Animation GetAnimation(string name)
-        {
-            Animation anim;
-            if (!mAnimations.TryGetValue(name, out anim))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find animation with name " + name, "SceneManager::getAnimation");
-            return anim;
-        }
+        internal Animation GetAnimation(string name) { return mAnimations.Get(name, "Cannot find animation with name " + name, "SceneManager::getAnimation"); }
 
         public void DestroyAnimation(string name)
         {
             mAnimationStates.RemoveAnimationState(name);
-            if (!mAnimations.Remove(name))
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot find animation with name " + name, "SceneManager::destroyAnimation");
+            mAnimations.Remove(GetAnimation(name).Name);
         }
 
         public void DestroyAllAnimations()
@@ -344,8 +301,8 @@ namespace Mogre
             DestroyAllMovableObjects();
             mRoot.RemoveAllChildren();
             mRoot.DetachAllObjects();
-            foreach (string name in new List<string>(mSceneNodes.Keys))
-                if (name != mRoot.Name) DestroySceneNode(name);
+            foreach (SceneNode sn in mSceneNodes.Values)
+                if (sn != mRoot) DestroySceneNode(sn);
             DestroyAllAnimations();
             mAutoTrackingNodes.Clear();
         }
