@@ -345,16 +345,14 @@ namespace LanvoRio.Media.Visual
                         // 繰り返し数の登録
                         if (settings.MapChipTable.MapChipRow[orgRowIndex].repeatCountSpecified)
                         {
-                            // Repeat counts are kept in table-row order, not inverted. Load
-                            // indexes them with the inverted rowIndex, so for several rows the
-                            // count used for a row comes from the XML row in the mirrored
-                            // position.
-                            chipRepeatCountsInRow.Add(settings.MapChipTable.MapChipRow[orgRowIndex].repeatCount);
+                            // Counts are put in front, so they end up in the same inverted
+                            // order as the table rows that Load indexes them with.
+                            chipRepeatCountsInRow.Insert(0, settings.MapChipTable.MapChipRow[orgRowIndex].repeatCount);
                         }
                         else
                         {
                             // Rows without repeatCount are laid out once.
-                            chipRepeatCountsInRow.Add(1);
+                            chipRepeatCountsInRow.Insert(0, 1);
                         }
 
                         // 行データの登録

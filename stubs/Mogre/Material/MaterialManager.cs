@@ -22,6 +22,14 @@ namespace Mogre
 
         public new MaterialPtr GetByName(string name) { return (MaterialPtr)Find(name); }
 
+        /// <summary>The name, when a material has it; else the Ogre error "Could not find material".</summary>
+        internal string RequireName(string name, string source)
+        {
+            if (GetByName(name) == null)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Could not find material " + name, source);
+            return name;
+        }
+
         /// <summary>A new material with one technique of one pass, as Ogre makes them.</summary>
         public MaterialPtr Create(string name, string group, bool isManual = false)
         {

@@ -55,12 +55,7 @@ namespace Mogre
         public string MaterialName
         {
             get { return mMaterialName; }
-            set
-            {
-                if (!string.IsNullOrEmpty(value) && MaterialManager.Singleton.GetByName(value) == null)
-                    throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Could not find material " + value, "OverlayElement::setMaterialName");
-                mMaterialName = value ?? "";
-            }
+            set { mMaterialName = string.IsNullOrEmpty(value) ? "" : MaterialManager.Singleton.RequireName(value, "OverlayElement::setMaterialName"); }
         }
 
         public MaterialPtr GetMaterial() { return MaterialManager.Singleton.GetByName(mMaterialName); }

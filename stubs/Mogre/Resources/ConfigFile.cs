@@ -40,6 +40,7 @@ namespace Mogre
             string line;
             while ((line = reader.ReadLine()) != null)
             {
+                line = line.Trim();
                 if (line.Length == 0 || line[0] == '#' || line[0] == '@') continue;
                 if (line[0] == '[' && line[line.Length - 1] == ']')
                 {

@@ -27,7 +27,7 @@ namespace Mogre
             byte[] tmp = new byte[count];
             int total = 0, n;
             while (total < count && (n = mStream.Read(tmp, total, (int)count - total)) > 0) total += n;
-            System.Runtime.InteropServices.Marshal.Copy(tmp, 0, (System.IntPtr)buf, total);
+            if (total > 0) System.Runtime.InteropServices.Marshal.Copy(tmp, 0, (System.IntPtr)buf, total);
             return (uint)total;
         }
 

@@ -32,6 +32,7 @@ namespace Mogre
     public class BillboardSet : MovableObject
     {
         private readonly List<Billboard> mBillboards = new List<Billboard>();
+        private string mMaterialName = "BaseWhite";
 
         public BillboardSet(string name, uint poolSize = 20, bool externalDataSource = false) : base(name)
         {
@@ -39,13 +40,17 @@ namespace Mogre
             Autoextend = true;
             DefaultWidth = 100f;
             DefaultHeight = 100f;
-            MaterialName = "BaseWhite";
             BillboardOrigin = BillboardOrigin.BBO_CENTER;
         }
 
         public override string MovableType { get { return "BillboardSet"; } }
 
-        public string MaterialName { get; set; }
+        /// <summary>The material name; setting a name no material has is an error, as in Ogre.</summary>
+        public string MaterialName
+        {
+            get { return mMaterialName; }
+            set { mMaterialName = MaterialManager.Singleton.RequireName(value, "BillboardSet::setMaterialName"); }
+        }
         public BillboardOrigin BillboardOrigin { get; set; }
         public bool CullIndividually { get; set; }
         public bool UseAccurateFacing { get; set; }
