@@ -30,7 +30,6 @@ namespace Mogre
             "ItemIdentityException", "ItemIdentityException", "FileNotFoundException", "InternalErrorException",
             "RuntimeAssertionException", "UnimplementedException" };
 
-        [ThreadStatic]
         private static OgreException sLast;
 
         private readonly ExceptionCodes mNumber;

@@ -18,7 +18,16 @@ namespace Mogre
         /// <summary>Reads the image's width and height (formats System.Drawing knows).</summary>
         internal void ReadSize(Stream stream)
         {
-            using (System.Drawing.Image img = System.Drawing.Image.FromStream(stream, false, false))
+            System.Drawing.Image img;
+            try
+            {
+                img = System.Drawing.Image.FromStream(stream, false, false);
+            }
+            catch (System.ArgumentException)
+            {
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INTERNAL_ERROR, "Unable to load image " + Name, "Image::load");
+            }
+            using (img)
             {
                 Width = (uint)img.Width;
                 Height = (uint)img.Height;

@@ -197,15 +197,23 @@ namespace Mogre
             }
         }
 
-        /// <summary>One frame: FrameStarted, all render targets updated, FrameEnded. False when a listener returned false.</summary>
+        /// <summary>
+        /// One frame: FrameStarted, all render targets updated, FrameEnded. False when a listener
+        /// returned false. Updating the windows takes at least 1/60 s, as a display's refresh would.
+        /// </summary>
         public bool RenderOneFrame()
         {
             if (!FireFrameEvent(FrameStarted, 0)) return false;
             mFrameNumber++;
+            double start = mClock.Elapsed.TotalMilliseconds;
             foreach (RenderWindow w in mWindows.ToArray())
                 if (!w.IsClosed) w.Update();
+            int rest = (int)(FramePeriodMs - (mClock.Elapsed.TotalMilliseconds - start));
+            if (mWindows.Count > 0 && rest > 0) System.Threading.Thread.Sleep(rest);
             return FireFrameEvent(FrameEnded, 1);
         }
+
+        private const double FramePeriodMs = 1000.0 / 60.0;
 
         private bool FireFrameEvent(Delegate handlers, int kind)
         {

@@ -48,13 +48,13 @@ namespace Mogre
             MaxResults = maxResults;
         }
 
-        /// <summary>Objects in the scene, visible, matching the mask, whose world bounds the ray hits.</summary>
+        /// <summary>Objects in the scene matching the mask whose world bounds the ray hits (as Ogre's default query, visible or not).</summary>
         public RaySceneQueryResult Execute()
         {
             RaySceneQueryResult result = new RaySceneQueryResult();
             foreach (MovableObject obj in mParent._allMovableObjects())
             {
-                if (!obj.IsInScene || !obj.Visible || (obj.QueryFlags & QueryMask) == 0) continue;
+                if (!obj.IsInScene || (obj.QueryFlags & QueryMask) == 0) continue;
                 Pair<bool, float> hit = Ray.Intersects(obj.GetWorldBoundingBox());
                 if (!hit.first) continue;
                 RaySceneQueryResultEntry entry = new RaySceneQueryResultEntry();
