@@ -1,16 +1,100 @@
 // Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
+using System;
+using System.IO;
+using System.Text;
+
 namespace Mogre
 {
     /// <summary>
-    /// Reads a mesh file into a Mesh. The file's contents are not read yet: every mesh file stands
-    /// for a unit cube (bounds -0.5..0.5, 8 vertices, 12 triangles, material BaseWhite), marked as
-    /// a placeholder. This is the place to read Ogre's binary .mesh chunks.
+    /// Reads a mesh file into a Mesh: Ogre's binary chunks for sub-meshes (material, indices,
+    /// vertex declaration and buffers, operation type), shared geometry and bounds; other chunks
+    /// are skipped. An empty file stands for a unit cube (bounds -0.5..0.5, 8 vertices, 12
+    /// triangles, material BaseWhite), marked as a placeholder.
     /// </summary>
     internal class MeshSerializer
     {
         internal void ImportMesh(DataStreamPtr stream, Mesh dest)
         {
-            MakeUnitCube(dest);
+            if (stream.Size == 0) { MakeUnitCube(dest); return; }
+            BinaryReader r = new BinaryReader(stream.Stream);
+            if (r.ReadUInt16() != 0x1000)
+                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INTERNAL_ERROR, "Invalid file: no header", "MeshSerializer::importMesh");
+            ReadString(r);
+            ReadChunks(r, stream.Size, (id, end) => { if (id == 0x3000) ReadMesh(r, dest, end); });
+        }
+
+        /// <summary>Reads chunks (id, then length including the 6-byte header) up to end; what read leaves of each is skipped.</summary>
+        private static void ReadChunks(BinaryReader r, long end, Action<ushort, long> read)
+        {
+            while (r.BaseStream.Position + 6 <= end)
+            {
+                long start = r.BaseStream.Position;
+                ushort id = r.ReadUInt16();
+                long chunkEnd = start + r.ReadUInt32();
+                read(id, chunkEnd);
+                r.BaseStream.Position = chunkEnd;
+            }
+        }
+
+        private static string ReadString(BinaryReader r)
+        {
+            StringBuilder sb = new StringBuilder();
+            for (char c = (char)r.ReadByte(); c != '\n'; c = (char)r.ReadByte()) sb.Append(c);
+            return sb.ToString();
+        }
+
+        private static void ReadMesh(BinaryReader r, Mesh dest, long end)
+        {
+            r.ReadBoolean();
+            ReadChunks(r, end, (id, chunkEnd) =>
+            {
+                if (id == 0x5000) dest.sharedVertexData = ReadGeometry(r, chunkEnd);
+                else if (id == 0x4000) ReadSubMesh(r, dest, chunkEnd);
+                else if (id == 0x9000)
+                    dest._setBounds(new AxisAlignedBox(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle()));
+            });
+        }
+
+        private static void ReadSubMesh(BinaryReader r, Mesh dest, long end)
+        {
+            SubMesh sm = dest.CreateSubMesh();
+            sm.MaterialName = ReadString(r);
+            sm.useSharedVertices = r.ReadBoolean();
+            uint count = r.ReadUInt32();
+            bool idx32 = r.ReadBoolean();
+            HardwareIndexBufferSharedPtr ibuf = new HardwareIndexBufferSharedPtr(idx32 ? HardwareIndexBuffer.IndexType.IT_32BIT : HardwareIndexBuffer.IndexType.IT_16BIT, count);
+            r.Read(ibuf.Data, 0, ibuf.Data.Length);
+            sm.indexData.indexBuffer = ibuf;
+            sm.indexData.indexCount = count;
+            ReadChunks(r, end, (id, chunkEnd) =>
+            {
+                if (id == 0x5000) sm.vertexData = ReadGeometry(r, chunkEnd);
+                else if (id == 0x4010) sm.operationType = (RenderOperation.OperationTypes)r.ReadUInt16();
+            });
+        }
+
+        private static VertexData ReadGeometry(BinaryReader r, long end)
+        {
+            VertexData vd = new VertexData();
+            vd.vertexCount = r.ReadUInt32();
+            ReadChunks(r, end, (id, chunkEnd) =>
+            {
+                if (id == 0x5100)
+                    ReadChunks(r, chunkEnd, (e, elemEnd) =>
+                    {
+                        if (e != 0x5110) return;
+                        ushort source = r.ReadUInt16(), type = r.ReadUInt16(), semantic = r.ReadUInt16(), offset = r.ReadUInt16(), index = r.ReadUInt16();
+                        vd.vertexDeclaration.AddElement(source, offset, (VertexElementType)type, (VertexElementSemantic)semantic, index);
+                    });
+                else if (id == 0x5200)
+                {
+                    ushort bind = r.ReadUInt16(), vertexSize = r.ReadUInt16();
+                    HardwareVertexBufferSharedPtr vbuf = new HardwareVertexBufferSharedPtr(vertexSize, vd.vertexCount);
+                    ReadChunks(r, chunkEnd, (d, dataEnd) => { if (d == 0x5210) r.Read(vbuf.Data, 0, vbuf.Data.Length); });
+                    vd.vertexBufferBinding.SetBinding(bind, vbuf);
+                }
+            });
+            return vd;
         }
 
         internal static unsafe void MakeUnitCube(Mesh dest)
