@@ -112,6 +112,7 @@ namespace MogreNewt
                     MaterialPair pair = world.GetPair(b0.MaterialGroupID ?? world.DefaultMaterialID, b1.MaterialGroupID ?? world.DefaultMaterialID);
                     if (pair != null && !pair.Collidable) continue;
                     if (respond && pair != null && pair.Callback != null && !pair.Callback.Run(joint)) continue;
+                    if (b0.mWorld == null || b1.mWorld == null) continue;
                     if (respond) joint.Respond();
                     joints.Add(joint);
                 }
