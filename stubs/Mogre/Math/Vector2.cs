@@ -15,6 +15,8 @@ namespace Mogre
         public float CrossProduct(Vector2 v) { return x * v.y - y * v.x; }
         public Vector2 Perpendicular { get { return new Vector2(-y, x); } }
 
+        public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
+        public static Vector2 operator *(Vector2 a, float s) { return new Vector2(a.x * s, a.y * s); }
         public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
         public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 
