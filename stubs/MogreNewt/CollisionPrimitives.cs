@@ -30,9 +30,12 @@ namespace MogreNewt.CollisionPrimitives
     /// <summary>A cylinder along the x axis; its bounds are those of the enclosing box.</summary>
     public class Cylinder : Collision
     {
-        public Cylinder(World world, float radius, float height) : base(world)
+        public Cylinder(World world, float radius, float height) : this(world, radius, height, Quaternion.IDENTITY, Vector3.ZERO) { }
+
+        /// <summary>The cylinder turned by orient and moved by pos in the body's space.</summary>
+        public Cylinder(World world, float radius, float height, Quaternion orient, Vector3 pos) : base(world)
         {
-            SetPoints(Corners(new Vector3(-height / 2, -radius, -radius), new Vector3(height / 2, radius, radius)), Quaternion.IDENTITY, Vector3.ZERO);
+            SetPoints(Corners(new Vector3(-height / 2, -radius, -radius), new Vector3(height / 2, radius, radius)), orient, pos);
         }
     }
 
