@@ -47,7 +47,11 @@ namespace IxmeRen.Characters
             /// Mouse axis options affect the model's heading (left and right)
             /// and up and down movement.  Circular model oriented movement.
             /// </summary>
-            Circular
+            Circular,
+            /// <summary>
+            /// The subclass gives the movement directions; the mouse does not turn the model.
+            /// </summary>
+            Static
         }
 
         #endregion

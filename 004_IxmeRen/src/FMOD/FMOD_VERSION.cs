@@ -1,6 +1,6 @@
 namespace FMOD
 {
-    using System;
+    using global::System;
 
     public class VERSION
     {
