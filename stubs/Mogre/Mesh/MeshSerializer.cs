@@ -7,8 +7,8 @@ namespace Mogre
 {
     /// <summary>
     /// Reads a mesh file into a Mesh: Ogre's binary chunks for sub-meshes (material, indices,
-    /// vertex declaration and buffers, operation type), shared geometry and bounds; other chunks
-    /// are skipped. An empty file stands for a unit cube (bounds -0.5..0.5, 8 vertices, 12
+    /// vertex declaration and buffers, operation type), shared geometry, bounds and the names and
+    /// lengths of the mesh's animations; other chunks are skipped. An empty file stands for a unit cube (bounds -0.5..0.5, 8 vertices, 12
     /// triangles, material BaseWhite), marked as a placeholder.
     /// </summary>
     internal class MeshSerializer
@@ -52,6 +52,8 @@ namespace Mogre
                 else if (id == 0x4000) ReadSubMesh(r, dest, chunkEnd);
                 else if (id == 0x9000)
                     dest._setBounds(new AxisAlignedBox(r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle(), r.ReadSingle()));
+                else if (id == 0xD000)
+                    ReadChunks(r, chunkEnd, (a, animEnd) => { if (a == 0xD100) dest.CreateAnimation(ReadString(r), r.ReadSingle()); });
             });
         }
 
