@@ -22,7 +22,8 @@ namespace MogreNewt
         public void Dispose() { mWorld.mJoints.Remove(this); }
     }
 
-    namespace BasicJoints
+    /// <summary>The basic joints (a class, so BasicJoints.UpVector resolves under "using MogreNewt" too).</summary>
+    public static class BasicJoints
     {
         /// <summary>Keeps the body's pin axis fixed: it may only spin about the pin.</summary>
         public class UpVector : Joint
