@@ -6,7 +6,7 @@ namespace Mogre
     /// <summary>An emitter of a particle system: its type and parameters as the script or code set them.</summary>
     public class ParticleEmitter
     {
-        internal readonly Dictionary<string, string> Parameters = new Dictionary<string, string>();
+        internal Dictionary<string, string> Parameters = new Dictionary<string, string>();
 
         internal ParticleEmitter(string type)
         {
@@ -30,7 +30,7 @@ namespace Mogre
         internal ParticleEmitter Clone()
         {
             ParticleEmitter e = (ParticleEmitter)MemberwiseClone();
-            foreach (KeyValuePair<string, string> p in Parameters) e.Parameters[p.Key] = p.Value;
+            e.Parameters = new Dictionary<string, string>(Parameters);
             return e;
         }
     }
