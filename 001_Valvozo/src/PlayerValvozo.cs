@@ -41,7 +41,7 @@ namespace Valvozo
 
         #region Properties
 
-        /// <summary>Health in life blocks; a loss plays the hurt sound.</summary>
+        /// <summary>Health in life blocks, never below 0; a loss plays the hurt sound.</summary>
         public int Health
         {
             get { return health; }
@@ -49,7 +49,7 @@ namespace Valvozo
             {
                 if (value < health && !paused)
                     gameState.Sound.PlaySound("HeroHurt");
-                health = value;
+                health = System.Math.Max(0, value);
             }
         }
 
