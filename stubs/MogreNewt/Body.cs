@@ -27,7 +27,7 @@ namespace MogreNewt
         private Vector3 mPosition = Vector3.ZERO;
         private Quaternion mOrientation = Quaternion.IDENTITY;
         private Vector3 mVelocity = Vector3.ZERO, mOmega = Vector3.ZERO;
-        private Vector3 mForce = Vector3.ZERO, mTorque = Vector3.ZERO;
+        private Vector3 mForce = Vector3.ZERO;
         private Node mNode;
 
         public Body(World world, Collision collision) : this(world, collision, 0) { }
@@ -45,8 +45,7 @@ namespace MogreNewt
 
         public event ForceCallbackHandler ForceCallback;
 
-        public World World { get { return mWorld; } }
-        public Collision Collision { get { return mCollision; } }
+        internal World World { get { return mWorld; } }
         public int Type { get; set; }
         public object UserData { get; set; }
         public MaterialID MaterialGroupID { get; set; }
@@ -57,7 +56,6 @@ namespace MogreNewt
         public Vector3 AngularDamping { get; set; }
 
         public float Mass { get { return mMass; } }
-        public Vector3 Inertia { get { return mInertia; } }
 
         public void SetMassMatrix(float mass, Vector3 inertia)
         {
@@ -75,19 +73,11 @@ namespace MogreNewt
             UpdateNode();
         }
 
-        public void GetPositionOrientation(out Vector3 position, out Quaternion orientation)
-        {
-            position = mPosition;
-            orientation = mOrientation;
-        }
-
         public Vector3 Velocity { get { return mVelocity; } set { mVelocity = value; } }
         public Vector3 Omega { get { return mOmega; } set { mOmega = value; } }
 
         /// <summary>Force for this step; only meaningful inside the force callback.</summary>
         public void AddForce(Vector3 force) { mForce += force; }
-
-        public void AddTorque(Vector3 torque) { mTorque += torque; }
 
         /// <summary>Changes the velocity by delta at once, and the spin by the lever arm to worldPos.</summary>
         public void AddImpulse(Vector3 delta, Vector3 worldPos)
@@ -140,13 +130,11 @@ namespace MogreNewt
         {
             if (mMass <= 0) return;
             mForce = Vector3.ZERO;
-            mTorque = Vector3.ZERO;
             if (IsGravityEnabled) mForce += World.Gravity * mMass;
             if (ForceCallback != null) ForceCallback(this);
             if (mWorld == null) return;
 
             mVelocity += mForce * (dt / mMass);
-            mOmega += InverseInertia(mTorque) * dt;
             mVelocity *= System.Math.Max(0f, 1f - LinearDamping * dt);
             mOmega *= new Vector3(System.Math.Max(0f, 1f - AngularDamping.x * dt), System.Math.Max(0f, 1f - AngularDamping.y * dt), System.Math.Max(0f, 1f - AngularDamping.z * dt));
 

@@ -17,8 +17,6 @@ namespace MogreNewt
 
         protected Collision(World world) { mWorld = world; }
 
-        public World World { get { return mWorld; } }
-
         /// <summary>Points in shape space, placed by a local orientation and offset.</summary>
         protected void SetPoints(IList<Vector3> points, Quaternion orient, Vector3 pos)
         {

@@ -14,8 +14,8 @@ namespace MogreNewt
 
         private Debugger() { }
 
-        public SceneManager SceneManager { get; private set; }
-        public bool LinesShown { get; private set; }
+        internal SceneManager SceneManager { get; private set; }
+        internal bool LinesShown { get; private set; }
 
         public void Init(SceneManager sceneManager) { SceneManager = sceneManager; }
 

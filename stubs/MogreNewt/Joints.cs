@@ -28,15 +28,13 @@ namespace MogreNewt
         public class UpVector : Joint
         {
             private readonly Body mBody;
-            private Vector3 mPin;
+            private readonly Vector3 mPin;
 
             public UpVector(World world, Body body, Vector3 pin) : base(world)
             {
                 mBody = body;
                 mPin = pin.NormalisedCopy;
             }
-
-            public Vector3 Pin { get { return mPin; } set { mPin = value.NormalisedCopy; } }
 
             internal override void Apply(float timestep)
             {
@@ -63,8 +61,6 @@ namespace MogreNewt
             position = mPosition;
             normal = mNormal;
         }
-
-        public float ContactNormalSpeed { get { return mNormalSpeed; } }
     }
 
     /// <summary>
@@ -110,7 +106,6 @@ namespace MogreNewt
                     ContactJoint joint = Touch(b0, b1);
                     if (joint == null) continue;
                     MaterialPair pair = world.GetPair(b0.MaterialGroupID ?? world.DefaultMaterialID, b1.MaterialGroupID ?? world.DefaultMaterialID);
-                    if (pair != null && !pair.Collidable) continue;
                     if (respond && pair != null && pair.Callback != null && !pair.Callback.Run(joint)) continue;
                     if (b0.mWorld == null || b1.mWorld == null) continue;
                     if (respond) joint.Respond();

@@ -19,7 +19,7 @@ namespace MogreNewt
         public Node getOgreNode() { return OgreNode; }
         public void setMassMatrix(float mass, Vector3 inertia) { SetMassMatrix(mass, inertia); }
         public void setPositionOrientation(Vector3 pos, Quaternion orient) { SetPositionOrientation(pos, orient); }
-        public void getPositionOrientation(ref Vector3 pos, ref Quaternion orient) { GetPositionOrientation(out pos, out orient); }
+        public void getPositionOrientation(ref Vector3 pos, ref Quaternion orient) { pos = Position; orient = Orientation; }
         public Vector3 getVelocity() { return Velocity; }
         public void setVelocity(Vector3 vel) { Velocity = vel; }
         public Vector3 getOmega() { return Omega; }

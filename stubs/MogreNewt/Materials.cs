@@ -10,39 +10,28 @@ namespace MogreNewt
     {
         public MaterialID(World world)
         {
-            World = world;
             ID = world.mMaterialCount++;
         }
 
-        public World World { get; private set; }
-        public int ID { get; private set; }
+        internal int ID { get; private set; }
 
         public override string ToString() { return "MaterialID " + ID; }
 
         public void Dispose() { }
     }
 
-    /// <summary>How two material groups meet: collidable or not, and the callback run on each contact.</summary>
+    /// <summary>How two material groups meet: the callback run on each contact (friction, softness and elasticity are kept only).</summary>
     public partial class MaterialPair : IDisposable
     {
         public MaterialPair(World world, MaterialID mat1, MaterialID mat2)
         {
-            World = world;
-            Collidable = true;
             world.mPairs[World.PairKey(mat1, mat2)] = this;
         }
 
-        public World World { get; private set; }
-        public bool Collidable { get; set; }
         internal ContactCallback Callback { get; private set; }
-        public float StaticFriction { get; private set; }
-        public float KineticFriction { get; private set; }
-        public float Softness { get; private set; }
-        public float Elasticity { get; private set; }
+        internal float StaticFriction, KineticFriction, Softness, Elasticity;
 
         public void SetContactCallback(ContactCallback callback) { Callback = callback; }
-
-        public void SetDefaultCollidable(int state) { Collidable = state != 0; }
 
         public void SetDefaultFriction(float stat, float kinetic) { StaticFriction = stat; KineticFriction = kinetic; }
 
@@ -71,7 +60,7 @@ namespace MogreNewt
 
         public Vector3 ContactPosition { get { return mContact.mPosition; } }
         public Vector3 ContactNormal { get { return mContact.mNormal; } }
-        public float ContactNormalSpeed { get { return mContact.mNormalSpeed; } }
+        internal float ContactNormalSpeed { get { return mContact.mNormalSpeed; } }
 
         /// <summary>Runs the three calls for a joint; false when the contact is to be ignored.</summary>
         internal bool Run(ContactJoint joint)

@@ -9,12 +9,11 @@ namespace MogreNewt
     /// <summary>Casts a segment from start to end through the world; hits sorted nearest first.</summary>
     public class BasicRaycast : IDisposable
     {
-        /// <summary>A hit: the body, the distance as a fraction of the segment, the surface normal.</summary>
+        /// <summary>A hit: the body and the distance as a fraction of the segment.</summary>
         public class BasicRaycastInfo
         {
             public Body mBody;
             public float mDistance;
-            public Vector3 mNormal;
         }
 
         private readonly List<BasicRaycastInfo> mHits = new List<BasicRaycastInfo>();
@@ -27,21 +26,18 @@ namespace MogreNewt
                 Vector3 min, max;
                 body.GetBounds(out min, out max);
                 float enter = 0, leave = 1;
-                Vector3 normal = Vector3.ZERO;
                 bool hit = true;
                 for (int a = 0; a < 3 && hit; a++)
                 {
                     float s = Get(start, a), d = Get(dir, a), lo = Get(min, a), hi = Get(max, a);
                     if (System.Math.Abs(d) < 1e-9f) { hit = s >= lo && s <= hi; continue; }
                     float t0 = (lo - s) / d, t1 = (hi - s) / d;
-                    Vector3 n = a == 0 ? Vector3.UNIT_X : a == 1 ? Vector3.UNIT_Y : Vector3.UNIT_Z;
-                    n = d > 0 ? -n : n;
                     if (t0 > t1) { float t = t0; t0 = t1; t1 = t; }
-                    if (t0 > enter) { enter = t0; normal = n; }
+                    enter = System.Math.Max(enter, t0);
                     leave = System.Math.Min(leave, t1);
                     hit = enter <= leave;
                 }
-                if (hit) mHits.Add(new BasicRaycastInfo { mBody = body, mDistance = enter, mNormal = normal });
+                if (hit) mHits.Add(new BasicRaycastInfo { mBody = body, mDistance = enter });
             }
             mHits.Sort((x, y) => x.mDistance.CompareTo(y.mDistance));
         }
@@ -51,8 +47,6 @@ namespace MogreNewt
         public int HitCount { get { return mHits.Count; } }
 
         public BasicRaycastInfo GetInfoAt(int index) { return mHits[index]; }
-
-        public BasicRaycastInfo GetFirstHit() { return mHits.Count > 0 ? mHits[0] : new BasicRaycastInfo(); }
 
         public void Dispose() { }
     }

@@ -15,7 +15,6 @@ namespace MogreNewt
     public partial class World : IDisposable
     {
         public enum SolverModelMode { Exact, Adaptive, Linear }
-        public enum FrictionModelMode { Exact, Adaptive }
 
         /// <summary>Bodies iterated newest first.</summary>
         public class BodyEnumerator : ListEnumerator<Body>
@@ -46,7 +45,7 @@ namespace MogreNewt
         /// <summary>Length of the last step.</summary>
         public float TimeStep { get; private set; }
 
-        public SolverModelMode SolverModel { get; private set; }
+        internal SolverModelMode SolverModel { get; private set; }
 
         public void SetSolverModel(SolverModelMode model) { SolverModel = model; }
 
