@@ -4,7 +4,7 @@ namespace Mogre
     /// <summary>An integer rectangle given by its edges.</summary>
     public struct Rect
     {
-        internal int left, top, right, bottom;
+        public int left, top, right, bottom;
 
         public Rect(int l, int t, int r, int b) { left = l; top = t; right = r; bottom = b; }
     }

@@ -9,7 +9,7 @@ namespace Mogre
         private string mName;
         private Node mParentNode;
 
-        internal MovableObject(string name)
+        protected internal MovableObject(string name)
         {
             mName = name ?? "Unnamed_" + (++sNameCount);
             Visible = true;
