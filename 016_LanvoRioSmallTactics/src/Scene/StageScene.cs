@@ -519,10 +519,10 @@ namespace LanvoRio.SmallTactics.Scene
                 else
                 {
                     // 範囲選択
-                    int left = Math.Min(e.X, m_mouseDownPixelCoord.X);
-                    int right = Math.Max(e.X, m_mouseDownPixelCoord.X);
-                    int top = Math.Min(e.Y, m_mouseDownPixelCoord.Y);
-                    int bottom = Math.Max(e.Y, m_mouseDownPixelCoord.Y);
+                    int left = System.Math.Min(e.X, m_mouseDownPixelCoord.X);
+                    int right = System.Math.Max(e.X, m_mouseDownPixelCoord.X);
+                    int top = System.Math.Min(e.Y, m_mouseDownPixelCoord.Y);
+                    int bottom = System.Math.Max(e.Y, m_mouseDownPixelCoord.Y);
                     SelectionRect.Show();
                     SelectionRect.Left = left;
                     SelectionRect.Top = top;
@@ -533,8 +533,8 @@ namespace LanvoRio.SmallTactics.Scene
             else if (m_mouseDownPixelCoord != Point.Empty)
             {
                 // マウスがドラッグ領域を超えていたら、ドラッグ状態に移行
-                if (Math.Abs(e.X - m_mouseDownPixelCoord.X) > m_dragThresholdArea.Width / 2 ||
-                    Math.Abs(e.Y - m_mouseDownPixelCoord.Y) > m_dragThresholdArea.Height / 2)
+                if (System.Math.Abs(e.X - m_mouseDownPixelCoord.X) > m_dragThresholdArea.Width / 2 ||
+                    System.Math.Abs(e.Y - m_mouseDownPixelCoord.Y) > m_dragThresholdArea.Height / 2)
                 {
                     m_dragging = true;
 

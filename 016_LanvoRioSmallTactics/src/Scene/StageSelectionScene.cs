@@ -16,6 +16,7 @@ namespace LanvoRio.SmallTactics.Scene
     using Vu = LanvoRio.SmallTactics.Visual.VisualUtil;
     using RealTimeScene = Media.RealTimeScene;
     using Visual;
+    using AppContext = LanvoRio.SmallTactics.AppContext;
 
     public class StageSelectionScene : RealTimeScene.IRealTimeScene
     {

@@ -8,7 +8,6 @@ using Mogre;
 using MOIS;
 using LanvoRio.Data;
 using LanvoRio.Media.Data;
-using LanvoRio.Media.Mogre;
 using LanvoRio.Media.RealTimeScene;
 using LanvoRio.SmallTactics.Audio;
 using LanvoRio.SmallTactics.Input;

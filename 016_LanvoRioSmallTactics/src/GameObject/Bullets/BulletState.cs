@@ -1,0 +1,8 @@
+namespace LanvoRio.SmallTactics.GameObject.Bullets
+{
+    public enum BulletState
+    {
+        Active,
+        Terminated
+    }
+}

@@ -1,0 +1,8 @@
+namespace LanvoRio.SmallTactics.GameObject.Explosions
+{
+    public enum ExplosionState
+    {
+        Active,
+        Terminated
+    }
+}
