@@ -102,30 +102,24 @@ namespace LanvoRio.Media.Input
 		private static void Form_KeyDown( object sender, KeyEventArgs e )
 		{
 			// Auto-repeat sends KeyDown again while a key is held; only the first one counts.
-			if( !s_keysDown.Add( e.KeyCode ) )
-				return;
-
-			List<VirtualButton> buttons;
-			if( s_keyBindings.TryGetValue( e.KeyCode, out buttons ) )
-			{
-				foreach( VirtualButton button in buttons )
-				{
-					button.Press();
-				}
-			}
+			if( s_keysDown.Add( e.KeyCode ) )
+				ForEachBoundButton( e.KeyCode, button => button.Press() );
 		}
 
 		private static void Form_KeyUp( object sender, KeyEventArgs e )
 		{
-			if( !s_keysDown.Remove( e.KeyCode ) )
-				return;
+			if( s_keysDown.Remove( e.KeyCode ) )
+				ForEachBoundButton( e.KeyCode, button => button.Release() );
+		}
 
+		private static void ForEachBoundButton( Keys key, Action<VirtualButton> action )
+		{
 			List<VirtualButton> buttons;
-			if( s_keyBindings.TryGetValue( e.KeyCode, out buttons ) )
+			if( s_keyBindings.TryGetValue( key, out buttons ) )
 			{
 				foreach( VirtualButton button in buttons )
 				{
-					button.Release();
+					action( button );
 				}
 			}
 		}
