@@ -11,17 +11,8 @@ namespace LanvoRio.Media.Input
 	/// </summary>
 	public static class InputContext
 	{
-		private struct HatBinding
-		{
-			public int Joystick;
-			public int Hat;
-			public JoystickHatStates Direction;
-			public VirtualButton Button;
-		}
-
 		private static Form s_form;
 		private static readonly Dictionary<Keys, List<VirtualButton>> s_keyBindings = new Dictionary<Keys, List<VirtualButton>>();
-		private static readonly List<HatBinding> s_hatBindings = new List<HatBinding>();
 		private static readonly List<VirtualButton> s_buttons = new List<VirtualButton>();
 		private static readonly HashSet<Keys> s_keysDown = new HashSet<Keys>();
 
@@ -51,17 +42,11 @@ namespace LanvoRio.Media.Input
 		}
 
 		/// <summary>
-		/// Binds a direction of a joystick's hat to a button. No joystick is opened here, so the
-		/// binding is kept but nothing drives it.
+		/// Binds a direction of a joystick's hat to a button. No joystick is opened here (the
+		/// SdlDotNet stand-in has none), so only the keys drive the button.
 		/// </summary>
 		public static void BindJoystickHat( int joystick, int hat, JoystickHatStates direction, VirtualButton button )
 		{
-			HatBinding binding = new HatBinding();
-			binding.Joystick = joystick;
-			binding.Hat = hat;
-			binding.Direction = direction;
-			binding.Button = button;
-			s_hatBindings.Add( binding );
 			AddButton( button );
 		}
 
@@ -94,7 +79,6 @@ namespace LanvoRio.Media.Input
 				button.Clear();
 			}
 			s_keyBindings.Clear();
-			s_hatBindings.Clear();
 			s_buttons.Clear();
 			s_keysDown.Clear();
 		}

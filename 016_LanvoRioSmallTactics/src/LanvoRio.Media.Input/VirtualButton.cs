@@ -23,11 +23,6 @@ namespace LanvoRio.Media.Input
 			m_name = name;
 		}
 
-		public string Name
-		{
-			get { return m_name; }
-		}
-
 		/// <summary>Held down during the last frame.</summary>
 		public bool IsDown
 		{
@@ -67,11 +62,6 @@ namespace LanvoRio.Media.Input
 			m_pressedSinceLastFrame = false;
 			m_isDown = false;
 			m_hasDownEdge = false;
-		}
-
-		public override string ToString()
-		{
-			return m_name;
 		}
 	}
 }

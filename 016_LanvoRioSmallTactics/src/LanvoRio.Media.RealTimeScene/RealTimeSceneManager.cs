@@ -26,7 +26,7 @@ namespace LanvoRio.Media.RealTimeScene
 		private static readonly ILog logger = LogManager.GetLogger( MethodBase.GetCurrentMethod().DeclaringType );
 
 		/// <summary>The next scene name that ends the run.</summary>
-		public const string ExitSceneName = "Exit";
+		private const string ExitSceneName = "Exit";
 
 		private const string ResultName = "nextScene";
 
