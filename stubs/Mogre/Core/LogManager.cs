@@ -18,12 +18,36 @@ namespace Mogre
 
         public static LogManager Singleton { get { return sSingleton ?? (sSingleton = new LogManager()); } }
 
+        private readonly Log mDefaultLog = new Log();
+
+        /// <summary>The log LogMessage writes to; its listeners get every message.</summary>
+        public Log DefaultLog { get { return mDefaultLog; } }
+
         public void LogMessage(string message)
         {
             string line = DateTime.Now.ToString("HH:mm:ss") + ": " + message;
             try { File.AppendAllText(mPath, line + Environment.NewLine); }
             catch (IOException) { }
             catch (UnauthorizedAccessException) { }
+            mDefaultLog.Raise(message, mPath);
+        }
+    }
+
+    public enum LogMessageLevel { LML_TRIVIAL = 1, LML_NORMAL = 2, LML_CRITICAL = 3 }
+
+    public class LogListener
+    {
+        public delegate void MessageLoggedHandler(string message, LogMessageLevel lml, bool maskDebug, string logName);
+    }
+
+    /// <summary>A log: raises MessageLogged for each message written to it.</summary>
+    public class Log
+    {
+        public event LogListener.MessageLoggedHandler MessageLogged;
+
+        internal void Raise(string message, string logName)
+        {
+            if (MessageLogged != null) MessageLogged(message, LogMessageLevel.LML_NORMAL, false, logName);
         }
     }
 }
