@@ -362,10 +362,9 @@ namespace LEXIView
 
             if (e.Button == MouseButtons.Left)
             {
-                ushort nState = (ushort)GetKeyState((int)Keys.Menu);
-                // Alt is read from the keyboard directly because MouseEventArgs carries no
+                // Alt is read from the keyboard state because MouseEventArgs carries no
                 // modifier keys.
-                bool bKeyAltDown = ((nState & 0xf0) != 0);
+                bool bKeyAltDown = ((Control.ModifierKeys & Keys.Alt) != 0);
 
                 if (bKeyAltDown)
                 {
