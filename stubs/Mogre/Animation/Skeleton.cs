@@ -96,7 +96,7 @@ namespace Mogre
         }
     }
 
-    /// <summary>Skeletons by name; a skeleton file is not read yet and gives a skeleton without bones.</summary>
+    /// <summary>Skeletons by name, read from their files (see SkeletonSerializer).</summary>
     internal class SkeletonManager : ResourceManager
     {
         private static SkeletonManager sSingleton;
@@ -111,8 +111,12 @@ namespace Mogre
         {
             SkeletonPtr skel = GetByName(name);
             if (skel != null) return skel;
-            using (ResourceGroupManager.Singleton.OpenResource(name, group))
+            LogManager.Singleton.LogMessage("Skeleton: Loading " + name);
+            using (DataStreamPtr stream = ResourceGroupManager.Singleton.OpenResource(name, group))
+            {
                 skel = new SkeletonPtr(name, group);
+                new SkeletonSerializer().ImportSkeleton(stream, skel);
+            }
             Register(skel).Load();
             return skel;
         }

@@ -17,6 +17,7 @@ namespace Mogre
         {
             MeshPtr mesh = GetByName(filename);
             if (mesh != null) return mesh;
+            LogManager.Singleton.LogMessage("Mesh: Loading " + filename + ".");
             using (DataStreamPtr stream = ResourceGroupManager.Singleton.OpenResource(filename, groupName))
             {
                 mesh = new MeshPtr(filename, groupName);

@@ -70,6 +70,7 @@ namespace Mogre
                 throw OgreException.Raise(OgreException.ExceptionCodes.ERR_DUPLICATE_ITEM,
                     "Resource group with name '" + name + "' already exists!", "ResourceGroupManager::createResourceGroup");
             mGroups[name] = new ResourceGroup();
+            LogManager.Singleton.LogMessage("Creating resource group " + name);
         }
 
         /// <summary>Unloads and removes the group's resources; the locations stay.</summary>
@@ -97,6 +98,7 @@ namespace Mogre
                 mGroups[resGroup] = grp;
             }
             grp.Locations.Add(Archive.Create(name, locType, recursive));
+            LogManager.Singleton.LogMessage("Added resource location '" + name + "' of type '" + locType + "' to resource group '" + resGroup + "'");
         }
 
         /// <summary>Reads the scripts in the group's locations, in loader order.</summary>
@@ -105,6 +107,7 @@ namespace Mogre
             ResourceGroup grp = GetGroup(name, "ResourceGroupManager::initialiseResourceGroup");
             if (grp.Initialised) return;
             grp.Initialised = true;
+            LogManager.Singleton.LogMessage("Parsing scripts for resource group " + name);
             foreach (ScriptLoader loader in mScriptLoaders)
                 foreach (Archive arch in grp.Locations.ToArray())
                     foreach (string file in arch.Files)
