@@ -4,26 +4,22 @@ using System.Windows.Forms;
 namespace LEXIView
 {
     /// <summary>
-    /// Help ▸ About: the program's name and version.
+    /// Help ▸ About: the program's name and what it does.
     /// </summary>
     public class AboutBox : Form
     {
         private Label m_ProductLabel;
-        private Label m_VersionLabel;
         private Label m_DescriptionLabel;
         private Button m_OkButton;
 
         public AboutBox()
         {
             InitializeComponent();
-
-            m_VersionLabel.Text = "Version " + Application.ProductVersion;
         }
 
         private void InitializeComponent()
         {
             this.m_ProductLabel = new System.Windows.Forms.Label();
-            this.m_VersionLabel = new System.Windows.Forms.Label();
             this.m_DescriptionLabel = new System.Windows.Forms.Label();
             this.m_OkButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
@@ -36,15 +32,9 @@ namespace LEXIView
             this.m_ProductLabel.Size = new System.Drawing.Size(270, 20);
             this.m_ProductLabel.Text = "LEXIView";
             // 
-            // m_VersionLabel
-            // 
-            this.m_VersionLabel.Location = new System.Drawing.Point(12, 36);
-            this.m_VersionLabel.Name = "m_VersionLabel";
-            this.m_VersionLabel.Size = new System.Drawing.Size(270, 20);
-            // 
             // m_DescriptionLabel
             // 
-            this.m_DescriptionLabel.Location = new System.Drawing.Point(12, 60);
+            this.m_DescriptionLabel.Location = new System.Drawing.Point(12, 36);
             this.m_DescriptionLabel.Name = "m_DescriptionLabel";
             this.m_DescriptionLabel.Size = new System.Drawing.Size(270, 40);
             this.m_DescriptionLabel.Text = "Viewer for Ogre meshes, their materials, skeletons and animations.";
@@ -52,7 +42,7 @@ namespace LEXIView
             // m_OkButton
             // 
             this.m_OkButton.DialogResult = System.Windows.Forms.DialogResult.OK;
-            this.m_OkButton.Location = new System.Drawing.Point(207, 108);
+            this.m_OkButton.Location = new System.Drawing.Point(207, 84);
             this.m_OkButton.Name = "m_OkButton";
             this.m_OkButton.Size = new System.Drawing.Size(75, 23);
             this.m_OkButton.TabIndex = 0;
@@ -62,9 +52,8 @@ namespace LEXIView
             // 
             this.AcceptButton = this.m_OkButton;
             this.CancelButton = this.m_OkButton;
-            this.ClientSize = new System.Drawing.Size(294, 143);
+            this.ClientSize = new System.Drawing.Size(294, 119);
             this.Controls.Add(this.m_ProductLabel);
-            this.Controls.Add(this.m_VersionLabel);
             this.Controls.Add(this.m_DescriptionLabel);
             this.Controls.Add(this.m_OkButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;

@@ -827,11 +827,14 @@ namespace LEXIView
             if (ent.HasVertexAnimation)
             {
                 // The "manual" state stays enabled at time 0 for the whole session, so the pose
-                // weights keep applying. It exists only because OnPreMeshLoaded created the
-                // "manual" animation.
-                m_PoseManualState = ent.GetAnimationState("manual");
-                m_PoseManualState.TimePosition = 0.0f;
-                m_PoseManualState.Enabled = true;
+                // weights keep applying. It exists only when OnPreMeshLoaded created the
+                // "manual" animation, that is for a mesh with poses; a morph-only mesh has none.
+                if (srcMesh.HasAnimation("manual"))
+                {
+                    m_PoseManualState = ent.GetAnimationState("manual");
+                    m_PoseManualState.TimePosition = 0.0f;
+                    m_PoseManualState.Enabled = true;
+                }
 
                 foreach (AnimationState it in ent.AllAnimationStates.GetAnimationStateIterator())
                 {

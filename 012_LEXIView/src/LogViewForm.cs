@@ -9,7 +9,7 @@ namespace LEXIView
     /// </summary>
     public class LogViewForm : DockContent
     {
-        private ListBox m_LogListBox;
+        private TextBox m_LogTextBox;
 
         public LogViewForm()
         {
@@ -20,27 +20,28 @@ namespace LEXIView
 
         private void OnMessageLogged(string message, Mogre.LogMessageLevel lml, bool maskDebug, string logName)
         {
-            m_LogListBox.Items.Add(message);
-            m_LogListBox.TopIndex = m_LogListBox.Items.Count - 1;
+            m_LogTextBox.AppendText(message + Environment.NewLine);
         }
 
         private void InitializeComponent()
         {
-            this.m_LogListBox = new System.Windows.Forms.ListBox();
+            this.m_LogTextBox = new System.Windows.Forms.TextBox();
             this.SuspendLayout();
             // 
-            // m_LogListBox
+            // m_LogTextBox
             // 
-            this.m_LogListBox.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.m_LogListBox.HorizontalScrollbar = true;
-            this.m_LogListBox.IntegralHeight = false;
-            this.m_LogListBox.Name = "m_LogListBox";
-            this.m_LogListBox.TabIndex = 0;
+            this.m_LogTextBox.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.m_LogTextBox.Multiline = true;
+            this.m_LogTextBox.Name = "m_LogTextBox";
+            this.m_LogTextBox.ReadOnly = true;
+            this.m_LogTextBox.ScrollBars = System.Windows.Forms.ScrollBars.Both;
+            this.m_LogTextBox.TabIndex = 0;
+            this.m_LogTextBox.WordWrap = false;
             // 
             // LogViewForm
             // 
             this.ClientSize = new System.Drawing.Size(640, 480);
-            this.Controls.Add(this.m_LogListBox);
+            this.Controls.Add(this.m_LogTextBox);
             this.DockableAreas = WeifenLuo.WinFormsUI.DockAreas.Float | WeifenLuo.WinFormsUI.DockAreas.DockLeft | WeifenLuo.WinFormsUI.DockAreas.DockRight | WeifenLuo.WinFormsUI.DockAreas.Document;
             this.HideOnClose = true;
             this.Name = "LogViewForm";
