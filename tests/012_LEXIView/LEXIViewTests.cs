@@ -141,10 +141,11 @@ public class LEXIViewTests : IDisposable
         o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(o, args);
     }
 
-    static void Pump(int ms)
+    /// <summary>Runs the message loop for a time, or until the condition holds (10 s at most).</summary>
+    static void Pump(int ms, Func<bool> until = null)
     {
-        DateTime end = DateTime.Now.AddMilliseconds(ms);
-        while (DateTime.Now < end)
+        DateTime end = DateTime.Now.AddMilliseconds(until == null ? ms : 10000);
+        while (DateTime.Now < end && (until == null || !until()))
         {
             Application.DoEvents();
             System.Threading.Thread.Sleep(5);
@@ -163,7 +164,8 @@ public class LEXIViewTests : IDisposable
         m_Forms.Add(form);
         m_Root = Field<Root>(form, "m_OgreRoot");
         form.Show();
-        Pump(500);
+        Pump(0, () => Field<ToolStripStatusLabel>(form, "m_CamPosToolStripStatusLabel").Text != "Cam Pos:");
+        Pump(100);
         return form;
     }
 
@@ -228,7 +230,7 @@ public class LEXIViewTests : IDisposable
 
         DataObject drop = new DataObject(DataFormats.FileDrop, new string[] { Path.Combine(m_Dir, "morph.mesh") });
         Call(form, "MainForm_DragDrop", form, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
-        Pump(200);
+        Pump(0, () => Scene.HasEntity("LoadedMesh") && Scene.GetEntity("LoadedMesh").GetMesh().Name == "morph.mesh");
         Assert.Equal("morph.mesh", Scene.GetEntity("LoadedMesh").GetMesh().Name);
         Assert.False(Field<ToolStripButton>(form, "m_BonesButton").Enabled);
 
@@ -314,7 +316,7 @@ public class LEXIViewTests : IDisposable
         Field<TextBox>(anim, "m_RateTextBoxSkel").Text = "2";
         Call(anim, "SkelRateTextBox_OnTextChanged", null, EventArgs.Empty);
         Field<Button>(anim, "m_PlayButtonSkel").PerformClick();
-        Pump(300);
+        Pump(0, () => state.TimePosition > 0.1f);
         Assert.True(state.TimePosition > 0.1f);
         Field<Button>(anim, "m_PauseButtonSkel").PerformClick();
         float paused = state.TimePosition;
