@@ -324,6 +324,9 @@ public class LEXIViewTests : IDisposable
         Assert.Equal(paused, state.TimePosition);
         Field<TrackBar>(anim, "m_TrackBarSkel").Value = 250;
         Assert.Equal(0.5f, state.TimePosition);
+        Pump(100);
+        Bone arm = Scene.GetEntity("LoadedMesh").Skeleton.GetBoneIterator().First(b => b.Name == "Arm");
+        Assert.Equal(1.05f, arm.Position.y, 3);
         Field<Button>(anim, "m_StopButtonSkel").PerformClick();
         Assert.Equal(0f, state.TimePosition);
         Field<CheckBox>(anim, "m_SkelLoopAnimation").Checked = false;

@@ -68,6 +68,8 @@ namespace Mogre
         }
 
         /// <summary>Applies every node track at the time with the weight.</summary>
+        internal IEnumerable<NodeAnimationTrack> NodeTracks { get { return mNodeTracks.Values; } }
+
         internal void Apply(float timePos, float weight = 1f)
         {
             foreach (NodeAnimationTrack t in mNodeTracks.Values) t.Apply(timePos, weight);

@@ -56,6 +56,8 @@ namespace Mogre
             return mBones.Add(name, new Bone(name, handle), "A bone with the name " + name + " already exists", "Skeleton::createBone");
         }
 
+        internal Bone GetBone(ushort handle) { return mBones.Values.Find(b => b.Handle == handle); }
+
         internal Bone GetBone(string name) { return mBones.Get(name, "Bone named '" + name + "' not found.", "Skeleton::getBone"); }
 
         public BoneIterator GetBoneIterator() { return new BoneIterator(mBones.Values); }
@@ -69,6 +71,7 @@ namespace Mogre
         public Animation GetAnimation(ushort index) { return mAnimations[index]; }
         public Animation GetAnimation(string name) { return mAnimations.Get(name, "No animation entry found named " + name, "Skeleton::getAnimation"); }
         internal List<Animation> Animations { get { return mAnimations.Values; } }
+        internal bool HasAnimation(string name) { return mAnimations.Contains(name); }
     }
 
     /// <summary>The handle callers hold on a skeleton (the skeleton itself here).</summary>

@@ -33,6 +33,18 @@ namespace Mogre
 
         public MeshPtr GetMesh() { return mMesh; }
 
+        /// <summary>Poses the entity's own bones from its enabled skeletal animation states (tracks are matched by bone handle).</summary>
+        internal void _updateAnimation()
+        {
+            if (mSkeleton == null) return;
+            List<AnimationState> enabled = mAnimationStates.EnabledStates.FindAll(s => mSkeleton.HasAnimation(s.AnimationName));
+            if (enabled.Count == 0) return;
+            foreach (Bone b in mSkeleton.GetBoneIterator()) b.ResetToInitialState();
+            foreach (AnimationState state in enabled)
+                foreach (NodeAnimationTrack t in mSkeleton.GetAnimation(state.AnimationName).NodeTracks)
+                    t.ApplyToNode(mSkeleton.GetBone(t.Handle), state.TimePosition, state.Weight);
+        }
+
         public override AxisAlignedBox BoundingBox { get { return new AxisAlignedBox(mMesh.Bounds); } }
 
         /// <summary>Sets the material of every sub-entity (the name is kept even when no such material exists, as Ogre does).</summary>

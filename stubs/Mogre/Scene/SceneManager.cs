@@ -319,6 +319,7 @@ namespace Mogre
             if (frame == mLastFrameNumber) return;
             mLastFrameNumber = frame;
             _applySceneAnimations();
+            foreach (MovableObject e in Collection("Entity").Values) ((Entity)e)._updateAnimation();
             foreach (SceneNode sn in mAutoTrackingNodes.ToArray()) sn._autoTrack();
             foreach (Camera cam in mAutoTrackingCameras.ToArray()) cam._autoTrack();
         }
