@@ -56,6 +56,8 @@ namespace Mogre
             return mBones.Add(name, new Bone(name, handle), "A bone with the name " + name + " already exists", "Skeleton::createBone");
         }
 
+        internal Bone GetBone(ushort handle) { return mBones.Values.Find(b => b.Handle == handle); }
+
         internal Bone GetBone(string name) { return mBones.Get(name, "Bone named '" + name + "' not found.", "Skeleton::getBone"); }
 
         public BoneIterator GetBoneIterator() { return new BoneIterator(mBones.Values); }
@@ -69,6 +71,7 @@ namespace Mogre
         public Animation GetAnimation(ushort index) { return mAnimations[index]; }
         public Animation GetAnimation(string name) { return mAnimations.Get(name, "No animation entry found named " + name, "Skeleton::getAnimation"); }
         internal List<Animation> Animations { get { return mAnimations.Values; } }
+        internal bool HasAnimation(string name) { return mAnimations.Contains(name); }
     }
 
     /// <summary>The handle callers hold on a skeleton (the skeleton itself here).</summary>
@@ -96,7 +99,7 @@ namespace Mogre
         }
     }
 
-    /// <summary>Skeletons by name; a skeleton file is not read yet and gives a skeleton without bones.</summary>
+    /// <summary>Skeletons by name, read from their files (see SkeletonSerializer).</summary>
     internal class SkeletonManager : ResourceManager
     {
         private static SkeletonManager sSingleton;
@@ -111,8 +114,12 @@ namespace Mogre
         {
             SkeletonPtr skel = GetByName(name);
             if (skel != null) return skel;
-            using (ResourceGroupManager.Singleton.OpenResource(name, group))
+            LogManager.Singleton.LogMessage("Skeleton: Loading " + name);
+            using (DataStreamPtr stream = ResourceGroupManager.Singleton.OpenResource(name, group))
+            {
                 skel = new SkeletonPtr(name, group);
+                new SkeletonSerializer().ImportSkeleton(stream, skel);
+            }
             Register(skel).Load();
             return skel;
         }
