@@ -16,6 +16,13 @@ public class ValvozoJobTests
             (int)((new[] { .17f, .47f, .77f }[row] + .083f) * vp.ActualHeight));
     }
 
+    /// <summary>Whether the physics debugger shows its lines (its own state, not public).</summary>
+    static bool LinesShown()
+    {
+        return (bool)typeof(MogreNewt.Debugger).GetProperty("LinesShown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .GetValue(MogreNewt.Debugger.Instance);
+    }
+
     static bool MenuShown(ValvozoGame game)
     {
         return game.Current is MenuState && OverlayManager.Singleton.GetByName("title").IsVisible;
@@ -130,10 +137,10 @@ public class ValvozoJobTests
             Assert.True(game.App.ShowDebugOverlay);
             game.Key(Keys.F3, true);
             game.Frame();
-            Assert.True(MogreNewt.Debugger.Instance.LinesShown);
+            Assert.True(LinesShown());
             game.Key(Keys.F3, false);
             game.Frame();
-            Assert.False(MogreNewt.Debugger.Instance.LinesShown);
+            Assert.False(LinesShown());
         }
     }
 }
