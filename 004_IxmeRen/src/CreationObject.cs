@@ -163,7 +163,7 @@ namespace IxmeRen
             set { entityDeformed = value; }
         }
 
-        internal EngineGameState GameStateOf { get { return gameState; } }
+        internal EngineGameState GameState { get { return gameState; } }
 
         #endregion
 

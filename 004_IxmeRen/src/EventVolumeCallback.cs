@@ -25,7 +25,7 @@ namespace IxmeRen
             if (info != null && obj != null && info.ShouldRun)
             {
                 info.RunAlready = true;
-                EngineGameState gameState = obj.GameStateOf;
+                EngineGameState gameState = obj.GameState;
                 foreach (EventTrigger trigger in info.TriggerEvents)
                 {
                     gameState.EventManager.ProcessLinkedEvent(trigger.ID, trigger.Param);
