@@ -29,7 +29,11 @@ namespace Mogre
 
         internal ParticleEmitter Clone()
         {
-            ParticleEmitter e = (ParticleEmitter)MemberwiseClone();
+            ParticleEmitter e = new ParticleEmitter(Type);
+            e.Enabled = Enabled;
+            e.Colour = Colour;
+            e.EmissionRate = EmissionRate;
+            e.SetParticleVelocity(MinParticleVelocity, MaxParticleVelocity);
             foreach (KeyValuePair<string, string> p in Parameters) e.Parameters[p.Key] = p.Value;
             return e;
         }
