@@ -76,6 +76,25 @@ namespace Mogre
             }
         }
 
+        /// <summary>
+        /// Writes the target's picture to the file, in the format its extension names. Nothing is
+        /// drawn, so each viewport's area holds its background colour.
+        /// </summary>
+        public void WriteContentsToFile(string filename)
+        {
+            using (System.Drawing.Bitmap image = new System.Drawing.Bitmap((int)System.Math.Max(1, Width), (int)System.Math.Max(1, Height)))
+            {
+                using (System.Drawing.Graphics g = System.Drawing.Graphics.FromImage(image))
+                    foreach (Viewport vp in mViewports.Values)
+                        using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(
+                            (int)(vp.BackgroundColour.r * 255), (int)(vp.BackgroundColour.g * 255), (int)(vp.BackgroundColour.b * 255))))
+                            g.FillRectangle(brush, vp.ActualLeft, vp.ActualTop, vp.ActualWidth, vp.ActualHeight);
+                string ext = System.IO.Path.GetExtension(filename).ToLowerInvariant();
+                image.Save(filename, ext == ".png" ? System.Drawing.Imaging.ImageFormat.Png : ext == ".bmp" ? System.Drawing.Imaging.ImageFormat.Bmp
+                    : System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+        }
+
         /// <summary>Updates every viewport in Z-order, raising the pre/post events around each.</summary>
         public virtual void Update()
         {

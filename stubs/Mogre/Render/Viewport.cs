@@ -33,6 +33,8 @@ namespace Mogre
         }
 
         public float Width { get { return mWidth; } }
+        public int ActualLeft { get { return (int)(mLeft * mTarget.Width); } }
+        public int ActualTop { get { return (int)(mTop * mTarget.Height); } }
         public int ActualWidth { get { return (int)(mWidth * mTarget.Width); } }
         public int ActualHeight { get { return (int)(mHeight * mTarget.Height); } }
 
