@@ -105,8 +105,21 @@ namespace MogreNewt
         /// <summary>World-space bounds of the shape at the body's pose.</summary>
         internal void GetBounds(out Vector3 min, out Vector3 max)
         {
-            mCollision.GetWorldBounds(mPosition, mOrientation, out min, out max);
+            if (!mBoundsValid || mBoundsPosition != mPosition || !mBoundsOrientation.Equals(mOrientation))
+            {
+                mCollision.GetWorldBounds(mPosition, mOrientation, out mBoundsMin, out mBoundsMax);
+                mBoundsPosition = mPosition;
+                mBoundsOrientation = mOrientation;
+                mBoundsValid = true;
+            }
+            min = mBoundsMin;
+            max = mBoundsMax;
         }
+
+        // The bounds last worked out, kept while the body stays at that pose.
+        private Vector3 mBoundsMin, mBoundsMax, mBoundsPosition;
+        private Quaternion mBoundsOrientation;
+        private bool mBoundsValid;
 
         internal bool Inside(Vector3 min, Vector3 max)
         {
@@ -117,9 +130,11 @@ namespace MogreNewt
 
         internal float InverseMass { get { return mMass > 0 ? 1f / mMass : 0f; } }
 
+        /// <summary>World-space v through the inverse inertia, whose axes turn with the body.</summary>
         private Vector3 InverseInertia(Vector3 v)
         {
-            return new Vector3(mInertia.x > 0 ? v.x / mInertia.x : 0, mInertia.y > 0 ? v.y / mInertia.y : 0, mInertia.z > 0 ? v.z / mInertia.z : 0);
+            v = mOrientation.Inverse() * v;
+            return mOrientation * new Vector3(mInertia.x > 0 ? v.x / mInertia.x : 0, mInertia.y > 0 ? v.y / mInertia.y : 0, mInertia.z > 0 ? v.z / mInertia.z : 0);
         }
 
         /// <summary>Moves the body by d without touching its velocity (contact separation).</summary>
