@@ -66,13 +66,27 @@ namespace Mogre
         /// <summary>The world geometry file given (a paging landscape stand-in takes it from here).</summary>
         internal string WorldGeometry { get; private set; }
 
-        public void SetWorldGeometry(string filename) { WorldGeometry = filename; }
+        /// <summary>An exterior (paging landscape) scene manager loads its terrain from the file (stubs/PLSM2).</summary>
+        public void SetWorldGeometry(string filename)
+        {
+            WorldGeometry = filename;
+            if (mTypeName == SceneType.ST_EXTERIOR_REAL_FAR.ToString()) mLandscape = new PagingLandscape(filename);
+        }
 
-        /// <summary>Options are kept by key (pointers as given).</summary>
+        private PagingLandscape mLandscape;
+
+        /// <summary>Options are kept by key (pointers as given); the landscape takes its own.</summary>
         public unsafe bool SetOption(string strKey, void* pValue)
         {
+            if (mLandscape != null && mLandscape.SetOption(strKey, (IntPtr)pValue)) return true;
             mOptions[strKey] = (IntPtr)pValue;
             return true;
+        }
+
+        /// <summary>Fills pDestValue for a key the landscape knows; false for any other key.</summary>
+        public unsafe bool GetOption(string strKey, void* pDestValue)
+        {
+            return mLandscape != null && mLandscape.GetOption(strKey, (IntPtr)pDestValue);
         }
 
         // ---- scene nodes ----
@@ -316,6 +330,7 @@ namespace Mogre
         {
             OverlayManager.Singleton._notifyViewport(vp);
             uint frame = Root.Singleton != null ? Root.Singleton.NextFrameNumber : mLastFrameNumber + 1;
+            if (mLandscape != null) mLandscape.Update(camera, frame);
             if (frame == mLastFrameNumber) return;
             mLastFrameNumber = frame;
             _applySceneAnimations();
