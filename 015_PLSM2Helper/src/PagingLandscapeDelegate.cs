@@ -9,6 +9,31 @@ namespace PLSM2Helper
     internal unsafe PagingLandscapeDelegate_Director* _director;
     internal unsafe NativeFastDelegate* _native;
 
+    [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
+    private delegate void DirectorInvoke(IntPtr director, IntPtr evt);
+
+    private static readonly DirectorInvoke sInvoke = Invoke;
+
+    private readonly PagingLandscapeEventHandler mHandler;
+
+    /// <summary>Makes the director and the native listener that PLSM2Options.SetOption hands to the plugin.</summary>
+    public unsafe PagingLandscapeDelegate(PagingLandscapeEventHandler handler)
+    {
+      mHandler = handler;
+      _director = (PagingLandscapeDelegate_Director*)Marshal.AllocHGlobal(sizeof(PagingLandscapeDelegate_Director));
+      _director->Handle = (int)GCHandle.ToIntPtr(GCHandle.Alloc(this));
+      _native = (NativeFastDelegate*)Marshal.AllocHGlobal(sizeof(NativeFastDelegate));
+      _native->Function = Marshal.GetFunctionPointerForDelegate(sInvoke);
+      _native->Object = _director;
+    }
+
+    /// <summary>What the plugin calls: the director's GCHandle leads back to the managed handler.</summary>
+    private static unsafe void Invoke(IntPtr director, IntPtr evt)
+    {
+      PagingLandscapeDelegate target = (PagingLandscapeDelegate)GCHandle.FromIntPtr(new IntPtr(((PagingLandscapeDelegate_Director*)director)->Handle)).Target;
+      target.mHandler(new PagingLandscapeEvent((Ogre.PagingLandscapeEvent*)evt));
+    }
+
     private void Destroy()
     {
       ReleaseNative();

@@ -307,7 +307,7 @@ namespace Motoclash
             {
 
                 // Drive stops once forward speed passes 80 either way, the top speed cap.
-                if ((magnitude > 0 && velocity.x > -80) || (magnitude <= 0 && velocity.x < 80))
+                if ((magnitude > 0 && velocity.x < 80) || (magnitude <= 0 && velocity.x > -80))
                 {
                     m_chassis.addImpulse(
                         m_chassis.getOgreNode().Orientation * new Vector3(magnitude * elapsed, 0, 0),
@@ -773,7 +773,7 @@ namespace Motoclash
             ent1.NormaliseNormals = true; //slow, but fixes scaling
             ent1.CastShadows = true;
 
-            Collision pColBody = new CollisionPrimitives.Box(this.mWorld, size);
+            Collision pColBody = new MogreNewt.CollisionPrimitives.Box(this.mWorld, size);
             Body chassis = new Body(this.mWorld, pColBody);
             // The body holds its own reference to the shape, so the local handle is freed here.
             pColBody.Dispose();
