@@ -104,6 +104,8 @@ namespace LanvoRio.Media.MogreForms
 
 				m_sceneManager = m_root.CreateSceneManager( SceneType.ST_GENERIC, "MogreForm.SceneManager" );
 				m_camera = m_sceneManager.CreateCamera( "MogreForm.Camera" );
+				// Near enough for the stage camera, 10 units above the ground, to see and pick it.
+				m_camera.NearClipDistance = 5f;
 				Viewport viewport = m_renderWindow.AddViewport( m_camera );
 				viewport.BackgroundColour = new ColourValue( 0f, 0f, 0f );
 				m_camera.AspectRatio = (float)viewport.ActualWidth / viewport.ActualHeight;
