@@ -15,7 +15,7 @@ using AppContext = LanvoRio.SmallTactics.AppContext;
 // (appSettings), in its output folder (resources.cfg, data). Frames are driven through AppForm's
 // frame handlers with a fixed time step; keys go through the form's key events.
 [Collection("Mogre")]
-public class SmallTacticsTests
+public partial class SmallTacticsTests
 {
     const string Logo = "Application/Overlays/Logo";
     const string Title = "Application/Overlays/TitleScene";
@@ -257,8 +257,7 @@ public class SmallTacticsTests
     static object InGameDomain(Func<object> action)
     {
         string testDir = Path.GetDirectoryName(typeof(SmallTacticsTests).Assembly.Location);
-        string gameDir = Path.GetFullPath(Path.Combine(testDir, "..", "..", "..", "..", "016_LanvoRioSmallTactics", "bin",
-            new DirectoryInfo(testDir).Parent.Name, "net48"));
+        string gameDir = GameDir();
         AppDomainSetup setup = new AppDomainSetup();
         setup.ApplicationBase = testDir;
         setup.ConfigurationFile = Path.Combine(gameDir, "LanvoRio.SmallTactics.exe.config");
@@ -277,6 +276,14 @@ public class SmallTacticsTests
         }
     }
 
+    /// <summary>The game's output folder, its working folder in the tests.</summary>
+    static string GameDir()
+    {
+        string testDir = Path.GetDirectoryName(typeof(SmallTacticsTests).Assembly.Location);
+        return Path.GetFullPath(Path.Combine(testDir, "..", "..", "..", "..", "016_LanvoRioSmallTactics", "bin",
+            new DirectoryInfo(testDir).Parent.Name, "net48"));
+    }
+
     class Remote : MarshalByRefObject
     {
         public object Invoke(Func<object> action) { return action(); }
@@ -285,7 +292,8 @@ public class SmallTacticsTests
     /// <summary>The running game, as the test script sees it (inside the game's domain).</summary>
     public class Game
     {
-        const float Delta = 0.1f;
+        /// <summary>The time step handed to the frame handlers (the stage runs 0.1 s or more as 0.01 s).</summary>
+        public float Delta = 0.1f;
         static readonly BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
         public AppForm Form { get; private set; }
@@ -343,10 +351,45 @@ public class SmallTacticsTests
             return true;
         }
 
+        /// <summary>Renders frames until the condition holds (at most the count); whether it holds.</summary>
+        public bool Until(Func<bool> condition, int count = 600)
+        {
+            for (int i = 0; i < count && !condition(); i++)
+            {
+                if (!Form.Root.RenderOneFrame())
+                    return false;
+            }
+            return condition();
+        }
+
         public void Key(Keys keyData)
         {
             typeof(Control).GetMethod("OnKeyDown", Private).Invoke(Form, new object[] { new KeyEventArgs(keyData) });
             typeof(Control).GetMethod("OnKeyUp", Private).Invoke(Form, new object[] { new KeyEventArgs(keyData) });
+        }
+
+        /// <summary>Mouse events on the form's client area: "Down", "Up" or "Move".</summary>
+        public void Mouse(string kind, int x, int y, MouseButtons button = MouseButtons.Left, int delta = 0)
+        {
+            typeof(Control).GetMethod("OnMouse" + kind, Private).Invoke(Form, new object[] { new MouseEventArgs(button, 1, x, y, delta) });
+        }
+
+        public void Click(int x, int y, MouseButtons button = MouseButtons.Left)
+        {
+            Mouse("Move", x, y, MouseButtons.None);
+            Mouse("Down", x, y, button);
+            Mouse("Up", x, y, button);
+            Frames(1);
+        }
+
+        /// <summary>The client pixel that shows the world point.</summary>
+        public System.Drawing.Point Pixel(Vector3 world)
+        {
+            Camera camera = Form.Camera;
+            Vector3 offset = world - camera.Position;
+            float x = offset.DotProduct(camera.Orientation * Vector3.UNIT_X) * Form.ClientSize.Width / camera.OrthoWindowWidth;
+            float y = offset.DotProduct(camera.Orientation * Vector3.UNIT_Y) * Form.ClientSize.Height / camera.OrthoWindowHeight;
+            return new System.Drawing.Point((int)System.Math.Round(Form.ClientSize.Width / 2 + x), (int)System.Math.Round(Form.ClientSize.Height / 2 - y));
         }
 
         public bool Visible(string overlay) { return OverlayManager.Singleton.GetByName(overlay).IsVisible; }
