@@ -26,6 +26,13 @@ namespace IxmeRen
         private DestructibleMaterial destructibleMaterial;
         private Entity entityDeformed;
         private bool disposed;
+        private bool gravityEnabled;
+
+        /// <summary>
+        /// Pull on objects with gravity, in the game's units per second squared (the player is 20
+        /// units tall, a thrown rock is up for about 2.5 s).
+        /// </summary>
+        public const float Gravity = 150;
 
         public CreationObject(EngineGameState gameState, string id, string mesh, string material,
             Vector3 position, Quaternion orientation, Vector3 scale, float mass)
@@ -71,7 +78,10 @@ namespace IxmeRen
             if (mass < 0)
                 mass = size.x * size.y * size.z;
             body.SetMassMatrix(mass, mass > 0 ? MomentOfInertia.CalcBoxSolid(mass, size) : Vector3.ZERO);
-            body.IsGravityEnabled = mass > 0;
+            // The object pulls its body down itself, in the game's units.
+            body.IsGravityEnabled = false;
+            gravityEnabled = mass > 0;
+            body.ForceCallback += Body_Gravity;
             body.UserData = this;
             body.MaterialGroupID = gameState.MaterialIDManager.GetMaterialID(materialType);
             body.AttachToNode(node);
@@ -95,6 +105,12 @@ namespace IxmeRen
                     return new MogreNewt.CollisionPrimitives.Ellipsoid(world, size / 2);
             }
             return new MogreNewt.CollisionPrimitives.Box(world, size);
+        }
+
+        private void Body_Gravity(Body body)
+        {
+            if (gravityEnabled)
+                body.AddForce(new Vector3(0, -Gravity * body.Mass, 0));
         }
 
         #region Properties
@@ -147,8 +163,8 @@ namespace IxmeRen
 
         public bool IsGravityEnabled
         {
-            get { return body.IsGravityEnabled; }
-            set { body.IsGravityEnabled = value; }
+            get { return gravityEnabled; }
+            set { gravityEnabled = value; }
         }
 
         public DestructibleMaterial DestructibleMaterial

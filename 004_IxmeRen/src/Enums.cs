@@ -9,14 +9,15 @@ namespace IxmeRen
     {
         Default = 0,
         Object = 1,
+        /// <summary>Characters other than the player (CharacterBase's default).</summary>
         Character = 2,
+        CHARACTER = Character,
         /// <summary>Level geometry; callbacks also test its body type as the literal 3.</summary>
         Terrain = 3,
         ENVIRONMENT = Terrain,
         HardMetal = Terrain,
         Player = 4,
         PLAYER = Player,
-        CHARACTER = Player,
         /// <summary>The player's lasers.</summary>
         FireNew = 5,
         DamageBoss = FireNew,

@@ -31,7 +31,7 @@ public class MaterialIDManagerTests
         Assert.Same(manager.GetMaterialID(MaterialTypes.FireNew), manager.GetMaterialID(MaterialTypes.DamageBoss));
         Assert.Same(manager.GetMaterialID(MaterialTypes.FireNew), manager.GetMaterialID(MaterialTypes.Projectile));
         Assert.Same(manager.GetMaterialID(MaterialTypes.Boss), manager.GetMaterialID(MaterialTypes.Bullet));
-        Assert.Same(manager.GetMaterialID(MaterialTypes.Player), manager.GetMaterialID(MaterialTypes.CHARACTER));
+        Assert.Same(manager.GetMaterialID(MaterialTypes.Player), manager.GetMaterialID(MaterialTypes.PLAYER));
         Assert.Same(manager.GetMaterialID(MaterialTypes.Basic), manager.GetMaterialID(MaterialTypes.TurnOnCollide));
         Assert.NotSame(manager.GetMaterialID(MaterialTypes.FireNew), manager.GetMaterialID(MaterialTypes.FireEnemy));
     }

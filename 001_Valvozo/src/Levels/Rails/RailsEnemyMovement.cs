@@ -1,13 +1,18 @@
 using Mogre;
 using MogreNewt;
+using IxmeRen;
 
 namespace Valvozo.Levels.Rails
 {
     public partial class RailsEnemy
     {
+        /// <summary>Speed of the blocks along the corridor, towards the player.</summary>
+        private const float railSpeed = 30;
+
         /// <summary>
-        /// Moves the block to and fro, turning every moveTime seconds: blocks made with upDown go
-        /// up and down, the others left and right.
+        /// Moves the block down the corridor towards the player and to and fro across it, turning
+        /// every moveTime seconds: blocks made with upDown go up and down, the others left and
+        /// right. Pushes (fragments flying apart) die out within a fraction of a second.
         /// </summary>
         void Body_ForceCallback(Body body)
         {
@@ -17,10 +22,14 @@ namespace Valvozo.Levels.Rails
                 moveTimer = moveTime;
                 direction = -direction;
             }
-            Vector3 target = (upDown ? Vector3.UNIT_Y : Vector3.UNIT_X) * (direction * amtImpulse);
             Vector3 velocity = body.Velocity;
-            Vector3 change = upDown ? new Vector3(0, target.y - velocity.y, 0) : new Vector3(target.x - velocity.x, 0, 0);
-            body.AddForce(change * (body.Mass * 5));
+            Vector3 force = new Vector3(0, 0, -railSpeed - velocity.z) * (body.Mass * 5);
+            if (upDown)
+                // Carries its own weight while it goes up and down.
+                force.y = ((direction * amtImpulse - velocity.y) * 5 + CreationObject.Gravity) * body.Mass;
+            else
+                force.x = (direction * amtImpulse - velocity.x) * 5 * body.Mass;
+            body.AddForce(force);
         }
     }
 }

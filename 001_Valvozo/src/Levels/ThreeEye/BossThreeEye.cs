@@ -22,6 +22,8 @@ namespace Valvozo.Levels.ThreeEye
             for (int i = 0; i < maxLasers; i++)
                 lasers.Enqueue(new Laser(gameState, false, 4f, new ColourValue(0.2f, 1, 0.2f), 6, i * 10, 700, "LaserParticleBoss"));
             ExplosionType = ExplosionTypes.Large;
+            gravity = 0;
+            IsGravityEnabled = false;
         }
 
         protected override void ForceCallback()

@@ -110,6 +110,7 @@ namespace Valvozo.Levels.Volcano
 
         public override void Clear()
         {
+            MaterialManager.Singleton.Remove("NewGroundGridVolcano");
         }
     }
 }
