@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Mogre;
 using MOIS;
+using MogreNewt;
 using IxmeRen;
 using IxmeRen.Characters;
 using Microsoft.Xna.Framework.Input;
@@ -16,6 +17,8 @@ namespace Valvozo
     {
         private const int maxLasers = 20;
         private const float laserDamage = 4;
+        /// <summary>How far the cursor looks for something to aim at.</summary>
+        private const float aimRange = 3000;
 
         private int health;
         private bool paused = false;
@@ -120,7 +123,8 @@ namespace Valvozo
 
         /// <summary>
         /// Fires the next laser of the pool from the player towards the point under the cursor
-        /// (x, y in viewport pixels), taken as far away as the arena centre (or 300 units).
+        /// (x, y in viewport pixels): the first body there other than the player and the lasers,
+        /// or with nothing there, a point as far away as the arena centre (or 300 units).
         /// </summary>
         private void Fire(float x, float y)
         {
@@ -129,6 +133,16 @@ namespace Valvozo
             Viewport viewport = gameState.Viewport;
             Ray ray = Camera.GetCameraToViewportRay(x / viewport.ActualWidth, y / viewport.ActualHeight);
             float distance = cameraStyle == GameStateValvozo.CameraStyles.Circular ? (centerOfCircle - ray.Origin).Length : 300;
+            BasicRaycast underCursor = new BasicRaycast(World, ray.Origin, ray.GetPoint(aimRange));
+            for (int i = 0; i < underCursor.HitCount; i++)
+            {
+                BasicRaycast.BasicRaycastInfo hit = underCursor.GetInfoAt(i);
+                if (hit.mBody != Body && !(hit.mBody.UserData is Laser) && hit.mDistance > 0)
+                {
+                    distance = hit.mDistance * aimRange;
+                    break;
+                }
+            }
             Vector3 direction = ray.GetPoint(distance) - Position;
             direction.Normalise();
             Laser laser = lasers.Dequeue();

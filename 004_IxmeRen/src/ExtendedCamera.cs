@@ -69,9 +69,7 @@ namespace IxmeRen
 
             cameraNode.AttachObject(this.camera);
 
-            // Only the combined field is set here, so tightnessXZ and tightnessY start at zero
-            // until Tightness or the axis properties are assigned.
-            tightness = .01f;
+            Tightness = .01f;
         }
 
         /// <summary>

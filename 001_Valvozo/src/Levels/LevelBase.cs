@@ -272,6 +272,9 @@ namespace Valvozo.Levels
         {
             Boss enemy = new Boss(gameState, name, mesh, material, scale, 
                 IxmeRen.CollisionTypes.Convex, false, null);
+            // A mass of 0 makes the boss static (a wall).
+            if (mass == 0)
+                enemy.Body.SetMassMatrix(0, Mogre.Vector3.ZERO);
             enemy.Position = position;
             enemy.Orientation = orientation;
             MogreNewt.MaterialID enemyID = gameState.MaterialIDManager.GetMaterialID(IxmeRen.MaterialTypes.Boss);

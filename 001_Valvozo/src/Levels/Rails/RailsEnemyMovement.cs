@@ -10,9 +10,9 @@ namespace Valvozo.Levels.Rails
         private const float railSpeed = 30;
 
         /// <summary>
-        /// Moves the block down the corridor towards the player and to and fro across it, turning
-        /// every moveTime seconds: blocks made with upDown go up and down, the others left and
-        /// right. Pushes (fragments flying apart) die out within a fraction of a second.
+        /// Moves the block down the corridor towards the player; blocks made with upDown also go
+        /// up and down, turning every moveTime seconds. Other pushes (fragments flying apart) die
+        /// out within a fraction of a second.
         /// </summary>
         void Body_ForceCallback(Body body)
         {
@@ -23,13 +23,11 @@ namespace Valvozo.Levels.Rails
                 direction = -direction;
             }
             Vector3 velocity = body.Velocity;
-            Vector3 force = new Vector3(0, 0, -railSpeed - velocity.z) * (body.Mass * 5);
+            Vector3 force = new Vector3(0, 0, (-railSpeed - velocity.z) * 5);
             if (upDown)
                 // Carries its own weight while it goes up and down.
-                force.y = ((direction * amtImpulse - velocity.y) * 5 + CreationObject.Gravity) * body.Mass;
-            else
-                force.x = (direction * amtImpulse - velocity.x) * 5 * body.Mass;
-            body.AddForce(force);
+                force.y = (direction * amtImpulse - velocity.y) * 5 + CreationObject.Gravity;
+            body.AddForce(force * body.Mass);
         }
     }
 }

@@ -5,8 +5,8 @@ using IxmeRen;
 namespace Valvozo.Levels.ThreeEye
 {
     /// <summary>
-    /// The three-eyed boss: it turns to the player and every 2 seconds fires one laser from each
-    /// of its three eyes at the player.
+    /// The three-eyed boss: it turns to the player and every 2 seconds fires three side-by-side
+    /// lasers, one from each eye, towards the player.
     /// </summary>
     public class BossThreeEye : Boss
     {
@@ -20,7 +20,7 @@ namespace Valvozo.Levels.ThreeEye
         {
             shootTimer = -shootTime;
             for (int i = 0; i < maxLasers; i++)
-                lasers.Enqueue(new Laser(gameState, false, 4f, new ColourValue(0.2f, 1, 0.2f), 6, i * 10, 700, "LaserParticleBoss"));
+                lasers.Enqueue(new Laser(gameState, false, 4f, new ColourValue(0.2f, 1, 0.2f), 4, i * 10, 700, "LaserParticleBoss"));
             ExplosionType = ExplosionTypes.Large;
             gravity = 0;
             IsGravityEnabled = false;
@@ -45,11 +45,11 @@ namespace Valvozo.Levels.ThreeEye
                 // The eyes sit side by side across the top of the boss.
                 Vector3 side = Up.CrossProduct(Direction) * (Size.x / 3);
                 Vector3 eyes = Position + Up * (Size.y / 3);
+                Vector3 aim = (Player.Position - eyes).NormalisedCopy;
                 for (int eye = -1; eye <= 1; eye++)
                 {
-                    Vector3 from = eyes + side * eye;
                     Laser laser = lasers.Dequeue();
-                    laser.Fire(from, (Player.Position - from).NormalisedCopy);
+                    laser.Fire(eyes + side * eye, aim);
                     lasers.Enqueue(laser);
                 }
             }
