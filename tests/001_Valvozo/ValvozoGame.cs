@@ -123,6 +123,14 @@ sealed class ValvozoGame : IDisposable
         throw new MissingFieldException(o.GetType().Name, name);
     }
 
+    /// <summary>A new laser of the player's or a boss's, fired slowly upwards from the given point.</summary>
+    public static Laser Shoot(GameStateValvozo state, bool byPlayer, float damage, Mogre.Vector3 at)
+    {
+        Laser laser = new Laser(state, byPlayer, 3, new Mogre.ColourValue(1, 1, 1), damage, 0, 100, byPlayer ? "PlayerLaser" : "LaserParticleBarf");
+        laser.Fire(at, Mogre.Vector3.UNIT_Y);
+        return laser;
+    }
+
     /// <summary>Starts level 1 to 7 as a click on its menu tile does, once the menu shows its tiles.</summary>
     public void StartLevel(int number)
     {

@@ -7,13 +7,6 @@ using Xunit;
 [Collection("Mogre")]
 public class ValvozoRuleTests
 {
-    static Laser Shoot(GameStateValvozo state, bool byPlayer, float damage, Vector3 at)
-    {
-        Laser laser = new Laser(state, byPlayer, 3, new ColourValue(1, 1, 1), damage, 0, 100, byPlayer ? "PlayerLaser" : "LaserParticleBarf");
-        laser.Fire(at, Vector3.UNIT_Y);
-        return laser;
-    }
-
     /// <summary>The material pairs of level 1: lasers hurt the other side and pass through their own.</summary>
     [Fact]
     public void LasersHurtTheOtherSideOnlyAndAreUsedUp()
@@ -25,15 +18,15 @@ public class ValvozoRuleTests
             Boss boss = (Boss)state.CurrentLevel.Bosses.Single();
             PlayerValvozo player = state.Player;
 
-            Laser own = Shoot(state, true, 4, player.Position);
-            Laser bossOwn = Shoot(state, false, 10, boss.Position);
+            Laser own = ValvozoGame.Shoot(state, true, 4, player.Position);
+            Laser bossOwn = ValvozoGame.Shoot(state, false, 10, boss.Position);
             game.Frame();
             Assert.Equal(40, player.Health);
             Assert.Equal(100, boss.Health);
             Assert.True(own.Active && bossOwn.Active);
 
-            Laser atBoss = Shoot(state, true, 4, boss.Position);
-            Laser atPlayer = Shoot(state, false, 10, player.Position);
+            Laser atBoss = ValvozoGame.Shoot(state, true, 4, boss.Position);
+            Laser atPlayer = ValvozoGame.Shoot(state, false, 10, player.Position);
             game.Frame();
             Assert.Equal(96, boss.Health);
             Assert.Equal(30, player.Health);
