@@ -1,6 +1,5 @@
-// Plain stand-in for SdlDotNet's audio so the project's code runs here: nothing is played; a
-// sound keeps its volume and whether it is playing, and data of no sound format fails as
-// loading does in SDL (SdlException).
+// Plain stand-in for SdlDotNet's audio so the project's code runs here: nothing is played;
+// data of no sound format fails as loading does in SDL (SdlException).
 using System;
 using System.Text;
 using SdlDotNet.Core;
@@ -20,12 +19,6 @@ namespace SdlDotNet.Audio
 {
     public class Sound
     {
-        /// <summary>SDL's full volume.</summary>
-        private const int MaxVolume = 128;
-
-        private int volume = MaxVolume;
-        private bool playing;
-
         /// <summary>Loads a sound from the bytes of a WAV, Ogg Vorbis or MP3 file.</summary>
         public Sound(byte[] data)
         {
@@ -44,33 +37,20 @@ namespace SdlDotNet.Audio
             return data.Length > 1 && data[0] == 0xFF && (data[1] & 0xE0) == 0xE0;
         }
 
-        /// <summary>0 (silent) to 128 (full); values past either end are held to it.</summary>
-        public int Volume
-        {
-            get { return volume; }
-            set { volume = Math.Max(0, Math.Min(MaxVolume, value)); }
-        }
-
-        /// <summary>Started and not closed since; nothing plays here, so a sound never runs out.</summary>
-        public bool Playing
-        {
-            get { return playing; }
-        }
+        /// <summary>0 (silent) to 128 (full).</summary>
+        public int Volume { get; set; }
 
         public void Play()
         {
-            playing = true;
         }
 
         /// <summary>Plays once, or over and over until closed.</summary>
         public void Play(bool loop)
         {
-            playing = true;
         }
 
         public void Close()
         {
-            playing = false;
         }
     }
 }
