@@ -1,5 +1,3 @@
-using System;
-
 namespace LanvoRio.Media.Input
 {
 	/// <summary>
@@ -9,8 +7,6 @@ namespace LanvoRio.Media.Input
 	/// </summary>
 	public class VirtualButton
 	{
-		private readonly string m_name;
-
 		// Number of bound keys held down now, and whether one went down since the last frame.
 		private int m_heldCount;
 		private bool m_pressedSinceLastFrame;
@@ -20,7 +16,6 @@ namespace LanvoRio.Media.Input
 
 		public VirtualButton( string name )
 		{
-			m_name = name;
 		}
 
 		/// <summary>Held down during the last frame.</summary>

@@ -27,30 +27,14 @@ namespace LanvoRio.Media.MogreForms
 		private SceneManager m_sceneManager;
 		private Camera m_camera;
 
-		private uint m_bitPerPixel = 32;
-		private bool m_fullScreen;
-		private Image m_splashImage;
-
 		public event SceneEventHandler SceneCreating;
 
-		public uint BitPerPixel
-		{
-			get { return m_bitPerPixel; }
-			set { m_bitPerPixel = value; }
-		}
+		public uint BitPerPixel { get; set; }
 
-		public bool FullScreen
-		{
-			get { return m_fullScreen; }
-			set { m_fullScreen = value; }
-		}
+		public bool FullScreen { get; set; }
 
 		/// <summary>Shown in the form while Ogre is set up.</summary>
-		public Image SplashImage
-		{
-			get { return m_splashImage; }
-			set { m_splashImage = value; }
-		}
+		public Image SplashImage { get; set; }
 
 		public Root Root
 		{
@@ -80,7 +64,7 @@ namespace LanvoRio.Media.MogreForms
 		/// <summary>Sets Ogre up and runs the render loop; returns when it ends and the form is closed.</summary>
 		public void Go()
 		{
-			this.BackgroundImage = m_splashImage;
+			this.BackgroundImage = SplashImage;
 			this.BackgroundImageLayout = ImageLayout.Center;
 			this.Show();
 			Application.DoEvents();
@@ -91,16 +75,16 @@ namespace LanvoRio.Media.MogreForms
 				SetupResources();
 
 				RenderSystem renderSystem = m_root.GetAvailableRenderers()[0];
-				renderSystem.SetConfigOption( "Full Screen", m_fullScreen ? "Yes" : "No" );
+				renderSystem.SetConfigOption( "Full Screen", FullScreen ? "Yes" : "No" );
 				renderSystem.SetConfigOption( "Video Mode",
-					string.Format( "{0} x {1} @ {2}-bit colour", this.ClientSize.Width, this.ClientSize.Height, m_bitPerPixel ) );
+					string.Format( "{0} x {1} @ {2}-bit colour", this.ClientSize.Width, this.ClientSize.Height, BitPerPixel ) );
 				m_root.RenderSystem = renderSystem;
 				m_root.Initialise( false );
 
 				NameValuePairList misc = new NameValuePairList();
 				misc["externalWindowHandle"] = this.Handle.ToString();
 				m_renderWindow = m_root.CreateRenderWindow( "MogreForm.RenderWindow",
-					(uint)this.ClientSize.Width, (uint)this.ClientSize.Height, m_fullScreen, misc );
+					(uint)this.ClientSize.Width, (uint)this.ClientSize.Height, FullScreen, misc );
 
 				m_sceneManager = m_root.CreateSceneManager( SceneType.ST_GENERIC, "MogreForm.SceneManager" );
 				m_camera = m_sceneManager.CreateCamera( "MogreForm.Camera" );

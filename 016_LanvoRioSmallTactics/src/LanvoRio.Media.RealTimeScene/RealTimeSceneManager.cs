@@ -197,7 +197,7 @@ namespace LanvoRio.Media.RealTimeScene
 				foreach( KeyValuePair<string, object> pair in sceneParams )
 				{
 					object value = pair.Value;
-					if( value is int || value is long || value is short || value is float || value is decimal )
+					if( value is int )
 						value = Convert.ToDouble( value );
 					s_sceneParams[pair.Key] = value;
 				}

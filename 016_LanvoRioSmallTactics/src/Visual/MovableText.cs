@@ -10,27 +10,19 @@ namespace LanvoRio.SmallTactics.Visual
 	{
 		public enum HorizontalAlignment
 		{
-			H_LEFT,
-			H_CENTER
+			H_LEFT
 		}
 
 		public enum VerticalAlignment
 		{
-			V_BELOW,
-			V_ABOVE,
-			V_CENTER
+			V_ABOVE
 		}
-
-		private HorizontalAlignment m_horizontalAlignment = HorizontalAlignment.H_LEFT;
-		private VerticalAlignment m_verticalAlignment = VerticalAlignment.V_BELOW;
 
 		public MovableText( string name, string caption, string fontName )
 			: base( name )
 		{
 			Caption = caption;
 			FontName = fontName;
-			CharacterHeight = 1;
-			Color = new ColourValue( 1f, 1f, 1f );
 		}
 
 		public override string MovableType
@@ -51,8 +43,6 @@ namespace LanvoRio.SmallTactics.Visual
 
 		public void SetTextAlignment( HorizontalAlignment horizontalAlignment, VerticalAlignment verticalAlignment )
 		{
-			m_horizontalAlignment = horizontalAlignment;
-			m_verticalAlignment = verticalAlignment;
 		}
 	}
 }
