@@ -8,19 +8,9 @@ using MOIS;
 
 namespace MQuickGUI
 {
-    /// <summary>The mouse at the time of an event, in pixels.</summary>
+    /// <summary>A mouse event on a widget; the handlers take the widget from the sender.</summary>
     public class MouseEventArgs : EventArgs
     {
-        public Vector2 position;
-        public MouseButtonID button;
-        public Widget widget;
-
-        internal MouseEventArgs(Widget widget, Vector2 position, MouseButtonID button)
-        {
-            this.widget = widget;
-            this.position = position;
-            this.button = button;
-        }
     }
 
     /// <summary>A named rectangle (relative to the GUI's size) that can be shown or hidden.</summary>
@@ -119,19 +109,12 @@ namespace MQuickGUI
         }
     }
 
-    /// <summary>The GUI's cursor (drawn at the injected mouse position).</summary>
+    /// <summary>The GUI's cursor; nothing is drawn, so hiding it changes nothing.</summary>
     public class MouseCursor
     {
-        internal MouseCursor()
-        {
-            Visible = true;
-        }
+        internal MouseCursor() { }
 
-        public bool Visible { get; private set; }
-
-        public void show() { Visible = true; }
-
-        public void hide() { Visible = false; }
+        public void hide() { }
     }
 
     /// <summary>
@@ -193,7 +176,7 @@ namespace MQuickGUI
         public void injectMouseButtonDown(MouseButtonID button)
         {
             if (mWidgetUnderMouse != null)
-                mWidgetUnderMouse.FireMouseButtonDown(new MouseEventArgs(mWidgetUnderMouse, mMousePosition, button));
+                mWidgetUnderMouse.FireMouseButtonDown(new MouseEventArgs());
         }
 
         /// <summary>Nothing here acts on a release.</summary>
@@ -212,8 +195,8 @@ namespace MQuickGUI
             if (under == mWidgetUnderMouse) return;
             Widget left = mWidgetUnderMouse;
             mWidgetUnderMouse = under;
-            if (left != null) left.FireMouseLeaves(new MouseEventArgs(left, mMousePosition, MouseButtonID.MB_Left));
-            if (under != null) under.FireMouseEnter(new MouseEventArgs(under, mMousePosition, MouseButtonID.MB_Left));
+            if (left != null) left.FireMouseLeaves(new MouseEventArgs());
+            if (under != null) under.FireMouseEnter(new MouseEventArgs());
         }
     }
 }
