@@ -3,7 +3,6 @@
 // comes from its file's own header; a channel's position runs on with real time, scaled by its
 // frequency over the sound's base frequency, and stops at the end unless the sound loops.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -186,8 +185,6 @@ namespace FMOD
         private bool paused;
         private bool ended;
         private float frequency;
-        private float volume = 1;
-        private int priority = 128;
         /// <summary>Position in samples of the sound, as of the timestamp below.</summary>
         private double position;
         private long timestamp = Stopwatch.GetTimestamp();
@@ -253,21 +250,16 @@ namespace FMOD
             return RESULT.OK;
         }
 
-        /// <summary>0 (silent) to 1 (full); values past either end are held to it.</summary>
+        /// <summary>Nothing is heard, so the volume changes nothing.</summary>
         public RESULT setVolume(float volume)
         {
-            if (!Advance())
-                return RESULT.ERR_INVALID_HANDLE;
-            this.volume = Math.Max(0, Math.Min(1, volume));
-            return RESULT.OK;
+            return Advance() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
+        /// <summary>Channels are never stolen here, so the priority changes nothing.</summary>
         public RESULT setPriority(int priority)
         {
-            if (!Advance())
-                return RESULT.ERR_INVALID_HANDLE;
-            this.priority = priority;
-            return RESULT.OK;
+            return Advance() ? RESULT.OK : RESULT.ERR_INVALID_HANDLE;
         }
 
         public RESULT stop()
@@ -307,17 +299,12 @@ namespace FMOD
     {
     }
 
-    /// <summary>An effect unit; it holds its parameters and changes no sound here.</summary>
+    /// <summary>An effect unit; it changes no sound here.</summary>
     public class DSP
     {
-        private readonly Dictionary<int, float> parameters = new Dictionary<int, float>();
-
         public RESULT setParameter(int index, float value)
         {
-            if (index < 0)
-                return RESULT.ERR_INVALID_PARAM;
-            parameters[index] = value;
-            return RESULT.OK;
+            return index < 0 ? RESULT.ERR_INVALID_PARAM : RESULT.OK;
         }
     }
 }
