@@ -9,9 +9,7 @@ namespace WeifenLuo.WinFormsUI
         private DockPanel m_DockPanel;
         private DockState m_DockState;
         private bool m_IsHidden = true;
-        private bool m_HideOnClose;
         private string m_TabText;
-        private DockAreas m_DockableAreas = DockAreas.Float | DockAreas.DockLeft | DockAreas.DockRight | DockAreas.Document;
 
         public DockContent()
         {
@@ -32,11 +30,7 @@ namespace WeifenLuo.WinFormsUI
         /// <summary>
         /// Kept as set: nothing in this stand-in closes a content (there is no close button).
         /// </summary>
-        public bool HideOnClose
-        {
-            get { return m_HideOnClose; }
-            set { m_HideOnClose = value; }
-        }
+        public bool HideOnClose { get; set; }
 
         /// <summary>
         /// Text of the content's tab; the form's Text until one is set.
@@ -47,11 +41,10 @@ namespace WeifenLuo.WinFormsUI
             set { m_TabText = value; }
         }
 
-        public DockAreas DockableAreas
-        {
-            get { return m_DockableAreas; }
-            set { m_DockableAreas = value; }
-        }
+        /// <summary>
+        /// Kept as set: a content stays where it is shown (no drag docking).
+        /// </summary>
+        public DockAreas DockableAreas { get; set; }
 
         public void Show(DockPanel dockPanel, DockState dockState)
         {

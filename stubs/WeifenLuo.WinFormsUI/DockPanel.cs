@@ -22,11 +22,7 @@ namespace WeifenLuo.WinFormsUI
         // Every content docked here (hidden ones too), in the order it came; SaveAsXml writes this list.
         private List<DockContent> m_Contents = new List<DockContent>();
         private DockContent m_ActiveAutoHideContent;
-        private DocumentStyles m_DocumentStyle = DocumentStyles.DockingWindow;
-        private double m_DockBottomPortion = 0.25;
-        private double m_DockLeftPortion = 0.25;
         private double m_DockRightPortion = 0.25;
-        private double m_DockTopPortion = 0.25;
 
         public DockPanel()
         {
@@ -47,23 +43,13 @@ namespace WeifenLuo.WinFormsUI
             Controls.Add(m_AutoHideStrip);
         }
 
-        public DocumentStyles DocumentStyle
-        {
-            get { return m_DocumentStyle; }
-            set { m_DocumentStyle = value; }
-        }
-
-        public double DockBottomPortion
-        {
-            get { return m_DockBottomPortion; }
-            set { m_DockBottomPortion = value; }
-        }
-
-        public double DockLeftPortion
-        {
-            get { return m_DockLeftPortion; }
-            set { m_DockLeftPortion = value; }
-        }
+        /// <summary>
+        /// Kept as set: documents are always tabs, and only the right edge docks here.
+        /// </summary>
+        public DocumentStyles DocumentStyle { get; set; }
+        public double DockBottomPortion { get; set; }
+        public double DockLeftPortion { get; set; }
+        public double DockTopPortion { get; set; }
 
         /// <summary>
         /// Width of a slid-out right auto-hide content, as a share of the panel's width.
@@ -72,12 +58,6 @@ namespace WeifenLuo.WinFormsUI
         {
             get { return m_DockRightPortion; }
             set { m_DockRightPortion = value; }
-        }
-
-        public double DockTopPortion
-        {
-            get { return m_DockTopPortion; }
-            set { m_DockTopPortion = value; }
         }
 
         /// <summary>
