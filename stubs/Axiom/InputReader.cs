@@ -21,7 +21,6 @@ namespace Axiom.Input
     [Flags]
     public enum ModifierKeys
     {
-        None = 0,
         Shift = 1,
         Control = 2,
         Alt = 4
