@@ -32,11 +32,6 @@ namespace IxmeRen
         {
             return EqualityComparer<T1>.Default.GetHashCode(First) * 31 + EqualityComparer<T2>.Default.GetHashCode(Second);
         }
-
-        public override string ToString()
-        {
-            return "{" + First + ", " + Second + "}";
-        }
     }
 
     /// <summary>
@@ -44,10 +39,6 @@ namespace IxmeRen
     /// </summary>
     public class CEPair<T> : CEPair<T, T>
     {
-        public CEPair()
-        {
-        }
-
         public CEPair(T first, T second)
             : base(first, second)
         {
