@@ -10,7 +10,6 @@ namespace LEXIView
     public class LightsForm : DockContent
     {
         private MainForm m_MainForm;
-        private Mogre.Root m_OgreRoot;
         private CheckBox m_CameraLightCheckBox;
 
         public LightsForm(MainForm mainForm)
@@ -25,11 +24,7 @@ namespace LEXIView
         /// </summary>
         public Mogre.Root OgreRoot
         {
-            set
-            {
-                m_OgreRoot = value;
-                m_CameraLightCheckBox.Enabled = m_OgreRoot != null;
-            }
+            set { m_CameraLightCheckBox.Enabled = value != null; }
         }
 
         private void CameraLightCheckBox_OnCheckedChanged(object sender, EventArgs e)
