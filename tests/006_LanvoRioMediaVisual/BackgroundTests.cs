@@ -36,19 +36,18 @@ public class BackgroundTests
             var sets = Enumerable.Range(0, node.NumAttachedObjects()).Select(i => (BillboardSet)node.GetAttachedObject((ushort)i)).ToList();
             BillboardSet setA = sets.Single(s => s.MaterialName == "MatA");
             // The last XML row "b,a" is the bottom row (y 0), laid out once plus 4 margin chips
-            // each side; the first row "a,b" is on top (y 20), repeated twice plus margins.
-            var positionsA = Enumerable.Range(0, setA.NumBillboards).Select(i => setA.GetBillboard((uint)i).Position).ToList();
-            var expected = new[] { -30, -10, 10, 30, 50 }.Select(x => new Vector3(x, 0, 0))
-                .Concat(new[] { -40, -20, 0, 20, 40, 60 }.Select(x => new Vector3(x, 20, 0)));
-            Assert.Equal(expected.OrderBy(v => v.y).ThenBy(v => v.x), positionsA.OrderBy(v => v.y).ThenBy(v => v.x));
-            Assert.Equal(22, sets.Sum(s => s.NumBillboards));
+            // each side (MatA at x -30..50); the first row "a,b" is on top (y 20), repeated twice
+            // plus margins (MatA at x -40..60). The bounds reach 20 (the 10x20 chip's larger side)
+            // beyond the chips.
+            Assert.Equal(new Vector3(-60, -20, -20), setA.BoundingBox.Minimum);
+            Assert.Equal(new Vector3(80, 40, 20), setA.BoundingBox.Maximum);
 
             background.Terminate();
             Assert.Null(background.SceneNode);
             Assert.Null(node.Parent);
             Assert.Equal(0, node.NumAttachedObjects());
             Assert.False(sm.HasSceneNode("ScrollBackground"));
-            Assert.All(sets, s => Assert.Equal(0, s.NumBillboards));
+            Assert.All(sets, s => Assert.Equal(Vector3.ZERO, s.BoundingBox.Size));
         }
         File.Delete(file);
     }

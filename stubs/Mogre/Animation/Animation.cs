@@ -67,9 +67,9 @@ namespace Mogre
             get { foreach (NodeAnimationTrack t in mNodeTracks.Values) if (t.AssociatedNode != null) yield return t.AssociatedNode; }
         }
 
-        /// <summary>Applies every node track at the time with the weight.</summary>
         internal IEnumerable<NodeAnimationTrack> NodeTracks { get { return mNodeTracks.Values; } }
 
+        /// <summary>Applies every node track at the time with the weight.</summary>
         internal void Apply(float timePos, float weight = 1f)
         {
             foreach (NodeAnimationTrack t in mNodeTracks.Values) t.Apply(timePos, weight);

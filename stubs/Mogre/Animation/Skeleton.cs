@@ -108,7 +108,7 @@ namespace Mogre
 
         internal static SkeletonManager Singleton { get { return sSingleton ?? new SkeletonManager(); } }
 
-        internal new SkeletonPtr GetByName(string name) { return (SkeletonPtr)Find(name); }
+        internal SkeletonPtr GetByName(string name) { return (SkeletonPtr)Find(name); }
 
         internal SkeletonPtr Load(string name, string group)
         {

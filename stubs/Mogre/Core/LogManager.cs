@@ -10,9 +10,9 @@ namespace Mogre
         private static LogManager sSingleton;
         private readonly string mPath;
 
-        internal LogManager(string logFileName = "Ogre.log")
+        internal LogManager()
         {
-            mPath = logFileName;
+            mPath = "Ogre.log";
             sSingleton = this;
         }
 

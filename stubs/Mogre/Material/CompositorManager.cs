@@ -18,14 +18,12 @@ namespace Mogre
     /// <summary>A compositor added to a viewport's chain; it only holds whether it is enabled.</summary>
     public class CompositorInstance : Implementation.Wrapper
     {
-        internal CompositorInstance(Compositor compositor, Viewport viewport)
+        internal CompositorInstance(Compositor compositor)
         {
             Compositor = compositor;
-            Viewport = viewport;
         }
 
         internal Compositor Compositor { get; private set; }
-        internal Viewport Viewport { get; private set; }
         internal bool Enabled { get; set; }
     }
 
@@ -39,7 +37,7 @@ namespace Mogre
 
         public static CompositorManager Singleton { get { return sSingleton ?? new CompositorManager(); } }
 
-        internal new CompositorPtr GetByName(string name) { return (CompositorPtr)Find(name); }
+        internal CompositorPtr GetByName(string name) { return (CompositorPtr)Find(name); }
 
         internal CompositorPtr Create(string name, string group) { return Register(new CompositorPtr(name, group)); }
 
@@ -56,7 +54,7 @@ namespace Mogre
             Compositor comp = GetByName(compositor);
             if (comp == null) return null;
             List<CompositorInstance> chain = Chain(vp);
-            CompositorInstance inst = new CompositorInstance(comp, vp);
+            CompositorInstance inst = new CompositorInstance(comp);
             if (addPosition < 0 || addPosition > chain.Count) chain.Add(inst);
             else chain.Insert(addPosition, inst);
             return inst;

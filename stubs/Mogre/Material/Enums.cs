@@ -31,7 +31,4 @@ namespace Mogre
 
     public enum FilterOptions { FO_NONE, FO_POINT, FO_LINEAR, FO_ANISOTROPIC }
 
-    internal enum GpuProgramType { GPT_VERTEX_PROGRAM, GPT_FRAGMENT_PROGRAM }
-
-    internal enum FontType { FT_TRUETYPE = 1, FT_IMAGE = 2 }
 }

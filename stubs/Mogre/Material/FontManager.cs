@@ -1,26 +1,13 @@
 // Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
 namespace Mogre
 {
-    /// <summary>A font as declared by a .fontdef script; glyph aspect ratios as set (1 when not set).</summary>
+    /// <summary>A font as declared by a .fontdef script; its glyphs are not read.</summary>
     public class Font : ResourcePtr
     {
-        private readonly System.Collections.Generic.Dictionary<uint, float> mAspect = new System.Collections.Generic.Dictionary<uint, float>();
+        internal Font(string name, string group) : base(name, group) { }
 
-        internal Font(string name, string group) : base(name, group)
-        {
-            Source = "";
-        }
-
-        internal FontType Type { get; set; }
-        internal string Source { get; set; }
-        internal float TrueTypeSize { get; set; }
-        internal uint TrueTypeResolution { get; set; }
-
-        public float GetGlyphAspectRatio(uint id)
-        {
-            float r;
-            return mAspect.TryGetValue(id, out r) ? r : 1f;
-        }
+        /// <summary>1, as Ogre gives for a glyph the font does not define (no glyph is defined here).</summary>
+        public float GetGlyphAspectRatio(uint id) { return 1f; }
     }
 
     /// <summary>The handle callers hold on a font (the font itself here).</summary>
@@ -40,7 +27,7 @@ namespace Mogre
 
         public static FontManager Singleton { get { return sSingleton ?? new FontManager(); } }
 
-        public new FontPtr GetByName(string name) { return (FontPtr)Find(name); }
+        public FontPtr GetByName(string name) { return (FontPtr)Find(name); }
 
         internal FontPtr Create(string name, string group)
         {

@@ -10,9 +10,6 @@ namespace Mogre
         }
 
         public string SyntaxCode { get; set; }
-        internal string Language { get; set; }
-        internal GpuProgramType Type { get; set; }
-        internal string SourceFile { get; set; }
     }
 
     /// <summary>The handle callers hold on a GPU program (the program itself here).</summary>
@@ -30,14 +27,11 @@ namespace Mogre
 
         public static GpuProgramManager Singleton { get { return sSingleton ?? new GpuProgramManager(); } }
 
-        public new GpuProgramPtr GetByName(string name) { return (GpuProgramPtr)Find(name); }
+        public GpuProgramPtr GetByName(string name) { return (GpuProgramPtr)Find(name); }
 
-        internal GpuProgramPtr Declare(string name, string group, string language, GpuProgramType type)
+        internal GpuProgramPtr Declare(string name, string group)
         {
-            GpuProgramPtr p = new GpuProgramPtr(name, group);
-            p.Language = language;
-            p.Type = type;
-            return Register(p);
+            return Register(new GpuProgramPtr(name, group));
         }
     }
 }

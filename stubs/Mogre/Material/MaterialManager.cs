@@ -20,7 +20,7 @@ namespace Mogre
 
         public static MaterialManager Singleton { get { return sSingleton ?? new MaterialManager(); } }
 
-        public new MaterialPtr GetByName(string name) { return (MaterialPtr)Find(name); }
+        public MaterialPtr GetByName(string name) { return (MaterialPtr)Find(name); }
 
         /// <summary>The name, when a material has it; else the Ogre error "Could not find material".</summary>
         internal string RequireName(string name, string source)
@@ -36,15 +36,6 @@ namespace Mogre
             MaterialPtr mat = new MaterialPtr(name, group);
             mat.CreateTechnique().CreatePass();
             return Register(mat);
-        }
-
-        internal MaterialPtr Load(string name, string group)
-        {
-            MaterialPtr mat = GetByName(name);
-            if (mat == null)
-                throw OgreException.Raise(OgreException.ExceptionCodes.ERR_ITEM_NOT_FOUND, "Cannot locate material " + name, "MaterialManager::load");
-            mat.Load();
-            return mat;
         }
 
         /// <summary>Reads a .material script (a stream of a resource file) into this manager.</summary>
@@ -71,13 +62,6 @@ namespace Mogre
             mMin = minFilter;
             mMag = magFilter;
             mMip = mipFilter;
-        }
-
-        public void SetDefaultTextureFiltering(FilterType ftype, FilterOptions opts)
-        {
-            if (ftype == FilterType.FT_MIN) mMin = opts;
-            else if (ftype == FilterType.FT_MAG) mMag = opts;
-            else mMip = opts;
         }
 
         public FilterOptions GetDefaultTextureFiltering(FilterType ftype)

@@ -13,18 +13,14 @@ namespace Mogre
 
         private List<TextureUnitState> mUnits = new List<TextureUnitState>();
 
-        internal Pass(Technique parent, ushort index)
+        internal Pass(Technique parent)
         {
             Parent = parent;
-            Index = index;
-            Name = index.ToString();
             Ambient = ColourValue.White;
             Diffuse = ColourValue.White;
-            Specular = ColourValue.Black;
             SelfIllumination = ColourValue.Black;
             LightingEnabled = true;
             DepthCheckEnabled = true;
-            DepthWriteEnabled = true;
             SourceBlendFactor = SceneBlendFactor.SBF_ONE;
             DestBlendFactor = SceneBlendFactor.SBF_ZERO;
             VertexProgramName = "";
@@ -32,17 +28,12 @@ namespace Mogre
         }
 
         internal Technique Parent { get; private set; }
-        internal ushort Index { get; private set; }
-        internal string Name { get; set; }
 
         internal ColourValue Ambient { get; set; }
         internal ColourValue Diffuse { get; set; }
-        internal ColourValue Specular { get; set; }
         internal ColourValue SelfIllumination { get; set; }
-        internal float Shininess { get; set; }
         public bool LightingEnabled { get; set; }
         public bool DepthCheckEnabled { get; set; }
-        internal bool DepthWriteEnabled { get; set; }
         internal SceneBlendFactor SourceBlendFactor { get; private set; }
         internal SceneBlendFactor DestBlendFactor { get; private set; }
 
@@ -91,7 +82,6 @@ namespace Mogre
         {
             TextureUnitState t = CreateTextureUnitState();
             t.SetTextureName(textureName);
-            t.TextureCoordSet = texCoordSet;
             return t;
         }
 

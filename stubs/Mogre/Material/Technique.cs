@@ -16,21 +16,16 @@ namespace Mogre
         internal Technique(Material parent)
         {
             Parent = parent;
-            Name = "";
-            SchemeName = "Default";
         }
 
         internal Material Parent { get; private set; }
-        internal string Name { get; set; }
-        internal string SchemeName { get; set; }
-        internal ushort LodIndex { get; set; }
 
         /// <summary>Every technique is taken as supported: there is no hardware to check against.</summary>
         public bool IsSupported { get { return true; } }
 
         internal Pass CreatePass()
         {
-            Pass p = new Pass(this, (ushort)mPasses.Count);
+            Pass p = new Pass(this);
             mPasses.Add(p);
             return p;
         }
@@ -49,9 +44,6 @@ namespace Mogre
         internal Technique Clone(Material parent)
         {
             Technique t = new Technique(parent);
-            t.Name = Name;
-            t.SchemeName = SchemeName;
-            t.LodIndex = LodIndex;
             foreach (Pass p in mPasses) t.mPasses.Add(p.Clone(t));
             return t;
         }

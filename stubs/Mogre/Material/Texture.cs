@@ -10,9 +10,6 @@ namespace Mogre
 
         public uint Width { get; internal set; }
         public uint Height { get; internal set; }
-        internal uint Depth { get; set; } = 1;
-        internal TextureType TextureType { get; set; }
-        internal int NumMipmaps { get; set; }
         internal override uint Size { get { return Width * Height * 4; } }
 
         /// <summary>Reads the image's width and height (formats System.Drawing knows).</summary>

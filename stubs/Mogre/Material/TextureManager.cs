@@ -16,10 +16,9 @@ namespace Mogre
 
         public int DefaultNumMipmaps { get; set; }
 
-        internal new TexturePtr GetByName(string name) { return (TexturePtr)Find(name); }
+        internal TexturePtr GetByName(string name) { return (TexturePtr)Find(name); }
 
         internal TexturePtr Load(string name, string group) { return Load(name, group, TextureType.TEX_TYPE_2D, DefaultNumMipmaps); }
-        internal TexturePtr Load(string name, string group, TextureType texType) { return Load(name, group, texType, DefaultNumMipmaps); }
 
         public TexturePtr Load(string name, string group, TextureType texType, int numMipmaps, float gamma = 1f)
         {
@@ -30,8 +29,6 @@ namespace Mogre
                 tex = new TexturePtr(name, group);
                 tex.ReadSize(stream.Stream);
             }
-            tex.TextureType = texType;
-            tex.NumMipmaps = numMipmaps;
             Register(tex).Load();
             return tex;
         }

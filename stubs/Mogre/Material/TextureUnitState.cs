@@ -11,15 +11,12 @@ namespace Mogre
         internal TextureUnitState(Pass parent)
         {
             Parent = parent;
-            Name = "";
             TextureType = TextureType.TEX_TYPE_2D;
         }
 
         internal Pass Parent { get; private set; }
-        internal string Name { get; set; }
         internal TextureType TextureType { get; private set; }
         public bool IsCubic { get; private set; }
-        internal uint TextureCoordSet { get; set; }
         public float AnimationDuration { get; private set; }
 
         public string TextureName { get { return mFrames.Count > 0 ? mFrames[0] : ""; } }

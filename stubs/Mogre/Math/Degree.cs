@@ -8,7 +8,6 @@ namespace Mogre
 
         public Degree(float d) { mDeg = d; }
 
-        internal float ValueDegrees { get { return mDeg; } }
         public float ValueRadians { get { return mDeg * Math.fDeg2Rad; } }
 
         public static implicit operator Degree(float d) { return new Degree(d); }

@@ -9,12 +9,9 @@ namespace Mogre
         internal const float fRad2Deg = 180f / PI;
 
         public static float Abs(float f) { return System.Math.Abs(f); }
-        public static Radian Abs(Radian r) { return new Radian(System.Math.Abs(r.ValueRadians)); }
-        public static Degree Abs(Degree d) { return new Degree(System.Math.Abs(d.ValueDegrees)); }
         public static float Sin(Radian r) { return (float)System.Math.Sin(r.ValueRadians); }
         public static float Cos(Radian r) { return (float)System.Math.Cos(r.ValueRadians); }
         public static Radian ATan2(float y, float x) { return new Radian((float)System.Math.Atan2(y, x)); }
         public static float Sqrt(float f) { return (float)System.Math.Sqrt(f); }
-        internal static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
     }
 }

@@ -27,7 +27,6 @@ namespace Mogre
         internal Pair<bool, float> Intersects(AxisAlignedBox box)
         {
             if (box.IsNull) return new Pair<bool, float>(false, 0f);
-            if (box.IsInfinite) return new Pair<bool, float>(true, 0f);
             float tMin = 0f, tMax = float.PositiveInfinity;
             Vector3 min = box.Minimum, max = box.Maximum;
             for (int i = 0; i < 3; i++)

@@ -8,7 +8,6 @@ namespace Mogre
         public float x, y, z;
 
         public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-        public Vector3(float scalar) { x = y = z = scalar; }
 
         public static readonly Vector3 ZERO = new Vector3(0, 0, 0);
         public static readonly Vector3 UNIT_X = new Vector3(1, 0, 0);

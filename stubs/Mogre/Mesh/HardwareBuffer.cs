@@ -16,22 +16,15 @@ namespace Mogre
 
         internal uint SizeInBytes { get { return (uint)mData.Length; } }
 
-        public void* Lock(LockOptions options) { return Lock(0, SizeInBytes, options); }
-
-        internal void* Lock(uint offset, uint length, LockOptions options)
+        public void* Lock(LockOptions options)
         {
             if (!mPin.IsAllocated) mPin = GCHandle.Alloc(mData, GCHandleType.Pinned);
-            return (byte*)mPin.AddrOfPinnedObject() + offset;
+            return (void*)mPin.AddrOfPinnedObject();
         }
 
         public void Unlock()
         {
             if (mPin.IsAllocated) mPin.Free();
-        }
-
-        internal void ReadData(uint offset, uint length, void* pDest)
-        {
-            Marshal.Copy(mData, (int)offset, (IntPtr)pDest, (int)length);
         }
 
         public void WriteData(uint offset, uint length, void* pSource, bool discardWholeBuffer = false)

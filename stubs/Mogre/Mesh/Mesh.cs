@@ -31,7 +31,7 @@ namespace Mogre
 
         public AxisAlignedBox Bounds { get { return mBounds; } }
 
-        internal void _setBounds(AxisAlignedBox bounds, bool pad = true)
+        internal void _setBounds(AxisAlignedBox bounds)
         {
             mBounds = new AxisAlignedBox(bounds);
         }
@@ -119,7 +119,5 @@ namespace Mogre
     public class MeshPtr : Mesh
     {
         internal MeshPtr(string name, string group) : base(name, group) { }
-
-        internal Mesh Target { get { return this; } }
     }
 }

@@ -10,7 +10,7 @@ namespace Mogre
 
         public static MeshManager Singleton { get { return sSingleton ?? new MeshManager(); } }
 
-        public new MeshPtr GetByName(string name) { return (MeshPtr)Find(name); }
+        public MeshPtr GetByName(string name) { return (MeshPtr)Find(name); }
 
         /// <summary>The mesh of that name, read from its file in the group when not loaded yet.</summary>
         public MeshPtr Load(string filename, string groupName)

@@ -243,16 +243,12 @@ namespace Mogre
         private void ReadPose(Mesh mesh)
         {
             string name = mReader.ReadString();
-            Pose pose = mesh.CreatePose(mReader.ReadUShort(), name);
+            mesh.CreatePose(mReader.ReadUShort(), name);
             if (mPoseNormals) mReader.ReadBool(); // normals follow each vertex offset
             ushort id;
             long end;
-            while (mReader.NextChunk(out id, out end, M_POSE_VERTEX))
-            {
-                uint index = mReader.ReadUInt();
-                pose.AddVertex(index, mReader.ReadVector3());
-                mReader.Skip(end);
-            }
+            // The vertex offsets are not kept; nothing is drawn.
+            while (mReader.NextChunk(out id, out end, M_POSE_VERTEX)) mReader.Skip(end);
         }
 
         private void ReadAnimation(Mesh mesh)

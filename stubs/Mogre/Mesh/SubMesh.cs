@@ -26,11 +26,9 @@ namespace Mogre
         }
     }
 
-    /// <summary>A pose: vertex offsets of one target (0 = shared geometry, else sub-mesh index + 1).</summary>
+    /// <summary>A pose of one target (0 = shared geometry, else sub-mesh index + 1); its vertex offsets are not kept.</summary>
     public class Pose
     {
-        private readonly System.Collections.Generic.Dictionary<uint, Vector3> mOffsets = new System.Collections.Generic.Dictionary<uint, Vector3>();
-
         internal Pose(ushort target, string name)
         {
             Target = target;
@@ -39,9 +37,6 @@ namespace Mogre
 
         public ushort Target { get; private set; }
         public string Name { get; private set; }
-
-        internal void AddVertex(uint index, Vector3 offset) { mOffsets[index] = offset; }
-        internal System.Collections.Generic.IDictionary<uint, Vector3> Offsets { get { return mOffsets; } }
     }
 
     /// <summary>The poses of a mesh.</summary>

@@ -71,13 +71,6 @@ namespace Mogre
         {
             return mElements.Find(e => e.Semantic == sem && e.Index == index);
         }
-
-        internal uint GetVertexSize(ushort source)
-        {
-            uint size = 0;
-            foreach (VertexElement e in mElements) if (e.Source == source) size += e.Size;
-            return size;
-        }
     }
 
     /// <summary>Which vertex buffer serves which source index.</summary>

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Mogre
 {
-    /// <summary>An overlay: a Z-order, visibility, scroll/rotation and its 2D containers and 3D nodes.</summary>
+    /// <summary>An overlay: a Z-order, visibility, scroll and its 2D containers.</summary>
     public class Overlay : Implementation.Wrapper
     {
         private readonly List<OverlayContainer> m2DElements = new List<OverlayContainer>();
@@ -12,11 +12,9 @@ namespace Mogre
         internal Overlay(string name)
         {
             Name = name;
-            Origin = "";
         }
 
         internal string Name { get; private set; }
-        internal string Origin { get; set; }
         public ushort ZOrder { get; set; }
         internal float ScrollX { get; private set; }
         internal float ScrollY { get; private set; }
@@ -28,11 +26,7 @@ namespace Mogre
         public void Add2D(OverlayContainer cont)
         {
             if (!m2DElements.Contains(cont)) m2DElements.Add(cont);
-            cont.ParentOverlay = this;
         }
-
-        /// <summary>The 2D containers (a copy).</summary>
-        internal List<OverlayContainer> Elements2D { get { return new List<OverlayContainer>(m2DElements); } }
 
         public void SetScroll(float x, float y) { ScrollX = x; ScrollY = y; }
     }

@@ -11,7 +11,7 @@ namespace Mogre
 
     /// <summary>
     /// A 2D element of an overlay, held as data: position and size (in the element's metrics mode,
-    /// as set), alignment, caption, material, colour, visibility, parent.
+    /// as set), alignment, caption, material, visibility, parent.
     /// </summary>
     public class OverlayElement : Implementation.Wrapper
     {
@@ -25,14 +25,11 @@ namespace Mogre
             mTypeName = typeName;
             mName = name;
             Caption = "";
-            Colour = ColourValue.White;
         }
 
         internal string Name { get { return mName; } }
         internal string TypeName { get { return mTypeName; } }
-        internal virtual bool IsContainer { get { return false; } }
         public OverlayContainer Parent { get; internal set; }
-        internal Overlay ParentOverlay { get; set; }
 
         public float Left { get; set; }
         public float Top { get; set; }
@@ -42,7 +39,6 @@ namespace Mogre
         public GuiHorizontalAlignment HorizontalAlignment { get; set; }
         public GuiVerticalAlignment VerticalAlignment { get; set; }
         public virtual string Caption { get; set; }
-        internal virtual ColourValue Colour { get; set; }
 
         public void SetPosition(float left, float top) { Left = left; Top = top; }
         public void SetDimensions(float width, float height) { Width = width; Height = height; }
@@ -71,7 +67,6 @@ namespace Mogre
                 case "height": Height = ScriptNames.ParseFloat(value); return true;
                 case "material": MaterialName = value; return true;
                 case "caption": Caption = value; return true;
-                case "colour": Colour = ScriptNames.ParseColour(value); return true;
                 case "metrics_mode":
                     MetricsMode = value == "pixels" ? GuiMetricsMode.GMM_PIXELS : (value == "relative_aspect_adjusted" ? GuiMetricsMode.GMM_RELATIVE_ASPECT_ADJUSTED : GuiMetricsMode.GMM_RELATIVE);
                     return true;
@@ -96,7 +91,6 @@ namespace Mogre
             HorizontalAlignment = template.HorizontalAlignment;
             VerticalAlignment = template.VerticalAlignment;
             Caption = template.Caption;
-            Colour = template.Colour;
             mMaterialName = template.mMaterialName;
             mVisible = template.mVisible;
         }
@@ -108,8 +102,6 @@ namespace Mogre
         private readonly List<OverlayElement> mChildren = new List<OverlayElement>();
 
         internal OverlayContainer(string typeName, string name) : base(typeName, name) { }
-
-        internal override bool IsContainer { get { return true; } }
 
         public void AddChild(OverlayElement elem)
         {
@@ -131,13 +123,10 @@ namespace Mogre
         internal PanelOverlayElement(string name) : this("Panel", name) { }
         internal PanelOverlayElement(string typeName, string name) : base(typeName, name) { }
 
-        internal bool Transparent { get; set; }
-
         public void SetUV(float u1, float v1, float u2, float v2) { mU1 = u1; mV1 = v1; mU2 = u2; mV2 = v2; }
 
         internal override bool SetParameter(string name, string value)
         {
-            if (name == "transparent") { Transparent = value == "true"; return true; }
             if (name == "uv_coords")
             {
                 float[] f = ScriptNames.ParseFloats(value);
@@ -151,22 +140,13 @@ namespace Mogre
         {
             base.CopyFromTemplate(template);
             PanelOverlayElement p = template as PanelOverlayElement;
-            if (p != null) { SetUV(p.mU1, p.mV1, p.mU2, p.mV2); Transparent = p.Transparent; }
+            if (p != null) SetUV(p.mU1, p.mV1, p.mU2, p.mV2);
         }
     }
 
-    /// <summary>A panel with a border; keeps the border size and material.</summary>
+    /// <summary>A panel with a border.</summary>
     internal class BorderPanelOverlayElement : PanelOverlayElement
     {
-        internal BorderPanelOverlayElement(string name) : base("BorderPanel", name) { BorderMaterialName = ""; }
-
-        internal string BorderMaterialName { get; set; }
-
-        internal override bool SetParameter(string name, string value)
-        {
-            if (name == "border_material") { BorderMaterialName = value; return true; }
-            if (name == "border_size") return true;
-            return base.SetParameter(name, value);
-        }
+        internal BorderPanelOverlayElement(string name) : base("BorderPanel", name) { }
     }
 }

@@ -1,6 +1,4 @@
 // Plain stand-in for the Mogre renderer so the project's code runs here; nothing is drawn.
-using System.Collections.Generic;
-
 namespace Mogre
 {
     /// <summary>
@@ -18,18 +16,6 @@ namespace Mogre
 
         public static OverlayManager Singleton { get { return sSingleton ?? new OverlayManager(); } }
 
-        // ---- viewport the overlays were last shown on ----
-
-        internal int ViewportWidth { get; private set; }
-        internal int ViewportHeight { get; private set; }
-
-        internal void _notifyViewport(Viewport vp)
-        {
-            if (!vp.OverlaysEnabled) return;
-            ViewportWidth = vp.ActualWidth;
-            ViewportHeight = vp.ActualHeight;
-        }
-
         // ---- overlays ----
 
         public Overlay Create(string name)
@@ -45,9 +31,6 @@ namespace Mogre
         }
 
         public void DestroyAll() { mOverlays.Clear(); }
-
-        /// <summary>The overlays (a copy).</summary>
-        internal List<Overlay> Overlays { get { return mOverlays.Values; } }
 
         // ---- elements ----
 

@@ -16,16 +16,9 @@ namespace Mogre
         }
 
         public float CharHeight { get; set; }
-        internal float SpaceWidth { get; set; }
         public ColourValue ColourTop { get; set; }
         public ColourValue ColourBottom { get; set; }
         internal Alignment TextAlignment { get; private set; }
-
-        internal override ColourValue Colour
-        {
-            get { return ColourTop; }
-            set { ColourTop = value; ColourBottom = value; }
-        }
 
         /// <summary>The font; a name no font has is an error, as in Ogre.</summary>
         public string FontName
@@ -46,7 +39,6 @@ namespace Mogre
             switch (name)
             {
                 case "char_height": CharHeight = ScriptNames.ParseFloat(value); return true;
-                case "space_width": SpaceWidth = ScriptNames.ParseFloat(value); return true;
                 case "font_name": FontName = value; return true;
                 case "colour_top": ColourTop = ScriptNames.ParseColour(value); return true;
                 case "colour_bottom": ColourBottom = ScriptNames.ParseColour(value); return true;
@@ -63,7 +55,6 @@ namespace Mogre
             TextAreaOverlayElement t = template as TextAreaOverlayElement;
             if (t == null) return;
             CharHeight = t.CharHeight;
-            SpaceWidth = t.SpaceWidth;
             ColourTop = t.ColourTop;
             ColourBottom = t.ColourBottom;
             TextAlignment = t.TextAlignment;

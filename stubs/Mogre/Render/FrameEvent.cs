@@ -4,7 +4,6 @@ namespace Mogre
     /// <summary>Times handed to the frame listeners, in seconds.</summary>
     public class FrameEvent
     {
-        internal float timeSinceLastEvent;
         public float timeSinceLastFrame;
     }
 

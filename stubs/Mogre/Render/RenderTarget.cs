@@ -40,7 +40,7 @@ namespace Mogre
         internal string Name { get { return mName; } }
         public virtual uint Width { get { return 0; } }
         public virtual uint Height { get { return 0; } }
-        public virtual bool IsActive { get { return !IsDisposed; } set { } }
+        public bool IsActive { get; set; }
         public string DebugText { get; set; } = "";
 
         public float AverageFPS { get { return mStats.AvgFPS; } }
@@ -52,7 +52,7 @@ namespace Mogre
                 throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS,
                     "Can't create another viewport for " + mName + " with Z-Order " + zOrder + " because a viewport exists with this Z-Order already.",
                     "RenderTarget::addViewport");
-            Viewport vp = new Viewport(cam, this, left, top, width, height, zOrder);
+            Viewport vp = new Viewport(cam, this, left, top, width, height);
             mViewports.Add(zOrder, vp);
             return vp;
         }

@@ -14,7 +14,7 @@ namespace Mogre
         private readonly bool mOwnsControl;
         private bool mClosed;
 
-        internal RenderWindow(string name, Control control, bool ownsControl, bool fullScreen)
+        internal RenderWindow(string name, Control control, bool ownsControl)
             : base(name)
         {
             mControl = control;
@@ -24,13 +24,9 @@ namespace Mogre
             control.Disposed += delegate { mClosed = true; };
         }
 
-        /// <summary>The WinForms control the window stands on.</summary>
-        internal Control Control { get { return mControl; } }
-
         public override uint Width { get { return mClosed ? 0u : (uint)Math.Abs(mControl.ClientSize.Width); } }
         public override uint Height { get { return mClosed ? 0u : (uint)Math.Abs(mControl.ClientSize.Height); } }
         internal bool IsClosed { get { return mClosed; } }
-        public override bool IsActive { get { return !mClosed && mControl.Visible; } set { } }
 
         /// <summary>The native handle of the window ("WINDOW" / "HWND").</summary>
         public void GetCustomAttribute(string name, out IntPtr pData)

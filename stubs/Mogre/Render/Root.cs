@@ -22,23 +22,18 @@ namespace Mogre
         private readonly List<RenderWindow> mWindows = new List<RenderWindow>();
         private readonly NameMap<SceneManager> mSceneManagers = new NameMap<SceneManager>();
         private int mSceneManagerCount;
-        private RenderWindow mAutoWindow;
-        private bool mQueuedEnd;
         private readonly Stopwatch mClock = Stopwatch.StartNew();
         private readonly double[] mLastEventTime = { -1, -1 };
-        private double mLastAnyEventTime = -1;
         private uint mFrameNumber;
 
         public event FrameListener.FrameStartedHandler FrameStarted;
         public event FrameListener.FrameEndedHandler FrameEnded;
 
-        public Root() : this("plugins.cfg", "ogre.cfg", "Ogre.log") { }
-
-        internal Root(string pluginFileName, string configFileName, string logFileName)
+        public Root()
         {
             sSingleton = this;
-            mConfigFileName = configFileName;
-            new LogManager(logFileName);
+            mConfigFileName = "ogre.cfg";
+            new LogManager();
             Managers.CreateAll();
             mRenderSystems.Add(new RenderSystem("Direct3D9 Rendering Subsystem"));
             mRenderSystems.Add(new RenderSystem("OpenGL Rendering Subsystem"));
@@ -120,11 +115,8 @@ namespace Mogre
             uint w, h;
             mActiveRenderer.GetVideoMode(out w, out h);
             bool full = mActiveRenderer.ConfigOptions.ContainsKey("Full Screen") && mActiveRenderer.ConfigOptions["Full Screen"] == "Yes";
-            mAutoWindow = CreateRenderWindow(windowTitle, w, h, full, null);
-            return mAutoWindow;
+            return CreateRenderWindow(windowTitle, w, h, full, null);
         }
-
-        internal RenderWindow AutoCreatedWindow { get { return mAutoWindow; } }
 
         /// <summary>Opens a plain form as the window, or uses the control whose handle is given in externalWindowHandle (or parentWindowHandle).</summary>
         public RenderWindow CreateRenderWindow(string name, uint width, uint height, bool fullScreen, NameValuePairList miscParams = null)
@@ -143,7 +135,7 @@ namespace Mogre
                 Control control = Control.FromHandle(new IntPtr(long.Parse(handle)));
                 if (control == null)
                     throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "No window for handle " + handle, "RenderSystem::createRenderWindow");
-                window = new RenderWindow(name, control, false, fullScreen);
+                window = new RenderWindow(name, control, false);
             }
             else
             {
@@ -151,7 +143,7 @@ namespace Mogre
                 form.Text = name;
                 form.ClientSize = new System.Drawing.Size((int)width, (int)height);
                 form.Show();
-                window = new RenderWindow(name, form, true, fullScreen);
+                window = new RenderWindow(name, form, true);
             }
             mWindows.Add(window);
             return window;
@@ -183,13 +175,10 @@ namespace Mogre
         /// <summary>Number of the frame being rendered, starting at 1.</summary>
         internal uint NextFrameNumber { get { return mFrameNumber + 1; } }
 
-        internal void QueueEndRendering() { mQueuedEnd = true; }
-
-        /// <summary>Runs frames, pumping window events, until a listener returns false, QueueEndRendering is called or every window is closed.</summary>
+        /// <summary>Runs frames, pumping window events, until a listener returns false or every window is closed.</summary>
         public void StartRendering()
         {
-            mQueuedEnd = false;
-            while (!mQueuedEnd)
+            while (true)
             {
                 Application.DoEvents();
                 if (mWindows.Count > 0 && mWindows.TrueForAll(w => w.IsClosed)) break;
@@ -219,8 +208,6 @@ namespace Mogre
         {
             double now = mClock.Elapsed.TotalSeconds;
             FrameEvent evt = new FrameEvent();
-            evt.timeSinceLastEvent = mLastAnyEventTime < 0 ? 0f : (float)(now - mLastAnyEventTime);
-            mLastAnyEventTime = now;
             evt.timeSinceLastFrame = mLastEventTime[kind] < 0 ? 0f : (float)(now - mLastEventTime[kind]);
             mLastEventTime[kind] = now;
             if (handlers == null) return true;

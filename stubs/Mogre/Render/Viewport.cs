@@ -7,20 +7,17 @@ namespace Mogre
         private Camera mCamera;
         private readonly RenderTarget mTarget;
         private float mLeft, mTop, mWidth, mHeight;
-        private readonly int mZOrder;
 
-        internal Viewport(Camera camera, RenderTarget target, float left, float top, float width, float height, int zOrder)
+        internal Viewport(Camera camera, RenderTarget target, float left, float top, float width, float height)
         {
             mTarget = target;
             mLeft = left; mTop = top; mWidth = width; mHeight = height;
-            mZOrder = zOrder;
             BackgroundColour = ColourValue.Black;
             OverlaysEnabled = true;
             Camera = camera;
         }
 
         public RenderTarget Target { get { return mTarget; } }
-        internal int ZOrder { get { return mZOrder; } }
 
         public Camera Camera
         {

@@ -13,14 +13,12 @@ namespace Mogre
     public abstract class Archive
     {
         private readonly string mName;
-        private readonly string mType;
         private readonly Dictionary<string, string> mIndex = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         private readonly List<string> mFiles = new List<string>();
 
-        internal Archive(string name, string type)
+        internal Archive(string name)
         {
             mName = name;
-            mType = type;
         }
 
         public string Name { get { return mName; } }
@@ -45,9 +43,6 @@ namespace Mogre
 
         internal abstract Stream Open(string path);
 
-        /// <summary>The file on disk for a path, where the archive is a folder.</summary>
-        internal virtual string GetFullPath(string path) { return null; }
-
         internal static Archive Create(string name, string type, bool recursive)
         {
             if (string.Equals(type, "FileSystem", StringComparison.OrdinalIgnoreCase)) return new FileSystemArchive(name, recursive);
@@ -61,7 +56,7 @@ namespace Mogre
     {
         private readonly string mRoot;
 
-        public FileSystemArchive(string name, bool recursive) : base(name, "FileSystem")
+        public FileSystemArchive(string name, bool recursive) : base(name)
         {
             mRoot = name.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             if (!Directory.Exists(mRoot)) return;
@@ -69,15 +64,14 @@ namespace Mogre
                 AddFile(file.Substring(mRoot.Length).TrimStart(System.IO.Path.DirectorySeparatorChar).Replace(System.IO.Path.DirectorySeparatorChar, '/'));
         }
 
-        internal override string GetFullPath(string path) { return System.IO.Path.Combine(mRoot, path); }
-        internal override Stream Open(string path) { return File.OpenRead(GetFullPath(path)); }
+        internal override Stream Open(string path) { return File.OpenRead(System.IO.Path.Combine(mRoot, path)); }
     }
 
     internal class ZipFileArchive : Archive
     {
         private readonly string mFile;
 
-        public ZipFileArchive(string name) : base(name, "Zip")
+        public ZipFileArchive(string name) : base(name)
         {
             mFile = name.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             if (!File.Exists(mFile))

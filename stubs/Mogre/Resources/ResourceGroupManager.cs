@@ -152,11 +152,10 @@ namespace Mogre
             return FindInGroup(GetGroup(group, "ResourceGroupManager::resourceExists"), resourceName, out arch) != null;
         }
 
-        public DataStreamPtr OpenResource(string resourceName) { return OpenResource(resourceName, DEFAULT_RESOURCE_GROUP_NAME, true); }
-        public DataStreamPtr OpenResource(string resourceName, string groupName) { return OpenResource(resourceName, groupName, true); }
+        public DataStreamPtr OpenResource(string resourceName) { return OpenResource(resourceName, DEFAULT_RESOURCE_GROUP_NAME); }
 
-        /// <summary>Opens a resource file of the group (or, when allowed, of any group).</summary>
-        internal DataStreamPtr OpenResource(string resourceName, string groupName, bool searchGroupsIfNotFound)
+        /// <summary>Opens a resource file of the group (or, when not there, of any group).</summary>
+        public DataStreamPtr OpenResource(string resourceName, string groupName)
         {
             ResourceGroup grp;
             if (!mGroups.TryGetValue(groupName ?? "", out grp))
@@ -164,7 +163,7 @@ namespace Mogre
                     "Cannot locate a resource group called '" + groupName + "' for resource '" + resourceName + "'", "ResourceGroupManager::openResource");
             Archive arch;
             string path = FindInGroup(grp, resourceName, out arch);
-            if (path == null && searchGroupsIfNotFound)
+            if (path == null)
                 foreach (ResourceGroup other in mGroups.Values)
                     if ((path = FindInGroup(other, resourceName, out arch)) != null) break;
             if (path == null)
@@ -173,28 +172,17 @@ namespace Mogre
             return new DataStreamPtr(path, arch.Open(path));
         }
 
-        /// <summary>The file on disk behind a resource of a folder location, or null.</summary>
-        internal string _getFilePath(string resourceName, string groupName)
+        public FileInfoListPtr ListResourceFileInfo(string groupName)
         {
-            ResourceGroup grp;
-            Archive arch;
-            if (!mGroups.TryGetValue(groupName ?? "", out grp)) return null;
-            string path = FindInGroup(grp, resourceName, out arch);
-            return path == null ? null : arch.GetFullPath(path);
-        }
-
-        public FileInfoListPtr ListResourceFileInfo(string groupName, bool dirs = false)
-        {
-            return FindResourceFileInfo(groupName, "*", dirs);
+            return FindResourceFileInfo(groupName, "*");
         }
 
         /// <summary>Files of the group whose name (or path) matches the pattern ('*' wildcards, any case).</summary>
-        public FileInfoListPtr FindResourceFileInfo(string groupName, string pattern, bool dirs = false)
+        public FileInfoListPtr FindResourceFileInfo(string groupName, string pattern)
         {
             ResourceGroup grp = GetGroup(groupName, "ResourceGroupManager::findResourceFileInfo");
             Regex regex = new Regex("^" + Regex.Escape(pattern.Replace('\\', '/')).Replace("\\*", ".*") + "$", RegexOptions.IgnoreCase);
             FileInfoList list = new FileInfoList();
-            if (dirs) return new FileInfoListPtr(list);
             foreach (Archive arch in grp.Locations)
                 foreach (string file in arch.Files)
                 {

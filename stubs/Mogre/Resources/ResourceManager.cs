@@ -22,7 +22,6 @@ namespace Mogre
         /// <summary>The resource of that name, or null.</summary>
         internal ResourcePtr Find(string name) { return mResources.Find(name); }
 
-        public ResourcePtr GetByName(string name) { return Find(name); }
         public bool ResourceExists(string name) { return Find(name) != null; }
         public ResourceMapIterator GetResourceIterator() { return new ResourceMapIterator(mResources.Values); }
 

@@ -123,8 +123,6 @@ namespace Mogre
             return new ColourValue(f.Length > 0 ? f[0] : 0f, f.Length > 1 ? f[1] : 0f, f.Length > 2 ? f[2] : 0f, f.Length > 3 ? f[3] : 1f);
         }
 
-        private static bool OnOff(Statement st) { return st.Words.Length > 1 && (st.Words[1] == "on" || st.Words[1] == "true"); }
-
         // ---- programs ----
 
         internal static void ParsePrograms(DataStreamPtr stream, string group)
@@ -135,16 +133,11 @@ namespace Mogre
         private static bool DeclareProgram(Statement st, string group, string origin)
         {
             if (st.Words.Length < 2 || (st.Words[0] != "vertex_program" && st.Words[0] != "fragment_program")) return false;
-            GpuProgramType type = st.Words[0] == "vertex_program" ? GpuProgramType.GPT_VERTEX_PROGRAM : GpuProgramType.GPT_FRAGMENT_PROGRAM;
-            GpuProgramPtr p = GpuProgramManager.Singleton.Declare(st.Words[1], group, st.Words.Length > 2 ? st.Words[2] : "", type);
+            GpuProgramPtr p = GpuProgramManager.Singleton.Declare(st.Words[1], group);
             p.Origin = origin;
             if (st.Block != null)
                 foreach (Statement a in st.Block)
-                {
-                    if (a.Words.Length < 2) continue;
-                    if (a.Words[0] == "source") p.SourceFile = a.Rest;
-                    else if (a.Words[0] == "syntax") p.SyntaxCode = a.Rest;
-                }
+                    if (a.Words.Length >= 2 && a.Words[0] == "syntax") p.SyntaxCode = a.Rest;
             return true;
         }
 
@@ -173,15 +166,10 @@ namespace Mogre
                 int techIndex = 0;
                 foreach (Statement a in st.Block)
                 {
-                    if (a.Words.Length == 0) continue;
-                    if (a.Words[0] == "receive_shadows") mat.ReceiveShadows = OnOff(a);
-                    else if (a.Words[0] == "technique" && a.Block != null)
-                    {
-                        Technique t = techIndex < mat.NumTechniques ? mat.GetTechnique((ushort)techIndex) : mat.CreateTechnique();
-                        techIndex++;
-                        if (a.Words.Length > 1) t.Name = a.Rest;
-                        ReadTechnique(t, a.Block);
-                    }
+                    if (a.Words.Length == 0 || a.Words[0] != "technique" || a.Block == null) continue;
+                    Technique t = techIndex < mat.NumTechniques ? mat.GetTechnique((ushort)techIndex) : mat.CreateTechnique();
+                    techIndex++;
+                    ReadTechnique(t, a.Block);
                 }
             }
         }
@@ -191,33 +179,10 @@ namespace Mogre
             int passIndex = 0;
             foreach (Statement a in block)
             {
-                if (a.Words.Length == 0) continue;
-                if (a.Words[0] == "scheme" && a.Words.Length > 1) t.SchemeName = a.Words[1];
-                else if (a.Words[0] == "lod_index" && a.Words.Length > 1) t.LodIndex = (ushort)ParseFloat(a.Words[1]);
-                else if (a.Words[0] == "pass" && a.Block != null)
-                {
-                    Pass p = passIndex < t.NumPasses ? t.GetPass((ushort)passIndex) : t.CreatePass();
-                    passIndex++;
-                    if (a.Words.Length > 1) p.Name = a.Rest;
-                    ReadPass(p, a.Block);
-                }
-            }
-        }
-
-        private static SceneBlendFactor BlendFactor(string w)
-        {
-            switch (w)
-            {
-                case "zero": return SceneBlendFactor.SBF_ZERO;
-                case "dest_colour": return SceneBlendFactor.SBF_DEST_COLOUR;
-                case "src_colour": return SceneBlendFactor.SBF_SOURCE_COLOUR;
-                case "one_minus_dest_colour": return SceneBlendFactor.SBF_ONE_MINUS_DEST_COLOUR;
-                case "one_minus_src_colour": return SceneBlendFactor.SBF_ONE_MINUS_SOURCE_COLOUR;
-                case "dest_alpha": return SceneBlendFactor.SBF_DEST_ALPHA;
-                case "src_alpha": return SceneBlendFactor.SBF_SOURCE_ALPHA;
-                case "one_minus_dest_alpha": return SceneBlendFactor.SBF_ONE_MINUS_DEST_ALPHA;
-                case "one_minus_src_alpha": return SceneBlendFactor.SBF_ONE_MINUS_SOURCE_ALPHA;
-                default: return SceneBlendFactor.SBF_ONE;
+                if (a.Words.Length == 0 || a.Words[0] != "pass" || a.Block == null) continue;
+                Pass p = passIndex < t.NumPasses ? t.GetPass((ushort)passIndex) : t.CreatePass();
+                passIndex++;
+                ReadPass(p, a.Block);
             }
         }
 
@@ -229,28 +194,12 @@ namespace Mogre
                 if (a.Words.Length == 0) continue;
                 switch (a.Words[0])
                 {
-                    case "ambient": if (a.Words.Length > 1 && a.Words[1] != "vertexcolour") p.Ambient = ParseColour(a.Rest); break;
-                    case "diffuse": if (a.Words.Length > 1 && a.Words[1] != "vertexcolour") p.Diffuse = ParseColour(a.Rest); break;
-                    case "specular": if (a.Words.Length > 1 && a.Words[1] != "vertexcolour") { float[] f = ParseFloats(a.Rest); p.Specular = ParseColour(a.Rest); if (f.Length > 3) p.Shininess = f[f.Length - 1]; } break;
-                    case "emissive": if (a.Words.Length > 1 && a.Words[1] != "vertexcolour") p.SelfIllumination = ParseColour(a.Rest); break;
-                    case "lighting": p.LightingEnabled = OnOff(a); break;
-                    case "depth_check": p.DepthCheckEnabled = OnOff(a); break;
-                    case "depth_write": p.DepthWriteEnabled = OnOff(a); break;
-                    case "scene_blend":
-                        if (a.Words.Length == 3) p.SetSceneBlending(BlendFactor(a.Words[1]), BlendFactor(a.Words[2]));
-                        else if (a.Words.Length == 2)
-                            p.SetSceneBlending(a.Words[1] == "alpha_blend" ? SceneBlendType.SBT_TRANSPARENT_ALPHA
-                                : a.Words[1] == "colour_blend" ? SceneBlendType.SBT_TRANSPARENT_COLOUR
-                                : a.Words[1] == "add" ? SceneBlendType.SBT_ADD
-                                : a.Words[1] == "modulate" ? SceneBlendType.SBT_MODULATE : SceneBlendType.SBT_REPLACE);
-                        break;
                     case "vertex_program_ref": if (a.Words.Length > 1) p.SetVertexProgram(a.Words[1]); break;
                     case "fragment_program_ref": if (a.Words.Length > 1) p.SetFragmentProgram(a.Words[1]); break;
                     case "texture_unit":
                         if (a.Block == null) break;
                         TextureUnitState t = unitIndex < p.NumTextureUnitStates ? p.GetTextureUnitState((ushort)unitIndex) : p.CreateTextureUnitState();
                         unitIndex++;
-                        if (a.Words.Length > 1) t.Name = a.Rest;
                         ReadTextureUnit(t, a.Block);
                         break;
                 }
@@ -291,7 +240,6 @@ namespace Mogre
                             t.MarkCubic();
                         }
                         break;
-                    case "tex_coord_set": t.TextureCoordSet = (uint)ParseFloat(w[1]); break;
                 }
             }
         }
@@ -303,16 +251,7 @@ namespace Mogre
             foreach (Statement st in Read(stream))
             {
                 if (st.Block == null || st.Line.Length == 0) continue;
-                FontPtr font = FontManager.Singleton.Create(DeclaredName(st, "font"), group);
-                font.Origin = stream.Name;
-                foreach (Statement a in st.Block)
-                {
-                    if (a.Words.Length < 2) continue;
-                    if (a.Words[0] == "type") font.Type = a.Words[1] == "image" ? FontType.FT_IMAGE : FontType.FT_TRUETYPE;
-                    else if (a.Words[0] == "source") font.Source = a.Rest;
-                    else if (a.Words[0] == "size") font.TrueTypeSize = ParseFloat(a.Words[1]);
-                    else if (a.Words[0] == "resolution") font.TrueTypeResolution = (uint)ParseFloat(a.Words[1]);
-                }
+                FontManager.Singleton.Create(DeclaredName(st, "font"), group).Origin = stream.Name;
             }
         }
 
@@ -328,36 +267,8 @@ namespace Mogre
                 foreach (Statement a in st.Block)
                 {
                     if (a.Words.Length < 2) continue;
-                    if (a.Words[0] == "emitter")
-                    {
-                        ParticleEmitter e = ps.AddEmitter(a.Words[1]);
-                        if (a.Block == null) continue;
-                        foreach (Statement p in a.Block)
-                        {
-                            if (p.Words.Length < 2) continue;
-                            e.SetParameter(p.Words[0], p.Rest);
-                            if (p.Words[0] == "colour") e.Colour = ParseColour(p.Rest);
-                            else if (p.Words[0] == "emission_rate") e.EmissionRate = ParseFloat(p.Rest);
-                            else if (p.Words[0] == "velocity") e.SetParticleVelocity(ParseFloat(p.Rest));
-                            else if (p.Words[0] == "velocity_min") e.SetParticleVelocity(ParseFloat(p.Rest), e.MaxParticleVelocity);
-                            else if (p.Words[0] == "velocity_max") e.SetParticleVelocity(e.MinParticleVelocity, ParseFloat(p.Rest));
-                        }
-                    }
-                    else if (a.Words[0] == "affector")
-                    {
-                        ParticleAffector af = ps.AddAffector(a.Words[1]);
-                        if (a.Block == null) continue;
-                        foreach (Statement p in a.Block)
-                            if (p.Words.Length >= 2) af.SetParameter(p.Words[0], p.Rest);
-                    }
-                    else
-                    {
-                        ps.SetParameter(a.Words[0], a.Rest);
-                        if (a.Words[0] == "material") ps.MaterialName = a.Rest;
-                        else if (a.Words[0] == "particle_width") ps.DefaultWidth = ParseFloat(a.Rest);
-                        else if (a.Words[0] == "particle_height") ps.DefaultHeight = ParseFloat(a.Rest);
-                        else if (a.Words[0] == "quota") ps.ParticleQuota = (uint)ParseFloat(a.Rest);
-                    }
+                    if (a.Words[0] == "emitter") ps.AddEmitter();
+                    else if (a.Words[0] == "affector") ps.AddAffector();
                 }
             }
         }
@@ -386,7 +297,6 @@ namespace Mogre
                 }
                 if (st.Block == null) continue;
                 Overlay overlay = om.Create(DeclaredName(st, "overlay"));
-                overlay.Origin = stream.Name;
                 foreach (Statement a in st.Block)
                 {
                     if (a.Words.Length == 0) continue;

@@ -3,12 +3,12 @@ using System.Collections.Generic;
 
 namespace Mogre
 {
-    /// <summary>One billboard of a set: position, own size (or the set's default), colour.</summary>
+    /// <summary>One billboard of a set: position, own size (or the set's default).</summary>
     public class Billboard
     {
         private float mWidth, mHeight;
 
-        internal Billboard(BillboardSet owner, Vector3 position, ColourValue colour)
+        internal Billboard(BillboardSet owner, Vector3 position)
         {
             ParentSet = owner;
             Position = position;
@@ -36,8 +36,6 @@ namespace Mogre
 
         public BillboardSet(string name, uint poolSize = 20, bool externalDataSource = false) : base(name)
         {
-            PoolSize = poolSize;
-            Autoextend = true;
             DefaultWidth = 100f;
             DefaultHeight = 100f;
             BillboardOrigin = BillboardOrigin.BBO_CENTER;
@@ -54,8 +52,6 @@ namespace Mogre
         public BillboardOrigin BillboardOrigin { get; set; }
         public bool CullIndividually { get; set; }
         public bool UseAccurateFacing { get; set; }
-        internal bool Autoextend { get; set; }
-        internal uint PoolSize { get; set; }
         internal float DefaultWidth { get; set; }
         internal float DefaultHeight { get; set; }
 
@@ -65,26 +61,17 @@ namespace Mogre
             DefaultHeight = height;
         }
 
-        /// <summary>A new billboard; null when the pool is full and may not grow.</summary>
-        public Billboard CreateBillboard(Vector3 position) { return CreateBillboard(position, ColourValue.White); }
-
-        internal Billboard CreateBillboard(Vector3 position, ColourValue colour)
+        /// <summary>A new billboard (the pool grows as needed).</summary>
+        public Billboard CreateBillboard(Vector3 position)
         {
-            if (mBillboards.Count >= PoolSize)
-            {
-                if (!Autoextend) return null;
-                PoolSize = System.Math.Max(PoolSize * 2, 1);
-            }
-            Billboard b = new Billboard(this, position, colour);
+            Billboard b = new Billboard(this, position);
             mBillboards.Add(b);
             return b;
         }
 
-        public Billboard CreateBillboard(float x, float y, float z) { return CreateBillboard(new Vector3(x, y, z), ColourValue.White); }
-        public Billboard CreateBillboard(float x, float y, float z, ColourValue colour) { return CreateBillboard(new Vector3(x, y, z), colour); }
+        public Billboard CreateBillboard(float x, float y, float z) { return CreateBillboard(new Vector3(x, y, z)); }
+        public Billboard CreateBillboard(float x, float y, float z, ColourValue colour) { return CreateBillboard(new Vector3(x, y, z)); }
 
-        public int NumBillboards { get { return mBillboards.Count; } }
-        public Billboard GetBillboard(uint index) { return mBillboards[(int)index]; }
         public void Clear() { mBillboards.Clear(); }
 
         public override AxisAlignedBox BoundingBox

@@ -17,7 +17,6 @@ namespace Mogre
         internal Camera(string name, SceneManager sm) : base(name)
         {
             SceneManager = sm;
-            Creator = sm;
             FOVy = new Radian(Math.PI / 4f);
             NearClipDistance = 100f;
             ProjectionType = ProjectionType.PT_PERSPECTIVE;
@@ -26,11 +25,9 @@ namespace Mogre
 
         public override string MovableType { get { return "Camera"; } }
         internal SceneManager SceneManager { get; private set; }
-        internal Viewport Viewport { get; private set; }
 
         internal void _notifyViewport(Viewport vp)
         {
-            Viewport = vp;
             if (AutoAspectRatio && vp.ActualHeight > 0) AspectRatio = (float)vp.ActualWidth / vp.ActualHeight;
         }
 
@@ -62,11 +59,7 @@ namespace Mogre
             get { return ParentNode == null ? mPosition : ParentNode._getDerivedOrientation() * mPosition + ParentNode._getDerivedPosition(); }
         }
 
-        public Vector3 Direction
-        {
-            get { return mOrientation * Vector3.NEGATIVE_UNIT_Z; }
-            set { SetDirection(value); }
-        }
+        public Vector3 Direction { get { return mOrientation * Vector3.NEGATIVE_UNIT_Z; } }
 
         internal void SetDirection(Vector3 vec)
         {

@@ -64,19 +64,12 @@ namespace Mogre
 
         public TagPoint AttachObjectToBone(string boneName, MovableObject obj)
         {
-            return AttachObjectToBone(boneName, obj, Quaternion.IDENTITY, Vector3.ZERO);
-        }
-
-        internal TagPoint AttachObjectToBone(string boneName, MovableObject obj, Quaternion offsetOrientation, Vector3 offsetPosition)
-        {
             if (mSkeleton == null)
                 throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "This entity's mesh has no skeleton to attach object to.", "Entity::attachObjectToBone");
             if (obj.IsAttached)
                 throw OgreException.Raise(OgreException.ExceptionCodes.ERR_INVALIDPARAMS, "Object already attached to a sceneNode or a Bone", "Entity::attachObjectToBone");
             Bone bone = mSkeleton.GetBone(boneName);
             TagPoint tp = new TagPoint(this);
-            tp.Position = offsetPosition;
-            tp.Orientation = offsetOrientation;
             bone.AddChild(tp);
             mTagPoints.Add(tp);
             tp.ChildObject = obj;
@@ -112,26 +105,17 @@ namespace Mogre
         internal SubEntity(Entity parent, SubMesh subMesh)
         {
             Parent = parent;
-            SubMesh = subMesh;
             MaterialName = subMesh.MaterialName;
-            Visible = true;
         }
 
         internal Entity Parent { get; private set; }
-        internal SubMesh SubMesh { get; private set; }
         public string MaterialName { get; private set; }
-        internal bool Visible { get; set; }
 
         public void SetMaterialName(string name)
         {
             MaterialName = name;
             if (MaterialManager.Singleton.GetByName(name) == null)
                 LogManager.Singleton.LogMessage("Can't assign material " + name + " to SubEntity of " + Parent.Name + " because this Material does not exist. Have you forgotten to define it in a .material script?");
-        }
-
-        internal MaterialPtr GetMaterial()
-        {
-            return MaterialManager.Singleton.GetByName(MaterialName) ?? MaterialManager.Singleton.GetByName("BaseWhite");
         }
     }
 }

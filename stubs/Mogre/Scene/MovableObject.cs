@@ -14,12 +14,10 @@ namespace Mogre
             mName = name ?? "Unnamed_" + (++sNameCount);
             Visible = true;
             CastShadows = true;
-            QueryFlags = 0xFFFFFFFF;
         }
 
         public string Name { get { return mName; } }
         public virtual string MovableType { get { return "MovableObject"; } }
-        internal SceneManager Creator { get; set; }
 
         public Node ParentNode { get { return mParentNode; } }
 
@@ -51,13 +49,12 @@ namespace Mogre
         public virtual bool Visible { get; set; }
         public bool CastShadows { get; set; }
         public object UserObject { get; set; }
-        internal uint QueryFlags { get; set; }
 
         /// <summary>Bounds in the object's own space; a null box for objects without extent.</summary>
         public virtual AxisAlignedBox BoundingBox { get { return new AxisAlignedBox(); } }
 
         /// <summary>The local bounds moved into world space by the parent node.</summary>
-        internal AxisAlignedBox GetWorldBoundingBox(bool derive = false)
+        internal AxisAlignedBox GetWorldBoundingBox()
         {
             AxisAlignedBox local = BoundingBox;
             if (mParentNode == null) return local;

@@ -48,7 +48,6 @@ namespace Mogre
         public virtual Quaternion Orientation { get { return mOrientation; } set { mOrientation = value; mOrientation.Normalise(); } }
 
         public void SetPosition(float x, float y, float z) { Position = new Vector3(x, y, z); }
-        public void SetPosition(Vector3 pos) { Position = pos; }
         public void SetOrientation(float w, float x, float y, float z) { Orientation = new Quaternion(w, x, y, z); }
 
         public Vector3 GetScale() { return mScale; }

@@ -3,52 +3,36 @@ using System.Collections.Generic;
 
 namespace Mogre
 {
-    /// <summary>An emitter of a particle system: its type and parameters as the script or code set them.</summary>
+    /// <summary>An emitter of a particle system: its settings as the code sets them.</summary>
     public class ParticleEmitter
     {
-        internal Dictionary<string, string> Parameters = new Dictionary<string, string>();
-
-        internal ParticleEmitter(string type)
+        internal ParticleEmitter()
         {
-            Type = type;
             Enabled = true;
             Colour = ColourValue.White;
         }
 
-        internal string Type { get; private set; }
         public bool Enabled { get; set; }
         public ColourValue Colour { get; set; }
         public float EmissionRate { get; set; }
         internal float MinParticleVelocity { get; private set; }
         internal float MaxParticleVelocity { get; private set; }
 
-        internal void SetParticleVelocity(float speed) { MinParticleVelocity = MaxParticleVelocity = speed; }
         public void SetParticleVelocity(float min, float max) { MinParticleVelocity = min; MaxParticleVelocity = max; }
 
-        internal bool SetParameter(string name, string value) { Parameters[name] = value; return true; }
-
-        internal ParticleEmitter Clone()
-        {
-            ParticleEmitter e = (ParticleEmitter)MemberwiseClone();
-            e.Parameters = new Dictionary<string, string>(Parameters);
-            return e;
-        }
+        internal ParticleEmitter Clone() { return (ParticleEmitter)MemberwiseClone(); }
     }
 
-    /// <summary>An affector of a particle system: its type and parameters.</summary>
+    /// <summary>An affector of a particle system: its parameters as the code sets them.</summary>
     public class ParticleAffector
     {
         internal readonly Dictionary<string, string> Parameters = new Dictionary<string, string>();
-
-        internal ParticleAffector(string type) { Type = type; }
-
-        internal string Type { get; private set; }
 
         public bool SetParameter(string name, string value) { Parameters[name] = value; return true; }
 
         internal ParticleAffector Clone()
         {
-            ParticleAffector a = new ParticleAffector(Type);
+            ParticleAffector a = new ParticleAffector();
             foreach (KeyValuePair<string, string> p in Parameters) a.Parameters[p.Key] = p.Value;
             return a;
         }
@@ -59,30 +43,25 @@ namespace Mogre
     {
         private readonly List<ParticleEmitter> mEmitters = new List<ParticleEmitter>();
         private readonly List<ParticleAffector> mAffectors = new List<ParticleAffector>();
-        internal readonly Dictionary<string, string> Parameters = new Dictionary<string, string>();
 
         internal ParticleSystem(string name, string resourceGroup) : base(name)
         {
             ResourceGroupName = resourceGroup;
             Origin = "";
-            MaterialName = "BaseWhite";
             DefaultWidth = 10f;
             DefaultHeight = 10f;
-            ParticleQuota = 10;
         }
 
         public override string MovableType { get { return "ParticleSystem"; } }
 
         public string ResourceGroupName { get; private set; }
         public string Origin { get; internal set; }
-        internal string MaterialName { get; set; }
         public float DefaultWidth { get; set; }
         public float DefaultHeight { get; set; }
-        internal uint ParticleQuota { get; set; }
 
-        internal ParticleEmitter AddEmitter(string emitterType)
+        internal ParticleEmitter AddEmitter()
         {
-            ParticleEmitter e = new ParticleEmitter(emitterType);
+            ParticleEmitter e = new ParticleEmitter();
             mEmitters.Add(e);
             return e;
         }
@@ -94,9 +73,9 @@ namespace Mogre
             return mEmitters[index];
         }
 
-        internal ParticleAffector AddAffector(string affectorType)
+        internal ParticleAffector AddAffector()
         {
-            ParticleAffector a = new ParticleAffector(affectorType);
+            ParticleAffector a = new ParticleAffector();
             mAffectors.Add(a);
             return a;
         }
@@ -108,17 +87,12 @@ namespace Mogre
             return mAffectors[index];
         }
 
-        internal bool SetParameter(string name, string value) { Parameters[name] = value; return true; }
-
         /// <summary>Takes the template's settings, emitters and affectors.</summary>
         internal void CopyFrom(ParticleSystem template)
         {
             Origin = template.Origin;
-            MaterialName = template.MaterialName;
             DefaultWidth = template.DefaultWidth;
             DefaultHeight = template.DefaultHeight;
-            ParticleQuota = template.ParticleQuota;
-            foreach (KeyValuePair<string, string> p in template.Parameters) Parameters[p.Key] = p.Value;
             foreach (ParticleEmitter e in template.mEmitters) mEmitters.Add(e.Clone());
             foreach (ParticleAffector a in template.mAffectors) mAffectors.Add(a.Clone());
         }
@@ -155,12 +129,6 @@ namespace Mogre
         public void ParseScript(DataStreamPtr stream, string groupName)
         {
             ScriptNames.ParseParticles(stream, groupName);
-        }
-
-        internal void RemoveGroup(string group)
-        {
-            foreach (ParticleSystem t in mTemplates.Values)
-                if (t.ResourceGroupName == group) mTemplates.Remove(t.Name);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace Mogre
             RaySceneQueryResult result = new RaySceneQueryResult();
             foreach (MovableObject obj in mParent._allMovableObjects())
             {
-                if (!obj.IsInScene || (obj.QueryFlags & QueryMask) == 0) continue;
+                if (!obj.IsInScene || QueryMask == 0) continue;
                 Pair<bool, float> hit = Ray.Intersects(obj.GetWorldBoundingBox());
                 if (!hit.first) continue;
                 RaySceneQueryResultEntry entry = new RaySceneQueryResultEntry();

@@ -41,7 +41,6 @@ namespace Mogre
         }
 
         internal string Name { get { return mName; } }
-        internal string TypeName { get { return mTypeName; } }
         public SceneNode RootSceneNode { get { return mRoot; } }
 
         // ---- scene settings, kept as set ----
@@ -63,13 +62,9 @@ namespace Mogre
             SkyBoxDistance = distance;
         }
 
-        /// <summary>The world geometry file given (a paging landscape stand-in takes it from here).</summary>
-        internal string WorldGeometry { get; private set; }
-
         /// <summary>An exterior (paging landscape) scene manager loads its terrain from the file (stubs/PLSM2).</summary>
         public void SetWorldGeometry(string filename)
         {
-            WorldGeometry = filename;
             if (mTypeName == SceneType.ST_EXTERIOR_REAL_FAR.ToString()) mLandscape = new PagingLandscape(filename);
         }
 
@@ -172,7 +167,6 @@ namespace Mogre
         private T AddMovable<T>(T obj) where T : MovableObject
         {
             CheckNewMovable(obj.Name, obj.MovableType);
-            obj.Creator = this;
             return (T)Collection(obj.MovableType).Add(obj.Name, obj, null, null);
         }
 
@@ -328,7 +322,6 @@ namespace Mogre
         /// </summary>
         internal void _renderScene(Camera camera, Viewport vp)
         {
-            OverlayManager.Singleton._notifyViewport(vp);
             uint frame = Root.Singleton != null ? Root.Singleton.NextFrameNumber : mLastFrameNumber + 1;
             if (mLandscape != null) mLandscape.Update(camera, frame);
             if (frame == mLastFrameNumber) return;

@@ -90,9 +90,6 @@ namespace Mogre
 
         public ObjectIterator GetAttachedObjectIterator() { return new ObjectIterator(mObjects); }
 
-        /// <summary>The attached objects (a copy).</summary>
-        internal List<MovableObject> AttachedObjects { get { return new List<MovableObject>(mObjects); } }
-
         public void DetachObject(MovableObject obj)
         {
             if (mObjects.Remove(obj)) obj._notifyAttached(null);
@@ -147,13 +144,6 @@ namespace Mogre
             else Orientation = target;
         }
 
-        internal void LookAt(Vector3 targetPoint, TransformSpace relativeTo, Vector3 localDirectionVector)
-        {
-            Vector3 origin = relativeTo == TransformSpace.TS_WORLD ? _getDerivedPosition()
-                : (relativeTo == TransformSpace.TS_PARENT ? Position : Vector3.ZERO);
-            SetDirection(targetPoint - origin, relativeTo, localDirectionVector);
-        }
-
         // ---- auto tracking (applied each frame by the scene manager) ----
 
         internal SceneNode AutoTrackTarget { get; private set; }
@@ -167,7 +157,7 @@ namespace Mogre
         internal void _autoTrack()
         {
             if (AutoTrackTarget != null)
-                LookAt(AutoTrackTarget._getDerivedPosition(), TransformSpace.TS_WORLD, Vector3.NEGATIVE_UNIT_Z);
+                SetDirection(AutoTrackTarget._getDerivedPosition() - _getDerivedPosition(), TransformSpace.TS_WORLD, Vector3.NEGATIVE_UNIT_Z);
         }
     }
 }
