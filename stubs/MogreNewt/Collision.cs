@@ -12,10 +12,9 @@ namespace MogreNewt
     /// </summary>
     public abstract class Collision : IDisposable
     {
-        protected readonly World mWorld;
         internal Vector3[] mPoints = new Vector3[0];
 
-        protected Collision(World world) { mWorld = world; }
+        protected Collision(World world) { }
 
         /// <summary>Points in shape space, placed by a local orientation and offset.</summary>
         protected void SetPoints(IList<Vector3> points, Quaternion orient, Vector3 pos)

@@ -30,8 +30,6 @@ namespace MogreNewt.CollisionPrimitives
     /// <summary>A cylinder along the x axis; its bounds are those of the enclosing box.</summary>
     public class Cylinder : Collision
     {
-        public Cylinder(World world, float radius, float height) : this(world, radius, height, Quaternion.IDENTITY, Vector3.ZERO) { }
-
         /// <summary>The cylinder turned by orient and moved by pos in the body's space.</summary>
         public Cylinder(World world, float radius, float height, Quaternion orient, Vector3 pos) : base(world)
         {

@@ -22,7 +22,6 @@ namespace MogreNewt
         public void getPositionOrientation(ref Vector3 pos, ref Quaternion orient) { pos = Position; orient = Orientation; }
         public Vector3 getVelocity() { return Velocity; }
         public void setVelocity(Vector3 vel) { Velocity = vel; }
-        public Vector3 getOmega() { return Omega; }
         public void addImpulse(Vector3 delta, Vector3 worldPos) { AddImpulse(delta, worldPos); }
         public void setAutoFreeze(int onoff) { AutoFreeze = onoff != 0; }
         public void setLinearDamping(float damp) { LinearDamping = damp; }
