@@ -14,7 +14,7 @@ namespace MogreNewt
     /// </summary>
     public partial class World : IDisposable
     {
-        public enum SolverModelMode { Exact, Adaptive, Linear }
+        public enum SolverModelMode { Adaptive }
 
         /// <summary>Bodies iterated newest first.</summary>
         public class BodyEnumerator : ListEnumerator<Body>

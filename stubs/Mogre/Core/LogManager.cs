@@ -33,7 +33,7 @@ namespace Mogre
         }
     }
 
-    public enum LogMessageLevel { LML_TRIVIAL = 1, LML_NORMAL = 2, LML_CRITICAL = 3 }
+    public enum LogMessageLevel { LML_NORMAL = 2 }
 
     public class LogListener
     {

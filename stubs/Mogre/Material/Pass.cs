@@ -55,7 +55,6 @@ namespace Mogre
                 case SceneBlendType.SBT_TRANSPARENT_COLOUR: SetSceneBlending(SceneBlendFactor.SBF_SOURCE_COLOUR, SceneBlendFactor.SBF_ONE_MINUS_SOURCE_COLOUR); break;
                 case SceneBlendType.SBT_MODULATE: SetSceneBlending(SceneBlendFactor.SBF_DEST_COLOUR, SceneBlendFactor.SBF_ZERO); break;
                 case SceneBlendType.SBT_ADD: SetSceneBlending(SceneBlendFactor.SBF_ONE, SceneBlendFactor.SBF_ONE); break;
-                default: SetSceneBlending(SceneBlendFactor.SBF_ONE, SceneBlendFactor.SBF_ZERO); break;
             }
         }
 

@@ -3,7 +3,7 @@ using System.IO;
 
 namespace Mogre
 {
-    /// <summary>A texture; its size comes from its image file (or the values it was created with).</summary>
+    /// <summary>A texture; its size comes from its image file.</summary>
     public class Texture : ResourcePtr
     {
         internal Texture(string name, string group) : base(name, group) { }

@@ -6,28 +6,19 @@ namespace Mogre
     {
         ST_GENERIC = 1,
         ST_EXTERIOR_CLOSE = 2,
-        ST_EXTERIOR_FAR = 4,
-        ST_EXTERIOR_REAL_FAR = 8,
-        ST_INTERIOR = 16
+        ST_EXTERIOR_REAL_FAR = 8
     }
 
     public enum ShadowTechnique
     {
         SHADOWTYPE_NONE = 0x00,
-        SHADOWTYPE_STENCIL_MODULATIVE = 0x12,
-        SHADOWTYPE_STENCIL_ADDITIVE = 0x11,
-        SHADOWTYPE_TEXTURE_MODULATIVE = 0x22,
-        SHADOWTYPE_TEXTURE_ADDITIVE = 0x21
+        SHADOWTYPE_STENCIL_MODULATIVE = 0x12
     }
 
     public enum PolygonMode { PM_POINTS = 1, PM_WIREFRAME = 2, PM_SOLID = 3 }
 
     public enum ProjectionType { PT_ORTHOGRAPHIC, PT_PERSPECTIVE }
 
-    public enum BillboardOrigin
-    {
-        BBO_TOP_LEFT, BBO_TOP_CENTER, BBO_TOP_RIGHT, BBO_CENTER_LEFT, BBO_CENTER, BBO_CENTER_RIGHT,
-        BBO_BOTTOM_LEFT, BBO_BOTTOM_CENTER, BBO_BOTTOM_RIGHT
-    }
+    public enum BillboardOrigin { BBO_CENTER, BBO_BOTTOM_LEFT }
 
 }
