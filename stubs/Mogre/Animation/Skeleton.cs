@@ -74,12 +74,6 @@ namespace Mogre
         internal bool HasAnimation(string name) { return mAnimations.Contains(name); }
     }
 
-    /// <summary>The handle callers hold on a skeleton (the skeleton itself here).</summary>
-    internal class SkeletonPtr : Skeleton
-    {
-        internal SkeletonPtr(string name, string group) : base(name, group) { }
-    }
-
     /// <summary>An entity's own copy of a skeleton's bones (same names, handles, hierarchy and pose); animations are shared.</summary>
     public class SkeletonInstance : Skeleton
     {
@@ -108,16 +102,16 @@ namespace Mogre
 
         internal static SkeletonManager Singleton { get { return sSingleton ?? new SkeletonManager(); } }
 
-        internal SkeletonPtr GetByName(string name) { return (SkeletonPtr)Find(name); }
+        internal Skeleton GetByName(string name) { return (Skeleton)Find(name); }
 
-        internal SkeletonPtr Load(string name, string group)
+        internal Skeleton Load(string name, string group)
         {
-            SkeletonPtr skel = GetByName(name);
+            Skeleton skel = GetByName(name);
             if (skel != null) return skel;
             LogManager.Singleton.LogMessage("Skeleton: Loading " + name);
             using (DataStreamPtr stream = ResourceGroupManager.Singleton.OpenResource(name, group))
             {
-                skel = new SkeletonPtr(name, group);
+                skel = new Skeleton(name, group);
                 new SkeletonSerializer().ImportSkeleton(stream, skel);
             }
             Register(skel).Load();

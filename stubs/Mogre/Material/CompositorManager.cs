@@ -9,12 +9,6 @@ namespace Mogre
         internal Compositor(string name, string group) : base(name, group) { }
     }
 
-    /// <summary>The handle callers hold on a compositor (the compositor itself here).</summary>
-    internal class CompositorPtr : Compositor
-    {
-        internal CompositorPtr(string name, string group) : base(name, group) { }
-    }
-
     /// <summary>A compositor added to a viewport's chain; it only holds whether it is enabled.</summary>
     public class CompositorInstance : Implementation.Wrapper
     {
@@ -37,9 +31,9 @@ namespace Mogre
 
         public static CompositorManager Singleton { get { return sSingleton ?? new CompositorManager(); } }
 
-        internal CompositorPtr GetByName(string name) { return (CompositorPtr)Find(name); }
+        internal Compositor GetByName(string name) { return (Compositor)Find(name); }
 
-        internal CompositorPtr Create(string name, string group) { return Register(new CompositorPtr(name, group)); }
+        internal Compositor Create(string name, string group) { return Register(new Compositor(name, group)); }
 
         private List<CompositorInstance> Chain(Viewport vp)
         {

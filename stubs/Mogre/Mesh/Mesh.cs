@@ -61,7 +61,7 @@ namespace Mogre
 
         internal bool HasSkeleton { get { return mSkeletonName.Length > 0; } }
 
-        internal SkeletonPtr Skeleton
+        internal Skeleton Skeleton
         {
             get { return HasSkeleton ? SkeletonManager.Singleton.Load(mSkeletonName, Group) : null; }
         }
