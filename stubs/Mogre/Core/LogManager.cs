@@ -10,9 +10,9 @@ namespace Mogre
         private static LogManager sSingleton;
         private readonly string mPath;
 
-        internal LogManager(string logFileName = "Ogre.log")
+        internal LogManager()
         {
-            mPath = logFileName;
+            mPath = "Ogre.log";
             sSingleton = this;
         }
 
@@ -33,7 +33,7 @@ namespace Mogre
         }
     }
 
-    public enum LogMessageLevel { LML_TRIVIAL = 1, LML_NORMAL = 2, LML_CRITICAL = 3 }
+    public enum LogMessageLevel { LML_NORMAL = 2 }
 
     public class LogListener
     {

@@ -9,23 +9,15 @@ namespace Mogre
         internal Compositor(string name, string group) : base(name, group) { }
     }
 
-    /// <summary>The handle callers hold on a compositor (the compositor itself here).</summary>
-    internal class CompositorPtr : Compositor
-    {
-        internal CompositorPtr(string name, string group) : base(name, group) { }
-    }
-
     /// <summary>A compositor added to a viewport's chain; it only holds whether it is enabled.</summary>
     public class CompositorInstance : Implementation.Wrapper
     {
-        internal CompositorInstance(Compositor compositor, Viewport viewport)
+        internal CompositorInstance(Compositor compositor)
         {
             Compositor = compositor;
-            Viewport = viewport;
         }
 
         internal Compositor Compositor { get; private set; }
-        internal Viewport Viewport { get; private set; }
         internal bool Enabled { get; set; }
     }
 
@@ -39,9 +31,9 @@ namespace Mogre
 
         public static CompositorManager Singleton { get { return sSingleton ?? new CompositorManager(); } }
 
-        internal new CompositorPtr GetByName(string name) { return (CompositorPtr)Find(name); }
+        internal Compositor GetByName(string name) { return (Compositor)Find(name); }
 
-        internal CompositorPtr Create(string name, string group) { return Register(new CompositorPtr(name, group)); }
+        internal Compositor Create(string name, string group) { return Register(new Compositor(name, group)); }
 
         private List<CompositorInstance> Chain(Viewport vp)
         {
@@ -56,7 +48,7 @@ namespace Mogre
             Compositor comp = GetByName(compositor);
             if (comp == null) return null;
             List<CompositorInstance> chain = Chain(vp);
-            CompositorInstance inst = new CompositorInstance(comp, vp);
+            CompositorInstance inst = new CompositorInstance(comp);
             if (addPosition < 0 || addPosition > chain.Count) chain.Add(inst);
             else chain.Insert(addPosition, inst);
             return inst;

@@ -3,16 +3,13 @@ using System.IO;
 
 namespace Mogre
 {
-    /// <summary>A texture; its size comes from its image file (or the values it was created with).</summary>
+    /// <summary>A texture; its size comes from its image file.</summary>
     public class Texture : ResourcePtr
     {
         internal Texture(string name, string group) : base(name, group) { }
 
         public uint Width { get; internal set; }
         public uint Height { get; internal set; }
-        internal uint Depth { get; set; } = 1;
-        internal TextureType TextureType { get; set; }
-        internal int NumMipmaps { get; set; }
         internal override uint Size { get { return Width * Height * 4; } }
 
         /// <summary>Reads the image's width and height (formats System.Drawing knows).</summary>
