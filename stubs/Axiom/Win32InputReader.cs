@@ -22,7 +22,15 @@ namespace Axiom.Platforms.Win32
             { Keys.OemCloseBrackets, KeyCodes.CloseBracket }
         };
 
-        private readonly Queue<Action> mPending = new Queue<Action>();
+        /// <summary>Queued input: a press or release names its key or button.</summary>
+        private class Change
+        {
+            public object Key;
+            public bool Down;
+            public Action Apply;
+        }
+
+        private readonly Queue<Change> mPending = new Queue<Change>();
         private Control mWindow;
         private MouseButtons mButtons;
         private Point mLast;
@@ -61,7 +69,7 @@ namespace Axiom.Platforms.Win32
             if (ToKeyCode((Keys)(int)m.WParam, (int)(info >> 16) & 0xFF, (info & 0x1000000) != 0, out code))
             {
                 KeyEventArgs e = new KeyEventArgs(code, Modifiers());
-                mPending.Enqueue(delegate { OnKey(e, down); });
+                Post(code, down, delegate { OnKey(e, down); });
             }
             return false;
         }
@@ -92,7 +100,7 @@ namespace Axiom.Platforms.Win32
             int dx = at.X - mLast.X, dy = at.Y - mLast.Y;
             mLast = at;
             ModifierKeys mods = Modifiers();
-            mPending.Enqueue(delegate
+            Post(null, false, delegate
             {
                 mRelX += dx;
                 mRelY += dy;
@@ -106,7 +114,7 @@ namespace Axiom.Platforms.Win32
                 : e.Button == System.Windows.Forms.MouseButtons.Right ? MouseButtons.Button1 : MouseButtons.None;
             if (button == MouseButtons.None) return;
             ModifierKeys mods = Modifiers();
-            mPending.Enqueue(delegate
+            Post(button, down, delegate
             {
                 mButtons = down ? mButtons | button : mButtons & ~button;
                 MouseEventArgs args = new MouseEventArgs(button, mods, e.X, e.Y, 0, 0, 0);
@@ -114,10 +122,26 @@ namespace Axiom.Platforms.Win32
             });
         }
 
+        private void Post(object key, bool down, Action change)
+        {
+            mPending.Enqueue(new Change { Key = key, Down = down, Apply = change });
+        }
+
+        /// <summary>
+        /// Applies the queued input in order. A key or button pressed in this Capture keeps its
+        /// release, and what came after it, for the next one, so a quick tap reads as down for one frame.
+        /// </summary>
         public override void Capture()
         {
             mRelX = mRelY = 0;
-            while (mPending.Count > 0) mPending.Dequeue()();
+            HashSet<object> pressed = new HashSet<object>();
+            while (mPending.Count > 0)
+            {
+                Change next = mPending.Peek();
+                if (next.Key != null && !next.Down && pressed.Contains(next.Key)) break;
+                mPending.Dequeue().Apply();
+                if (next.Key != null && next.Down) pressed.Add(next.Key);
+            }
         }
 
         public override bool IsMousePressed(MouseButtons button) { return (mButtons & button) != 0; }

@@ -58,20 +58,45 @@ namespace MOIS
         }
     }
 
-    /// <summary>A device: window events are queued as they come and applied to its state on Capture.</summary>
+    /// <summary>
+    /// A device: window events are queued as they come and applied to its state on Capture. A key
+    /// or button pressed in a Capture keeps its release, and what came after it, for the next one,
+    /// so a quick tap reads as down for one frame.
+    /// </summary>
     public abstract class InputObject
     {
-        private readonly Queue<Action> pending = new Queue<Action>();
+        private class Change
+        {
+            public object Key;
+            public bool IsDown;
+            public Action Apply;
+        }
+
+        private readonly Queue<Change> pending = new Queue<Change>();
 
         internal void Post(Action change)
         {
-            pending.Enqueue(change);
+            Post(null, false, change);
+        }
+
+        /// <summary>A press or release of the given key or button.</summary>
+        internal void Post(object key, bool isDown, Action change)
+        {
+            pending.Enqueue(new Change { Key = key, IsDown = isDown, Apply = change });
         }
 
         protected void ApplyPending()
         {
+            HashSet<object> pressed = new HashSet<object>();
             while (pending.Count > 0)
-                pending.Dequeue()();
+            {
+                Change next = pending.Peek();
+                if (next.Key != null && !next.IsDown && pressed.Contains(next.Key))
+                    break;
+                pending.Dequeue().Apply();
+                if (next.Key != null && next.IsDown)
+                    pressed.Add(next.Key);
+            }
         }
 
         public abstract void Capture();

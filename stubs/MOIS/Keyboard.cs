@@ -33,7 +33,7 @@ namespace MOIS
             KeyCode code;
             bool known = Enum.TryParse("KC_" + e.KeyCode.ToString().ToUpperInvariant(), out code);
             bool shift = e.Shift, ctrl = e.Control, alt = e.Alt;
-            Post(delegate
+            Post(known ? (object)code : null, isDown, delegate
             {
                 if (known)
                 {

@@ -48,7 +48,7 @@ namespace MOIS
                 id = MouseButtonID.MB_Middle;
             else
                 return;
-            Post(delegate { state.SetButton(id, isDown); });
+            Post(id, isDown, delegate { state.SetButton(id, isDown); });
         }
 
         /// <summary>Relative movement counts from the previous Capture.</summary>

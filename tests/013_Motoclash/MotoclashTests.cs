@@ -93,10 +93,10 @@ public class MotoclashTests
         ((IMessageFilter)app.Input).PreFilterMessage(ref m);
     }
 
-    static void Mouse(Framework app, string what, MouseButtons button, int x, int y)
+    static void Mouse(Framework app, string what, MouseButtons button, int x, int y, int wheel = 0)
     {
         typeof(Control).GetMethod("OnMouse" + what, BindingFlags.NonPublic | BindingFlags.Instance)
-            .Invoke(Window(app), new object[] { new MouseEventArgs(button, 1, x, y, 0) });
+            .Invoke(Window(app), new object[] { new MouseEventArgs(button, 1, x, y, wheel) });
     }
 
     static Car[] Cars(MotoWindow game) { return Field<Car[]>(game, "mMainCar"); }
@@ -117,6 +117,7 @@ public class MotoclashTests
     {
         ScriptedEditor editor = new ScriptedEditor();
         Vector3 placed = Vector3.ZERO;
+        float gridBefore = 0, gridAfter = 0;
         string[] level = null;
         editor.Script = f =>
         {
@@ -134,10 +135,10 @@ public class MotoclashTests
                 case 13: Key(editor, Keys.Escape, false); Mouse(editor, "Move", MouseButtons.None, 300, 300); break;
                 case 14: Mouse(editor, "Down", MouseButtons.Left, 300, 300); break;
                 case 15: Mouse(editor, "Up", MouseButtons.Left, 300, 300); Key(editor, Keys.Delete, true); break;
-                case 16: Key(editor, Keys.Delete, false); Mouse(editor, "Move", MouseButtons.None, 300, 400); break;
-                case 17: Key(editor, Keys.Space, true); break;
+                case 16: Key(editor, Keys.Delete, false); Mouse(editor, "Move", MouseButtons.None, 300, 400); gridBefore = Field<SceneNode>(editor, "mGrid").Position.y; break;
+                case 17: Mouse(editor, "Wheel", MouseButtons.None, 300, 400, 120); Key(editor, Keys.Space, true); break;
                 case 18: Key(editor, Keys.Space, false); Key(editor, Keys.F1, true); break;
-                case 19: level = File.ReadAllLines("LevelFile"); Key(editor, Keys.F1, false); Key(editor, Keys.Escape, true); break;
+                case 19: gridAfter = Field<SceneNode>(editor, "mGrid").Position.y; level = File.ReadAllLines("LevelFile"); Key(editor, Keys.F1, false); Key(editor, Keys.Escape, true); break;
             }
             return f < 40;
         };
@@ -151,7 +152,10 @@ public class MotoclashTests
         float[] turned = level[6].Split(' ').Select(float.Parse).ToArray();
         Assert.Equal(new[] { 0.70711, 0, 0.70711, 0 }, turned.Select(v => System.Math.Round(v, 5)));
         Assert.Equal("100 10 100", level[7]);
-        Assert.Equal(new[] { "1 0 0 0", "1 1 1" }, new[] { level[10], level[11] });
+        // With nothing selected the wheel moves the grid; Space drops the tile type's turn and scale.
+        Assert.Equal(gridBefore + 10, gridAfter);
+        Assert.Equal(turned.Select(v => System.Math.Round(v, 5)), level[10].Split(' ').Select(v => System.Math.Round(float.Parse(v), 5)));
+        Assert.Equal("100 10 100", level[11]);
     }
 
     static Vector3 ParseVector(string line)
@@ -234,21 +238,22 @@ public class MotoclashTests
     {
         Framework app = inGame ? (Framework)new ScriptedGame(false) : new ScriptedEditor();
         foreach (string old in Directory.GetFiles(GameDir, "screenshot*.jpg")) File.Delete(old);
-        // Each key is held for one frame; T comes a second after R, as the two share ToggleDelay.
+        // PrintScreen and B are held for four frames and act once, the others for one frame; T comes a
+        // second after R, as the two share ToggleDelay.
         Keys[] keys = { Keys.Space, Keys.R, Keys.T, Keys.PrintScreen, Keys.B, Keys.F };
-        int[] at = { 2, 4, 70, 72, 74, 76 };
+        int[] at = { 2, 4, 70, 72, 78, 84 }, held = { 1, 1, 1, 4, 4, 1 };
         Func<int, bool> script = f =>
         {
-            int i = Array.IndexOf(at, f & ~1);
-            if (i >= 0) Key(app, keys[i], f % 2 == 0);
-            return f < 80;
+            for (int i = 0; i < keys.Length; i++)
+                if (f == at[i] || f == at[i] + held[i]) Key(app, keys[i], f == at[i]);
+            return f < 90;
         };
         if (inGame) ((ScriptedGame)app).Script = script; else ((ScriptedEditor)app).Script = script;
         Run(app);
 
         Assert.Equal(PolygonMode.PM_WIREFRAME, app.Camera.PolygonMode);
         Assert.Equal(TextureFilterOptions.TFO_TRILINEAR, app.Filtering);
-        Assert.Single(Directory.GetFiles(GameDir, "screenshot1.jpg"));
+        Assert.Equal(new[] { "screenshot1.jpg" }, Directory.GetFiles(GameDir, "screenshot*.jpg").Select(Path.GetFileName));
         Assert.True(app.SceneManager.ShowBoundingBoxes);
         Assert.False(app.Viewport.OverlaysEnabled);
     }

@@ -529,9 +529,6 @@ namespace Motoclash
             { // upside down, right this thing - after 15 seconds
                 if (mHealth > 0.0f)
                 {
-                    // Only living cars count, but the line after the block adds elapsed every
-                    // frame anyway, so the timer runs about twice as fast when flipped and keeps
-                    // running when upright.
                     mUpsideDownTime += elapsed;
                 }
                 if (mUpsideDownTime > 15.0f)
@@ -541,7 +538,10 @@ namespace Motoclash
                     mUpsideDownTime = 0.0f;
                 }
             }
-            mUpsideDownTime += elapsed;
+            else
+            {
+                mUpsideDownTime = 0.0f;
+            }
 
             if (mHealth < 0.0f)
             {

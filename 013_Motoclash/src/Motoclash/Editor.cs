@@ -132,10 +132,11 @@ namespace Motoclash
             if (e.RelativeZ != 0)
             {
                 // The wheel moves grid, selection and cursor together by 10 units per notch.
-                // mSelected is used here without a null check, so this runs only while a tile is
-                // selected.
                 mGrid.Translate(offset);
-                mSelected.Translate(offset);
+                if (mSelected != null)
+                {
+                    mSelected.Translate(offset);
+                }
                 mCursor.Translate(offset);
             }
 
@@ -594,8 +595,8 @@ namespace Motoclash
                 mKeys[Axiom.Input.KeyCodes.CloseBracket] = false;
             }
 
-            // Space drops a tile at the cursor cell without selecting it; unlike a click, it keeps
-            // default rotation and scale rather than the cursor's.
+            // Space drops a tile at the cursor cell without selecting it, with the cursor's
+            // rotation and scale as a click places it.
             if (mKeys[Axiom.Input.KeyCodes.Space])
             {
 
@@ -603,6 +604,8 @@ namespace Motoclash
                 SceneNode n = SceneManager.RootSceneNode.CreateChildSceneNode("tracknode" + mEntityCount++);
                 n.AttachObject(ent);
                 n.SetPosition(mouseGridPoint.x, mouseGridPoint.y, mouseGridPoint.z);
+                n.SetOrientation(mCursor.Orientation.w, mCursor.Orientation.x, mCursor.Orientation.y, mCursor.Orientation.z);
+                n.SetScale(mCursor.GetScale());
                 mTileList.Add(n.Name, ent);
                 ent.CastShadows = true;
                 mKeys[Axiom.Input.KeyCodes.Space] = false;

@@ -456,17 +456,20 @@ namespace Motoclash
 
                 // Slight delay until the next debugtext reset from Framework - showing the debug info above
                 DebugTextDelay = 2.0f;
+
+                mKeys[Axiom.Input.KeyCodes.PrintScreen] = false;
             }
 
-            // B and F flip state on every frame the key is held, not once per press.
             if (mKeys[Axiom.Input.KeyCodes.B])
             {
                 SceneManager.ShowBoundingBoxes = !SceneManager.ShowBoundingBoxes;
+                mKeys[Axiom.Input.KeyCodes.B] = false;
             }
 
             if (mKeys[Axiom.Input.KeyCodes.F])
             {
                 Viewport.OverlaysEnabled = !Viewport.OverlaysEnabled;
+                mKeys[Axiom.Input.KeyCodes.F] = false;
             }
 
             if (mKeys[Axiom.Input.KeyCodes.F3])
