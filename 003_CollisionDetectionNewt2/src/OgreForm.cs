@@ -393,10 +393,9 @@ namespace CollisionDetection_Newt2
                         MogreNewt.Material M = contactsEnum.Current;
 
                         M.GetContactPositionAndNormal(out position, out normal);
-                        // Coordinates are rounded to whole numbers, and one that rounds to zero
-                        // prints as nothing: 0.3, 12.6, -4.2 gives "/13/-4".
+                        // Coordinates are rounded to whole numbers: 0.3, 12.6, -4.2 gives "0/13/-4".
                         strContactPoints = strContactPoints +
-                            string.Format("{0:#.}/{1:#.}/{2:#.}", position.x, position.y, position.z) + "  ";
+                            string.Format("{0:0}/{1:0}/{2:0}", position.x, position.y, position.z) + "  ";
                     }
 
                     // Each joint overwrites outBox, so only the last joint enumerated is shown.

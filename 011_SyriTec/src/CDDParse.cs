@@ -28,7 +28,7 @@ namespace SyriTec
 			{
 				while( m_sBase[m_iIndex] == '\r' || m_sBase[m_iIndex] == '\n' || Module1.iswspace( m_sBase[m_iIndex] ) != 0 ) 
 				{
-					if( m_sBase[m_iIndex] == '\r' ) 
+					if( m_sBase[m_iIndex] == '\n' ) 
 					{
 						m_iLine++;
 					}

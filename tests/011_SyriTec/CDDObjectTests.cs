@@ -79,8 +79,11 @@ public class CDDObjectTests
         Assert.Equal("hello", o.GetString("Name"));
         Assert.Equal(3f, o.GetVec3List("List")[0].Z);
 
-        File.WriteAllText(file, "Count 12;");
-        Assert.Throws<System.FormatException>(() => new CDDParse().ParseFile(file));
+        // The error names its line, with Unix or Windows line ends.
+        File.WriteAllText(file, "A = 1;\nCount 12;");
+        Assert.Contains("(2)", Assert.Throws<System.FormatException>(() => new CDDParse().ParseFile(file)).Message);
+        File.WriteAllText(file, "A = 1;\r\nCount 12;");
+        Assert.Contains("(2)", Assert.Throws<System.FormatException>(() => new CDDParse().ParseFile(file)).Message);
     }
 
     [Fact]

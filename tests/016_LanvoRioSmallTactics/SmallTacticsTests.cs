@@ -109,6 +109,31 @@ public partial class SmallTacticsTests
         });
     }
 
+    /// <summary>A stage whose settings fail to load is left out; Left and Right wrap over the stages loaded.</summary>
+    [Fact]
+    public void SelectionWithAStageThatFailedToLoadStaysOnTheLoadedStages()
+    {
+        string stage2 = Path.Combine(GameDir(), "data", "stages", "Stage2.xml");
+        File.Move(stage2, stage2 + ".off");
+        try
+        {
+            Play(g =>
+            {
+                ToSelection(g);
+                g.Key(Keys.Right);
+                g.Frames(8);
+                Assert.Equal("Aoi(ah-oh-ee)", Text0(g, "ProfileWindow"));
+                g.Key(Keys.Left);
+                g.Frames(8);
+                Assert.Equal("Aoi(ah-oh-ee)", Text0(g, "ProfileWindow"));
+            });
+        }
+        finally
+        {
+            File.Move(stage2 + ".off", stage2);
+        }
+    }
+
     [Fact]
     public void F12ShowsDebugPanelWhereCtrlDTogglesDebugModeAndCtrlWBoundingBoxes()
     {

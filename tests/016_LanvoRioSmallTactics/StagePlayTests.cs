@@ -68,17 +68,19 @@ public partial class SmallTacticsTests
             // units shoot it down on its way.
             Assert.True(g.Until(() => Units(typeof(Gunner), MovableUnitSide.Computer).Count > 0, 20));
             AbstractMovableUnit enemy = Units(typeof(Gunner), MovableUnitSide.Computer)[0];
-            Assert.InRange((enemy.SceneNode.Position - new Vector3(7.5f, 0, 4.5f)).Length, 0, 3);
+            // It has been on its way for under two seconds.
+            Assert.InRange((enemy.SceneNode.Position - new Vector3(7.5f, 0, 4.5f)).Length, 0, 2 * enemy.Speed);
             Assert.True(g.Until(() => enemy.State == MovableUnitState.Terminated, 100));
             Assert.True(enemy.HitPoint <= 0);
 
-            // A click selects the gunner; a click on the ground sends it there along its path
-            // (the pixel column falls on the line between two chips).
+            // A click selects the gunner; a click on the ground sends it there along its path, at
+            // its speed from the first leg on (the pixel column falls on the line between two chips).
             AbstractMovableUnit gunner = Units(typeof(Gunner), MovableUnitSide.Player)[0];
             ClickOn(g, gunner.SceneNode.Position + new Vector3(0, 0.5f, 0));
             Assert.True(gunner.Highlighted);
             ClickOn(g, new Vector3(9, 0, 1.5f));
             Assert.False(gunner.Highlighted);
+            Assert.Equal(gunner.Speed, gunner.Velocity.Length, 3);
             Assert.True(g.Until(() => (gunner.SceneNode.Position - new Vector3(9, 0, 1.5f)).Length < 0.9f, 60));
 
             // A box selects all five (never the fortress); a click on the computer fortress sends
@@ -232,9 +234,11 @@ public partial class SmallTacticsTests
             g.Key(Keys.PageUp);
             g.Frames(2);
             Assert.Equal(0.4375f, base0.GetScale().x, 4);
+            Assert.Equal("拡大率:0.44", g.Element("Application/Elements/ImageBrowse/ImageScaleText").Caption);
             g.Key(Keys.PageDown);
             g.Frames(2);
             Assert.Equal(0.35f, base0.GetScale().x, 4);
+            Assert.Equal("拡大率:0.35", g.Element("Application/Elements/ImageBrowse/ImageScaleText").Caption);
             g.Mouse("Wheel", 512, 384, MouseButtons.None, 120);
             Assert.Equal("拡大率:0.44", g.Element("Application/Elements/ImageBrowse/ImageScaleText").Caption);
             Vector3 before = base0.Position;

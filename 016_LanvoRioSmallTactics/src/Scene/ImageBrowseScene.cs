@@ -184,10 +184,12 @@ namespace LanvoRio.SmallTactics.Scene
                 if (AppInputContext.Button_Zoom.HasDownEdge)
                 {
                     m_layerController.DoZoom();
+                    this.UpdateImageScaleDisplay();
                 }
                 if (AppInputContext.Button_Wipe.HasDownEdge)
                 {
                     m_layerController.DoWipe();
+                    this.UpdateImageScaleDisplay();
                 }
                 if (AppInputContext.Button_ImageBrowseReset.HasDownEdge)
                 {

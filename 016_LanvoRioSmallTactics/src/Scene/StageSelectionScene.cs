@@ -386,10 +386,9 @@ namespace LanvoRio.SmallTactics.Scene
             if (m_previewImageHolderList[m_currentStageSelection].State == Scn.PreviewImageHolderState.Standby)
             {
                 m_previewImageHolderList[m_currentStageSelection].BeginAnimation(Scn.PreviewImageHolderAnimationMode.CenterToLeft);
-                // Moving right wraps from the last stage to index 0 by modulo. With 5 stages,
-                // index 4 becomes (4+1)%5 = 0. The modulo uses Constants.NumStages, not the list
-                // count, so a stage that failed to load leaves an index the list may not hold.
-                int nextStageSelection = (m_currentStageSelection + 1) % Constants.NumStages;
+                // Moving right wraps from the last loaded stage to index 0 by modulo. With 5 stages,
+                // index 4 becomes (4+1)%5 = 0.
+                int nextStageSelection = (m_currentStageSelection + 1) % m_previewImageHolderList.Count;
                 m_previewImageHolderList[nextStageSelection].BeginAnimation(Scn.PreviewImageHolderAnimationMode.RightToCenter);
                 UpdateMessageWindow(m_previewImageHolderList[nextStageSelection].StageSettings);
                 if (AppContext.StageContextMap[GetStageId(nextStageSelection)].Cleared)
@@ -414,10 +413,10 @@ namespace LanvoRio.SmallTactics.Scene
             if (m_previewImageHolderList[m_currentStageSelection].State == Scn.PreviewImageHolderState.Standby)
             {
                 m_previewImageHolderList[m_currentStageSelection].BeginAnimation(Scn.PreviewImageHolderAnimationMode.CenterToRight);
-                // Moving left from index 0 wraps to NumStages - 1 instead of going negative. With
-                // 5 stages, 0 becomes 4 and 3 becomes 2. The trailing modulo never changes a value
-                // already in range.
-                int nextStageSelection = ((m_currentStageSelection - 1 < 0 ? Constants.NumStages - 1 : m_currentStageSelection - 1)) % Constants.NumStages;
+                // Moving left from index 0 wraps to the last loaded stage instead of going negative.
+                // With 5 stages, 0 becomes 4 and 3 becomes 2. The trailing modulo never changes a
+                // value already in range.
+                int nextStageSelection = ((m_currentStageSelection - 1 < 0 ? m_previewImageHolderList.Count - 1 : m_currentStageSelection - 1)) % m_previewImageHolderList.Count;
                 m_previewImageHolderList[nextStageSelection].BeginAnimation(Scn.PreviewImageHolderAnimationMode.LeftToCenter);
                 UpdateMessageWindow(m_previewImageHolderList[nextStageSelection].StageSettings);
                 if (AppContext.StageContextMap[GetStageId(nextStageSelection)].Cleared)

@@ -520,9 +520,7 @@ namespace LanvoRio.SmallTactics.GameObject.MovableUnits
 			m_movingPath = movingPath;
 			m_movingState = MovableUnitMovingState.Moving;
 			m_currentTargetMapChipIndex = 0;
-			// Initial velocity has unit length, not Speed; it is only scaled by Speed after the
-			// first waypoint is passed.
-			Velocity = (MovingPath[m_currentTargetMapChipIndex].Position + OffsetPositionToMapCoord - SceneNode.Position).NormalisedCopy;
+			Velocity = Speed * (MovingPath[m_currentTargetMapChipIndex].Position + OffsetPositionToMapCoord - SceneNode.Position).NormalisedCopy;
 		}
 
 		/// <summary>
