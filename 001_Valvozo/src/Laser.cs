@@ -174,6 +174,10 @@ namespace Valvozo
             laserNum = 0; //entladjuje radi da moze opet da se dovede nula pozicija
 
             gameState.SceneMgr.DestroyParticleSystem(ID + "_particle1");
+            gameState.SceneMgr.DestroyParticleSystem(ID + "_particle2");
+            // A laser can be disposed twice (again by its owner after leaving the world).
+            if (gameState.SceneMgr.HasSceneNode(ID + "_particle2_Node"))
+                gameState.SceneMgr.DestroySceneNode(ID + "_particle2_Node");
             gameState.SceneMgr.DestroyBillboardSet(billboardSet);
             gameState.SceneMgr.RootSceneNode.DetachObject(ribbonTrail);
             gameState.SceneMgr.DestroyRibbonTrail(ribbonTrail);
