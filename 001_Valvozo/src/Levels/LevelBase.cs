@@ -204,18 +204,24 @@ namespace Valvozo.Levels
                 }
                 foreach (Mogre.Light light in lights)
                     gameState.SceneMgr.DestroyLight(light);
+                bosses.Clear();
+                objects.Clear();
+                lights.Clear();
                 foreach (IxmeRen.Scenes.DotSceneLoader scene in scenes)
                 {
                     scene.Dispose();
                 }
                 Mogre.SceneNode sn = gameState.SceneMgr.GetSceneNode("TerrainParent");
                 Mogre.Node.ChildNodeIterator it = sn.GetChildIterator();
+                List<Mogre.SceneNode> children = new List<Mogre.SceneNode>();
                 while (it.MoveNext())
+                    children.Add((Mogre.SceneNode)it.Current);
+                foreach (Mogre.SceneNode child in children)
                 {
                     // Each child of TerrainParent is expected to hold its entity as attached
                     // object 0.
-                    gameState.SceneMgr.DestroyEntity(((Mogre.SceneNode)it.Current).GetAttachedObject(0).Name);
-                    gameState.SceneMgr.DestroySceneNode(it.Current.Name);
+                    gameState.SceneMgr.DestroyEntity(child.GetAttachedObject(0).Name);
+                    gameState.SceneMgr.DestroySceneNode(child.Name);
                 }
                 GameState.SceneMgr.DestroySceneNode("TerrainParent");
                 gameState.Sound.StopAllAudio();
@@ -303,7 +309,7 @@ namespace Valvozo.Levels
                 System.IO.StreamReader sr = new System.IO.StreamReader(path);
                 string s = sr.ReadToEnd();
                 // Only "\r\n" splits lines. A file with bare "\n" endings becomes a single row.
-                aciiBossName = s.Split(new string[] { "\r\n" }, StringSplitOptions.None);
+                aciiBossName = s.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
             }
             catch (Exception e)
