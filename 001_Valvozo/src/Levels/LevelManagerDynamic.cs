@@ -59,9 +59,8 @@ namespace Valvozo.Levels
                 FileSystemWatcher materialWatcher = new FileSystemWatcher();
                 materialWatcher.Path = path;
                 materialWatcher.Filter = "*.material";
-                // Only attribute changes raise events, so a save that does not touch attributes
-                // goes unnoticed.
-                materialWatcher.NotifyFilter = NotifyFilters.Attributes;
+                // Attribute and write-time changes raise events, so a plain save is noticed.
+                materialWatcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.LastWrite;
                 materialWatcher.Changed += new FileSystemEventHandler(Material_Changed);
                 materialWatcher.Created += new FileSystemEventHandler(Material_Changed);
                 materialWatcher.EnableRaisingEvents = true;
@@ -69,7 +68,7 @@ namespace Valvozo.Levels
                 FileSystemWatcher particleWatcher = new FileSystemWatcher();
                 particleWatcher.Path = path;
                 particleWatcher.Filter = "*.particle";
-                particleWatcher.NotifyFilter = NotifyFilters.Attributes;
+                particleWatcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.LastWrite;
                 particleWatcher.Changed += new FileSystemEventHandler(Particle_Changed);
                 particleWatcher.Created += new FileSystemEventHandler(Particle_Changed);
                 particleWatcher.EnableRaisingEvents = true;
@@ -83,6 +82,7 @@ namespace Valvozo.Levels
                 try
                 {
                     var it = Mogre.ParticleSystemManager.Singleton.GetTemplateIterator();
+                    List<string> removedTemplates = new List<string>();
                     for (; it.MoveNext(); )
                     {
                         Mogre.ParticleSystem t = it.Current;
@@ -91,8 +91,12 @@ namespace Valvozo.Levels
                         if ((t.ResourceGroupName == "Valvozo") && (e.Name == t.Origin))
                         {
                             IxmeRen.CEDebug.WriteLine(t.Name + " " + t.Origin);
-                            Mogre.ParticleSystemManager.Singleton.RemoveTemplate(t.Name);
+                            removedTemplates.Add(t.Name);
                         }
+                    }
+                    foreach (string templateName in removedTemplates)
+                    {
+                        Mogre.ParticleSystemManager.Singleton.RemoveTemplate(templateName);
                     }
                     var ds = Mogre.ResourceGroupManager.Singleton.OpenResource(e.Name);
                     Mogre.ParticleSystemManager.Singleton.ParseScript(ds, "Valvozo");
@@ -117,6 +121,7 @@ namespace Valvozo.Levels
             lock (gameState.LevelLocker)
             {
                 List<string> materialNames = new List<string>();
+                List<string> removedMaterials = new List<string>();
 
                 var it = Mogre.MaterialManager.Singleton.GetResourceIterator();
                 for (; it.MoveNext(); )
@@ -131,12 +136,24 @@ namespace Valvozo.Levels
                             materialNames.Add(name);
                         }
                         IxmeRen.CEDebug.WriteLine(t.Name + " " + t.Origin);
-                        Mogre.MaterialManager.Singleton.Unload(t.Name);
-                        Mogre.MaterialManager.Singleton.Remove(t.Name);
+                        removedMaterials.Add(t.Name);
                     }
                 }
-                Mogre.DataStreamPtr ds = Mogre.ResourceGroupManager.Singleton.OpenResource(e.Name);
-                Mogre.MaterialManager.Singleton.ParseScript(ds, "Valvozo");
+                foreach (string removedName in removedMaterials)
+                {
+                    Mogre.MaterialManager.Singleton.Unload(removedName);
+                    Mogre.MaterialManager.Singleton.Remove(removedName);
+                }
+                try
+                {
+                    Mogre.DataStreamPtr ds = Mogre.ResourceGroupManager.Singleton.OpenResource(e.Name);
+                    Mogre.MaterialManager.Singleton.ParseScript(ds, "Valvozo");
+                }
+                catch (Exception ex)
+                {
+                    IxmeRen.CEDebug.WriteLine(ex);
+                    return;
+                }
                 // Re-parsed materials are compiled right away so they can be used without a
                 // separate load.
                 foreach (string name in materialNames)
@@ -152,7 +169,7 @@ namespace Valvozo.Levels
                 {
                     // Keeps the text from the last ".." on so it can be compared with level folder
                     // names.
-                    path = path.Remove(0, path.LastIndexOf(".."));
+                    path = path.Remove(0, Math.Max(0, path.LastIndexOf("..")));
                     for (int i = 0; i < levels.Count; i++)
                     {
                         LevelInfo li = levels[i];
@@ -314,7 +331,7 @@ namespace Valvozo.Levels
                     {
                         FileSystemWatcher watcher = new FileSystemWatcher();
                         watcher.Path = path;
-                        watcher.NotifyFilter = NotifyFilters.Attributes;
+                        watcher.NotifyFilter = NotifyFilters.Attributes | NotifyFilters.LastWrite;
                         watcher.Filter = "*.cs";
                         watcher.Changed += new FileSystemEventHandler(Code_Changed);
                         watcher.Created += new FileSystemEventHandler(Code_Changed);
