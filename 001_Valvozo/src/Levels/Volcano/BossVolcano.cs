@@ -135,7 +135,7 @@ namespace Valvozo.Levels.Volcano
                     // A volley is eight shots; the ninth tick ends it and restarts the long delay.
                     if (shotCount >= 8)
                     {
-                        shotCount = 0;
+                        shotCount = -1;
                         shootTimer = 0;
                     }
                     else
