@@ -12,7 +12,7 @@ namespace Valvozo.Levels.WackaMole {
     /// </summary>
     public class LevelMole : LevelBase {
         private BossMole boss;
-        private int lastHealth;
+        private float lastHealth;
         private MaterialID matWall;
 
         public LevelMole(GameStateValvozo gameState)
@@ -68,7 +68,7 @@ namespace Valvozo.Levels.WackaMole {
             // The difference is taken before the boss updates, so damage dealt during this frame's
             // update shows on the next frame.
             if (lastHealth - boss.Health > 0.001) Hurt((lastHealth - boss.Health) / 100f);
-            lastHealth = (int)boss.Health;
+            lastHealth = boss.Health;
 
             boss.FrameStarted(elapsedTime);
         }
