@@ -48,6 +48,9 @@ namespace IxmeRen
         /// </summary>
         private bool shutDown = false;
 
+        private bool rendering = false;
+        private bool disposeAfterLoop = false;
+
         private StateManager stateMgr;
         #region needed for FrameStarted timings mostly
         protected float statDelay = 0;
@@ -337,10 +340,14 @@ namespace IxmeRen
         ///<summary>This should be called to close and shutdown the current instance</summary>
         public void SetClosing()
         {
-            // The flag is set before disposing so that FrameStarted ends the loop, and Closing
-            // subscribers are raised after the root has been disposed.
+            // The flag is set before disposing so that FrameStarted ends the loop. While the loop
+            // runs, the root is disposed once it ends; otherwise it is disposed here before Closing
+            // subscribers are raised.
             shutDown = true;
-            Dispose();
+            if (rendering)
+                disposeAfterLoop = true;
+            else
+                Dispose();
             if (Closing != null)
                 Closing(this, new EventArgs());
         }
@@ -390,12 +397,12 @@ namespace IxmeRen
 
         private void StartRenderLoop()
         {
+            rendering = true;
             try
             {
                 // A standalone window uses Ogre's own blocking loop. An embedded one pumps
                 // WinForms messages between frames, which keeps the host form responsive. The loop
-                // also checks mRoot for null because SetClosing can dispose the root while it
-                // runs.
+                // also checks mRoot for null because Dispose can be called while it runs.
                 if (embeddedWindow == null)
                 {
                     // In cases where we aren't neccesarily in a timer loop
@@ -418,6 +425,12 @@ namespace IxmeRen
                 CEDebug.WriteLine(ex);
                 MessageBox.Show("Fatal error!:\n\n" + ex.ToString(), "Fatal error",
                 MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
+            rendering = false;
+            if (disposeAfterLoop)
+            {
+                disposeAfterLoop = false;
+                Dispose();
             }
         }
         #endregion
