@@ -803,7 +803,7 @@ namespace IxmeRen
          {
             inputWaitTimer -= evt.timeSinceLastFrame;
          }
-         else
+         else if (inputEnabled)
          {
             controls.HandleInput(evt.timeSinceLastFrame, mInputKeyboard, mInputMouse);
 
@@ -1138,6 +1138,7 @@ namespace IxmeRen
          {
             CEDebug.WriteLine("LoadLevel error: " + e);
             System.Windows.Forms.MessageBox.Show("LoadLevel error: " + e);
+            return false;
          }
 
          LevelFile = filepath;
