@@ -67,7 +67,7 @@ namespace IxmeRen.Events {
         /// </summary>
         public void Pause(bool turnOn) {
             paused = turnOn;
-            if (turnOn && pausedStart) {
+            if (!turnOn && pausedStart) {
                 foreach (string key in startTriggers.Keys) {
                     EventTriggerInfo info = startTriggers[key];
                     if (info.ShouldRun) {
@@ -87,8 +87,8 @@ namespace IxmeRen.Events {
         }
 
         /// <summary>
-        /// Passing true defers start triggers until Pause(true) is called. Each call also
-        /// subscribes to FrameStarted again, so calling it twice doubles the time-trigger checks.
+        /// Passing true defers start triggers until Pause(false) is called. Each call replaces
+        /// the earlier FrameStarted subscription, so time triggers are checked once per frame.
         /// </summary>
         public void Go(bool pausedEvents) {
             if (!pausedEvents) {
@@ -106,6 +106,8 @@ namespace IxmeRen.Events {
                 pausedStart = true;
             }
             timeElapsed = 0;
+            timeElapsedSeconds = 0;
+            gameState.FrameStarted -= new EngineGameState.FrameHandler(GameState_FrameStarted);
             gameState.FrameStarted += new EngineGameState.FrameHandler(GameState_FrameStarted);
         }
 
