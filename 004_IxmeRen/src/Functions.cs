@@ -48,12 +48,12 @@ namespace IxmeRen
                 }
             }
 
+            var hit = result.Count > 0;
             result.Dispose();
             query.Dispose();
 
-            // Reads Count after Dispose, so the result relies on Count still being readable on the
-            // disposed result.
-            return result.Count > 0;
+            // Count was read before Dispose, so the answer does not depend on the disposed result.
+            return hit;
         }
 
         public static string GetResourceDirectory(string group, string filename)
