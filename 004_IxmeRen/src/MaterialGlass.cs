@@ -108,7 +108,9 @@ namespace IxmeRen
                         vertex_data.vertexBufferBinding.GetBuffer(posElem.Source);
 
                     byte* vertex =
-                        (byte*)vbuf.Lock(HardwareBuffer.LockOptions.HBL_READ_ONLY);
+                        (byte*)vbuf.Lock(useSoftwareBlendBuffers ?
+                            HardwareBuffer.LockOptions.HBL_NORMAL :
+                            HardwareBuffer.LockOptions.HBL_READ_ONLY);
 
                     float* pReal;
 
@@ -151,14 +153,24 @@ namespace IxmeRen
                         }
                     }
 
+                    byte[] vertexCopy = null;
+                    if (useSoftwareBlendBuffers)
+                    {
+                        vertexCopy = new byte[vertex_data.vertexCount * vbuf.VertexSize];
+                        System.Runtime.InteropServices.Marshal.Copy((IntPtr)vertexOriginal, vertexCopy, 0, vertexCopy.Length);
+                    }
+
                     vbuf.Unlock();
 
                     if (useSoftwareBlendBuffers)
                     {
-                        // Writes the whole vertex range back from the start of the locked memory
-                        // after unlocking. With discard set to true, the old contents may be
+                        // Writes the whole vertex range back from a copy of the locked memory
+                        // taken before unlocking. With discard set to true, the old contents may be
                         // dropped.
-                        vbuf.WriteData(0, vertex_data.vertexCount * vbuf.VertexSize, vertexOriginal, true);
+                        fixed (byte* pCopy = vertexCopy)
+                        {
+                            vbuf.WriteData(0, vertex_data.vertexCount * vbuf.VertexSize, pCopy, true);
+                        }
                     }
 
                     // The next non-shared block starts after this one. For shared data it advances

@@ -7,7 +7,7 @@ namespace Mogre
     /// <summary>A buffer of bytes in memory; Lock pins it and gives its address.</summary>
     public unsafe class HardwareBuffer : Implementation.Wrapper
     {
-        public enum LockOptions { HBL_DISCARD, HBL_READ_ONLY }
+        public enum LockOptions { HBL_NORMAL, HBL_DISCARD, HBL_READ_ONLY }
 
         private byte[] mData;
         private GCHandle mPin;
