@@ -1,5 +1,6 @@
 using System;
 using System.Threading;
+using System.Runtime.InteropServices;
 using Mogre;
 
 namespace IxmeRen
@@ -244,7 +245,10 @@ namespace IxmeRen
                     Mogre.HardwareVertexBufferSharedPtr posBuffer = vertexData.vertexBufferBinding.GetBuffer(positions.Source);
                     Mogre.HardwareVertexBufferSharedPtr normBuffer = vertexData.vertexBufferBinding.GetBuffer(normals.Source);
 
-                    byte* start = (byte*)posBuffer.Lock(HardwareBuffer.LockOptions.HBL_READ_ONLY);
+                    byte* locked = (byte*)posBuffer.Lock(HardwareBuffer.LockOptions.HBL_READ_ONLY);
+                    uint posSize = vertexData.vertexCount * posBuffer.VertexSize;
+                    byte* start = (byte*)Marshal.AllocHGlobal((int)posSize);
+                    for (uint b = 0; b < posSize; ++b) start[b] = locked[b];
                     byte* data = start;
 
                     for (int j = 0; j < vertexData.vertexCount; ++j)
@@ -280,12 +284,16 @@ namespace IxmeRen
                         posBuffer.WriteData(0, vertexData.vertexCount *
                             posBuffer.VertexSize, data, true);
                     }
+                    Marshal.FreeHGlobal((IntPtr)data);
                     posBuffer.Dispose();
 
                     /**
                      * Do the normals.
                      * */
-                    start = (byte*)normBuffer.Lock(HardwareBuffer.LockOptions.HBL_READ_ONLY);
+                    locked = (byte*)normBuffer.Lock(HardwareBuffer.LockOptions.HBL_READ_ONLY);
+                    uint normSize = vertexData.vertexCount * normBuffer.VertexSize;
+                    start = (byte*)Marshal.AllocHGlobal((int)normSize);
+                    for (uint b = 0; b < normSize; ++b) start[b] = locked[b];
                     data = start;
                     for (int j = 0; j < vertexData.vertexCount; ++j)
                     {
@@ -299,9 +307,9 @@ namespace IxmeRen
                         }
                         else
                         {
-                            float* ptr_x = (float*)start;
-                            float* ptr_y = (float*)(start + 4);
-                            float* ptr_z = (float*)(start + 8);
+                            float* ptr_x = n;
+                            float* ptr_y = n + 1;
+                            float* ptr_z = n + 2;
                             Mogre.Vector3 temp = this.vertices[currentOffSet + j].normal;
                             *ptr_x = temp.x;
                             *ptr_y = temp.y;
@@ -315,6 +323,7 @@ namespace IxmeRen
                         normBuffer.WriteData(0, vertexData.vertexCount *
                             normBuffer.VertexSize, data, true);
                     }
+                    Marshal.FreeHGlobal((IntPtr)data);
                     normBuffer.Dispose();
 
                     meshVertexCount += vertexData.vertexCount;
