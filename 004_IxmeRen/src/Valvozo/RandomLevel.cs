@@ -53,14 +53,14 @@ namespace Valvozo
                         // Check the up, down, left, and right of this wall!
                         bool left = false, right = false, up = false, down = false;
 
-                        // Neighbour checks index the adjacent rows at column j, so every row must
-                        // be at least as long as the rows beside it.
+                        // The up check indexes the row above at column j, so every row must be
+                        // at least as long as the row below it.
                         if (i != 1 && splits[i - 1][j] == '.')
                         {
                             up = true;
                         }
 
-                        if (i != splits.Length - 1 && splits[i + 1][j] == '.')
+                        if (i != splits.Length - 1 && j < splits[i + 1].Length && splits[i + 1][j] == '.')
                         {
                             down = true;
                         }
