@@ -161,6 +161,7 @@ namespace GalleTra
 		/// </summary>
 		public static void new_AModel()
 		{
+			AufpListe.akt_AModel = new AufpListe.APktModel_Class { m_name = AufpListe.akt_AModel.m_name };
 			AufpListe.akt_AModel.m_AnzAPkte = 0;
 			checked
 			{
@@ -514,10 +515,11 @@ namespace GalleTra
 				AufpListe.akt_APkt_ind = AufpListe.akt_AModel.m_AnzAPkte;
 				if (AufpListe.akt_APkt_ind > 1)
 				{
-					// When other points exist, the current point's entry is reused and its values
-					// are zeroed. That same object then fills both the inserted slot and the slot
-					// it came from.
-					aPkt_typ = AufpListe.APkt_Array[AufpListe.akt_AModel_ind, akt_APkt_ind];
+					// When other points exist, the new point takes the name, limit value and text
+					// of the current point, and its measured values are zeroed.
+					aPkt_typ.GrenzWert = AufpListe.APkt_Array[AufpListe.akt_AModel_ind, akt_APkt_ind].GrenzWert;
+					aPkt_typ.Bezeichnung = AufpListe.APkt_Array[AufpListe.akt_AModel_ind, akt_APkt_ind].Bezeichnung;
+					aPkt_typ.a_s1 = AufpListe.APkt_Array[AufpListe.akt_AModel_ind, akt_APkt_ind].a_s1;
 					aPkt_typ.a_a1 = 0f;
 					aPkt_typ.a_a2 = 0f;
 					aPkt_typ.a_a3 = 0f;
@@ -593,6 +595,8 @@ namespace GalleTra
 					}
 				}
 				AufpListe.akt_APkt_ind = akt_APkt_ind;
+				// The position added to the end slot above was counted on this point too.
+				aPkt_typ.a_AnzPos = 0;
 				AufpListe.APkt_Array[AufpListe.akt_AModel_ind, AufpListe.akt_APkt_ind] = aPkt_typ;
 				AufpListe.akt_APkt = AufpListe.APkt_Array[AufpListe.akt_AModel_ind, AufpListe.akt_APkt_ind];
 				// Adds a position to the inserted point.
@@ -812,6 +816,7 @@ namespace GalleTra
 				AufpListe.akt_APkt.a_AnzPos++;
 				AufpListe.APkt_Array[AufpListe.akt_AModel_ind, AufpListe.akt_APkt_ind] = AufpListe.akt_APkt;
 				AufpListe.aktAPos_ind = AufpListe.akt_APkt.a_AnzPos;
+				AufpListe.aktAPos = new AufpListe.APos_Typ();
 				AufpListe.aktAPos.m_pos = "Neue Position";
 				AufpListe.aktAPos.m_x = 0f;
 				AufpListe.aktAPos.m_y = 0f;
