@@ -137,6 +137,8 @@ namespace GalleTra
             int i, j;
             int aktzofbtlfeld_neu;
             aktzofbtlfeld_neu = aktzofbtlfeld;
+            if (Dim1 == 0)
+                aktzofbtlfeld_neu = 1;
             if (Dim1 > 0)
             {
                 hilffeld = (BtlTyp[,])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)hilffeld, new BtlTyp[Dim1 + 1, Dim2 + 1]);
