@@ -88,13 +88,13 @@ namespace GalleTra
             // index aktgrwz.
             FileSystem.FileOpen(1, Settings.projektverzeichnis + "agrw.dat", OpenMode.Random, OpenAccess.Default, OpenShare.Default, 4);
             FileSystem.FileGet(1, ref GewListe.aktgrwz, 1L);
-            if(!FileSystem.EOF(1))
+            if (FileSystem.LOF(1) >= 4L)
             {
                 FileSystem.FileGet(1, ref GewListe.aktgrwz, 1L);
             }
             else
             {
-                // If the file has nothing after record 1, the index starts at 1 and is written
+                // If the file does not hold a whole record 1, the index starts at 1 and is written
                 // back so the next start finds it.
                 GewListe.aktgrwz = 1;
                 FileSystem.FilePut(1, GewListe.aktgrwz, 1L);
@@ -114,13 +114,12 @@ namespace GalleTra
         [MethodImpl(MethodImplOptions.NoOptimization | MethodImplOptions.NoInlining)]
         public static void new_grw_item()
         {
-            // new_grw_item blanks the current aktgrw and appends it as a new last entry. aktgrw
-            // must already be set.
+            // new_grw_item creates a new blank aktgrw and appends it as a new last entry.
+            GewListe.aktgrw = new GewListe.grwtyp();
             int index = 1;
             ++GewListe.sizeofgrwfeld;
-            // CopyArray keeps the existing entries. Size+2 slots leaves indices 1..size plus one
-            // spare slot at the end.
-            GewListe.grwfeld = (GewListe.grwtyp[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)GewListe.grwfeld, (Array)new GewListe.grwtyp[GewListe.sizeofgrwfeld + 2]);
+            // CopyArray keeps the existing entries. Size+1 slots leaves indices 1..size.
+            GewListe.grwfeld = (GewListe.grwtyp[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)GewListe.grwfeld, (Array)new GewListe.grwtyp[GewListe.sizeofgrwfeld + 1]);
             do
             {
                 for (int index2 = 1; index2 <= 10; ++index2)
@@ -172,11 +171,10 @@ namespace GalleTra
         {
             // The edited current record is stored before writing, so unsaved edits to aktgrw reach
             // the file.
-            GewListe.grwfeld[GewListe.aktgrwz] = GewListe.aktgrw;
             if (GewListe.grwfeld.Length <= 1)
                 return;
-            // FileMode.Create truncates grw.dat. Every slot 1..Length-1 is rewritten in order,
-            // including any spare slot.
+            GewListe.grwfeld[GewListe.aktgrwz] = GewListe.aktgrw;
+            // FileMode.Create truncates grw.dat. Every slot 1..Length-1 is rewritten in order.
             GewListe.FIO.Open(Settings.basisdatenpfad + "grw.dat", FileMode.Create);
             checked
             {
