@@ -1334,7 +1334,7 @@ namespace GalleTra {
                 int aIndex;
                 int qIndex;
                 int aModel = RechFeld[Berech_param.Vert_size].what_AModel;
-                int qModel = RechFeld[Berech_param.QPkt_size].what_QModel;
+                int qModel = RechFeld[Berech_param.Vert_size].what_QModel;
                 rqa_feld =
                     (Liste_Berech.rpsf_que_auf_typ[,]) Utils.CopyArray(rqa_feld,
                         new Liste_Berech.rpsf_que_auf_typ[Berech_param.QPkt_size + 1,
