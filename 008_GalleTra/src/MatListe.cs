@@ -129,6 +129,17 @@ namespace GalleTra
                 // Keeps the current index within 1..size after the last entry is removed.
                 if (MatListe.aktmati > MatListe.sizeofmatfeld)
                     MatListe.aktmati = MatListe.sizeofmatfeld;
+                if (MatListe.sizeofmatfeld == 0)
+                {
+                    // As in load_mat, one placeholder material keeps index 1 present.
+                    MatListe.mattyp p = new MatListe.mattyp();
+                    p.m_name = "Nummer 1";
+                    p.m_filen = "";
+                    p.m_col = 0;
+                    p.m_rho = 0.0f;
+                    MatListe.new_mat_item(ref p);
+                    return;
+                }
                 MatListe.aktmat = MatListe.matfeld[MatListe.aktmati];
             }
         }
