@@ -164,7 +164,7 @@ namespace GalleTra
 
         public static void load_NUK()
         {
-            NUKListe.FIO.Open(Settings.basisdatenpfad + "iso.dat", FileMode.Open);
+            NUKListe.FIO.Open(Settings.basisdatenpfad + "iso.dat", FileMode.OpenOrCreate);
             checked
             {
                 int index = 0;
