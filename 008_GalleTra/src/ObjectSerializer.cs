@@ -76,7 +76,7 @@ namespace GalleTra
                         obj1 = array.GetValue(Position);
                         FieldInfo field1 = (FieldInfo)null;
                         this.FOperate(ref obj1, ref field1, bread);
-                        if (!bread)
+                        if (bread)
                             array.SetValue(obj1, Position);
                         // Odometer step: the first dimension varies fastest. For bounds (10,10)
                         // the order is [1,1],[2,1]..[10,1],[1,2]..[10,10], 100 elements. The loop
@@ -120,7 +120,7 @@ namespace GalleTra
                                 ch = str[index1 - 1];
                             else
                                 ch = ' ';
-                            this.stream.WriteByte((byte)ch);
+                            this.stream.WriteByte(unchecked((byte)ch));
                         }
                     }
                     if (bread)
