@@ -264,10 +264,16 @@ namespace GalleTra
             switch (_FormArt)
             {
                 case FormArtEnum.Quadrat:
-                    // Forces a square by taking the width. Setting Height raises SizeChanged
-                    // again, which then finds both sides equal.
+                    // Forces a square by taking the width, or the height while it is locked.
+                    // Setting the other side raises SizeChanged again, which then finds both
+                    // sides equal.
                     if (Width != Height)
-                        Height = Width;
+                    {
+                        if (_SizeHeightLock)
+                            Width = Height;
+                        else
+                            Height = Width;
+                    }
 
                     break;
             }
