@@ -148,7 +148,7 @@ namespace GalleTra
             lfs = Strings.Format(i, st);
             if (c > 0)
                 c = checked(c + 1);
-            returnValue = new string(' ', checked(8 - j - c)) + lfs;
+            returnValue = new string(' ', Math.Max(0, checked(8 - j - c))) + lfs;
             return returnValue;
         }
     }
