@@ -270,6 +270,14 @@ namespace GalleTra
 		}
 		else
 		{
+			i_Model = 1;
+			Daten_iModel = QModel_Array[i_Model];
+			Daten_iModel.m_AnzQPkt = 0;
+			Array.Clear(QPkt_Array, 0, QPkt_Array.Length);
+			Array.Clear(QPos_Array, 0, QPos_Array.Length);
+			new_QPkt();
+			Daten_iQPkt.m_name = "Neue Quelle";
+			new_QPos();
 			Daten_iModel.m_AnzQPkt = 1;
 			Daten_iModel.m_name = "Neue Quelle";
 			i_Model = 1;
@@ -379,6 +387,17 @@ namespace GalleTra
 		AnzQPkt = 0;
 	}
 
+	private static QPkt_Class copy_QPkt(QPkt_Class src)
+	{
+		QPkt_Class dd = new QPkt_Class();
+		dd.m_name = src.m_name;
+		dd.m_nom_akt = src.m_nom_akt;
+		dd.m_Kenn_Dl = src.m_Kenn_Dl;
+		dd.m_energie = src.m_energie;
+		dd.m_AnzQPos = src.m_AnzQPos;
+		return dd;
+	}
+
 	// Neuer QPkt am Ende der Liste i_QPkt bestimmt die Einfügeposition
 	public static void new_QPkt()
 	{
@@ -393,7 +412,7 @@ namespace GalleTra
 
 		if (i_QPkt > 1)
 		{
-			dd = QPkt_Array[i_Model, alt_QPkt];
+			dd = copy_QPkt(QPkt_Array[i_Model, alt_QPkt]);
 			dd.m_AnzQPos = 0;
 		}
 		else
@@ -463,7 +482,7 @@ namespace GalleTra
 
 		if (i_QPkt > 1)
 		{
-			dd = QPkt_Array[i_Model, alt_QPkt];
+			dd = copy_QPkt(QPkt_Array[i_Model, alt_QPkt]);
 			dd.m_AnzQPos = 0;
 		}
 		else
@@ -532,6 +551,9 @@ namespace GalleTra
 		}
 
 		i_QPkt = alt_QPkt;
+		for (a = 1; a <= AnzQPos; a++)
+			QPos_Array[i_Model, i_QPkt, a] = null;
+		dd.m_AnzQPos = 0;
 		QPkt_Array[i_Model, i_QPkt] = dd;
 		Daten_iQPkt = QPkt_Array[i_Model, i_QPkt];
 		new_QPos();
