@@ -512,22 +512,18 @@ namespace LEXIView
 
         /// <summary>
         /// Must run while the "LoadedMesh" entity still exists, since the tag points hang on its
-        /// bones. Tag points are detached and disposed first, then the visualizer entities are
-        /// destroyed by name.
+        /// bones. Each visualizer is detached from its bone by name, which also frees its tag
+        /// point, and then destroyed.
         /// </summary>
         private void HideSkeleton()
         {
             Mogre.SceneManager sceneman = m_OgreRoot.GetSceneManager("SceneManager");
 
-            foreach (Mogre.TagPoint tp in m_BoneVisualizers.Keys)
-            {
-                tp.Parent.RemoveChild(tp);
-                tp.Dispose();
-            }
             m_BoneVisualizers.Clear();
 
             foreach (string entityName in m_BoneVisualizerEntities)
             {
+                sceneman.GetEntity("LoadedMesh").DetachObjectFromBone(sceneman.GetEntity(entityName));
                 sceneman.DestroyEntity(entityName);
             }
             m_BoneVisualizerEntities.Clear();
