@@ -79,7 +79,7 @@ namespace LEXIView
 
                         MaterialPtr materialPtr = (MaterialPtr)MaterialManager.Singleton.GetByName(subMesh.MaterialName);
                         if (materialPtr == null)
-                            break;
+                            continue;
 
                         for (ushort techId = 0; techId < materialPtr.NumTechniques; ++techId)
                         {
