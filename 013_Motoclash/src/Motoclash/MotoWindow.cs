@@ -318,6 +318,9 @@ namespace Motoclash
                     return;
                 }
                 GameStarted = true;
+                mKeys[Axiom.Input.KeyCodes.E] = false;
+                mKeys[Axiom.Input.KeyCodes.RightControl] = false;
+                mKeys[Axiom.Input.KeyCodes.Escape] = false;
                 OverlayManager.Singleton.GetByName("GUI/InstructionsP1").Hide();
                 if (useSplitScreen)
                 {
