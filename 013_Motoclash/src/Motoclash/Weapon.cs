@@ -273,6 +273,12 @@ namespace Motoclash
                 if (mNode != null)
 				{
 					mNode.DetachAllObjects();
+					SceneManager.DestroyEntity(mNode.Name.Substring(0, mNode.Name.Length - 4));
+					if (mEffect != null)
+					{
+						SceneManager.DestroyParticleSystem(mEffect);
+						mEffect = null;
+					}
 					if (mBody != null)
 					{
 						mBody.Dispose();
