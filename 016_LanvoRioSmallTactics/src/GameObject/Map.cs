@@ -48,17 +48,18 @@ namespace LanvoRio.SmallTactics.GameObject
         {
             try
             {
-                // Neither stream is closed here, so both files stay open after loading.
-                FileStream mapDataStream = new FileStream(mapDataFileName, FileMode.Open);
-                FileStream defStream = new FileStream(mapChipDefFileName, FileMode.Open);
-
-                LoadCommon(mapDataStream, defStream);
+                // Both streams are closed once loading ends.
+                using (FileStream mapDataStream = new FileStream(mapDataFileName, FileMode.Open))
+                using (FileStream defStream = new FileStream(mapChipDefFileName, FileMode.Open))
+                {
+                    LoadCommon(mapDataStream, defStream);
+                }
             }
             catch (System.Exception ex)
             {
                 // The exception is only logged, not rethrown, so a failed load leaves Data null or
                 // holding the previous map.
-                logger.ErrorFormat("Loading Map data failed. mapDataFileName: {0} mapChipDefFileName: {1}", mapDataFileName, mapChipDefFileName);
+                logger.ErrorFormat("Loading Map data failed. mapDataFileName: {0} mapChipDefFileName: {1} Exception: {2}", mapDataFileName, mapChipDefFileName, ex.ToString());
             }
         }
 
