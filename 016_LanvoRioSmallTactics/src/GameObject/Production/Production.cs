@@ -55,7 +55,7 @@ namespace LanvoRio.SmallTactics.GameObject.Production
 
                     if (m_orderCount > 0)
                     {
-                        m_timeLeft = LeadTime + overtime;
+                        m_timeLeft = System.Math.Max(LeadTime + overtime, float.Epsilon);
                     }
                 }
                 else
