@@ -422,8 +422,8 @@ namespace LanvoRio.SmallTactics.Scene
             }
 
             // The roll ends once the last created item has moved 100 units above the top of the
-            // 768-high view; an empty list throws here.
-            if (m_endRollItemList.Last().ParentSceneNode.Position.y > 768 + 100)
+            // 768-high view; an empty list ends it at once.
+            if (m_endRollItemList.Count == 0 || m_endRollItemList.Last().ParentSceneNode.Position.y > 768 + 100)
             {
                 m_endRollCompleted = true;
             }
