@@ -44,7 +44,7 @@ namespace LanvoRio.SmallTactics.UI
                     // Offsets are measured from the top-left corner. A 32x32 cursor with a centre
                     // hot spot is drawn 16 pixels up and left of the mouse.
                     SetCursorCommon(materialName, new Vector2(
-                        -m_mouseCursorOverlayElement.Width / 2, -m_mouseCursorOverlayElement.Height / 2));
+                        m_mouseCursorOverlayElement.Width / 2, m_mouseCursorOverlayElement.Height / 2));
                     break;
             }
         }
