@@ -116,9 +116,9 @@ namespace LanvoRio.SmallTactics.Visual
             }
             set
             {
-                // Splitting on both characters turns "\r\n" into a line and then an empty entry;
-                // the empty entry fills a slot as a space. Lines after the tenth are dropped.
-                String[] result = value.Split(m_delimiter);
+                // "\r\n" is treated as a single line break before splitting on both characters.
+                // Lines after the tenth are dropped.
+                String[] result = value.Replace("\r\n", "\n").Split(m_delimiter);
 
                 for (int i = 0; i < 10; i++)
                 {
