@@ -179,7 +179,7 @@ namespace GalleTra
 
         public static void load_mat()
         {
-            MatListe.FIO.Open(Settings.basisdatenpfad + "mat.dat", FileMode.Open);
+            MatListe.FIO.Open(Settings.basisdatenpfad + "mat.dat", FileMode.OpenOrCreate);
             checked
                 {
                     int num = 0;
