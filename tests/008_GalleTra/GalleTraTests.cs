@@ -64,6 +64,37 @@ public class GalleTraTests : IDisposable
     }
 
     [Fact]
+    public void EmptyLimitTableFileGivesOneBlankTableThatSaves()
+    {
+        string grw = Path.Combine(dir, "grw.dat");
+        long record = new FileInfo(grw).Length;
+        File.WriteAllBytes(grw, new byte[0]);
+        Program.Load(dir);
+        Assert.Equal(1, GewListe.sizeofgrwfeld);
+        GewListe.save_grw();
+        Assert.Equal(record, new FileInfo(grw).Length);
+    }
+
+    [Fact]
+    public void InsertedReceptorPointGetsOneNewPositionAndTheShiftedPointKeepsItsOwn()
+    {
+        Program.Load(dir);
+        AufpListe.akt_AModel_ind = 1;
+        AufpListe.akt_AModel = AufpListe.AModel_Array[1];
+        AufpListe.akt_APkt_ind = 1;
+        AufpListe.akt_APkt = AufpListe.APkt_Array[1, 1];
+        AufpListe.APkt_typ first = AufpListe.akt_APkt;
+        AufpListe.APos_Typ firstPos = Pos(1, 1);
+        AufpListe.einf_auf_item();
+        Assert.Same(first, AufpListe.APkt_Array[1, 2]);
+        Assert.Equal(2, first.a_AnzPos);
+        Assert.Same(firstPos, Pos(2, 1));
+        Assert.Equal(1, AufpListe.akt_APkt.a_AnzPos);
+        Assert.NotSame(firstPos, Pos(1, 1));
+        Assert.Equal("Neue Position", Pos(1, 1).m_pos.Trim());
+    }
+
+    [Fact]
     public void WithoutDirectPathsUnshieldedPairsGetNoDose()
     {
         Program.Load(dir);

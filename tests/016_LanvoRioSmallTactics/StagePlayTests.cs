@@ -370,6 +370,10 @@ public partial class SmallTacticsTests
                 production.Order();
             Assert.Equal(10, production.OrderCount);
             Assert.Equal(90000, PlayerSideContext.ResourceQuantity);
+            // A frame longer than a whole lead time rolls one unit out and leaves the next due.
+            ProductionManager.Update(5);
+            ProductionManager.Update(0.1f);
+            Assert.Equal(4, rollouts);
             ProductionManager.Terminate();
 
             // Productivity costs 500, 600, 700, 800 up to grade 5; a grade that can't be paid stays.
