@@ -104,8 +104,7 @@ namespace GalleTra
                         str = "";
                     // Exactly Length bytes, one per char. On writing, chars are cut to 8 bits and
                     // short strings are padded with spaces. On reading, the padding stays in the
-                    // string, so "ab" in a 20-byte field reads back as 22 characters... wait, as
-                    // "ab" plus 18 spaces.
+                    // string, so "ab" in a 20-byte field reads back as "ab" plus 18 spaces.
                     int length = fixedStringAttribute.Length;
                     for (int index1 = 1; index1 <= length; ++index1)
                     {
