@@ -12,7 +12,7 @@ using LanvoRio.SmallTactics.GameObject.Production;
 using Mogre;
 using Xunit;
 
-// Stage play, the gallery and the end roll (issue 6), driven by keys and mouse on the form; the
+// Stage play, the gallery and the end roll, driven by keys and mouse on the form; the
 // stage runs 0.09 s a frame.
 public partial class SmallTacticsTests
 {
