@@ -196,7 +196,7 @@ namespace Valvozo
         void GameState_ButtonDownQuit(Buttons pressed, float x, float y)
         {
             // Any positive fadeVal starts the fade in GameState_FrameStarted, but winState is
-            // still None here, so the first frame resets fadeVal to 0 and no state change happens.
+            // still None here, so the first frame skips the fade and changes state at once.
             fadeVal = 0.01f;
             nextState = "MenuState";
         }

@@ -41,13 +41,13 @@ namespace Valvozo
 
             // The UserData of a body with the DamageBoss material must be a Laser, or this cast
             // throws.
-            Laser val = (Laser)body.UserData;
-            if (val.Active)
+            Laser laser = (Laser)body.UserData;
+            if (laser.Active)
             {
-                val.NumWallHits += 1;
-                if (val.NumWallHits > 10)
+                laser.NumWallHits += 1;
+                if (laser.NumWallHits > 10)
                 {
-                    val.HitSomething(false);
+                    laser.HitSomething(false);
                 }
             }
             return base.UserProcess();

@@ -29,7 +29,7 @@ namespace Valvozo.Levels.Hive
         {
             // Starting at -3 gives a 6 s delay before the first cycle, against 3 s for later
             // cycles.
-            shootTimer = -3.0f;
+            shootTimer = -shootTime;
         }
 
         /// <summary>

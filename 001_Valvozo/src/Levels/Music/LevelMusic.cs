@@ -109,7 +109,7 @@ namespace Valvozo.Levels.Music
 
             // Uses the unclamped value, so DropTime can leave 0.6..0.35 when speed is asked past
             // the limits, e.g. 0.75 gives 0.6625.
-            boss.DropTime = 0.6f - ((float)val-1f)*0.25f;
+            boss.DropTime = 0.6f - (val-1f)*0.25f;
         }
 
         public override void FrameStarted(float elapsedTime)

@@ -183,11 +183,11 @@ namespace Valvozo.Levels.WackaMole
 
                 // Round-robin reuse: take the oldest laser, fire it, and put it back at the end of
                 // the queue.
-                Laser lasers = (Laser)laserskan.Dequeue();
-                lasers.Speed = laserSpeed*3.25f;
-                lasers.Fire(laserPos, aim);
+                Laser laser = laserskan.Dequeue();
+                laser.Speed = laserSpeed*3.25f;
+                laser.Fire(laserPos, aim);
 
-                laserskan.Enqueue(lasers);
+                laserskan.Enqueue(laser);
                 }
             }
           // The laseroff flag only ever suppresses a single shot and is cleared afterwards either
@@ -314,8 +314,8 @@ namespace Valvozo.Levels.WackaMole
             switch (action)
             {
                 case 0:
-                    // Case 0 runs once: place the mole above the player (at least y 170) at the
-                    // wall depth, then let it fall.
+                    // Case 0 runs once: place the mole above the player (140 above a player below
+                    // y 30, otherwise at y 170) at the wall depth, then let it fall.
                     if (Player.Position.y < 30)
                         NewPos(new Mogre.Vector3(Player.Position.x, Player.Position.y + 140, 450));
                     else
