@@ -67,7 +67,7 @@ namespace IxmeRen
         #endregion
 
         /// <summary>
-        /// Only stored here; the shown code never reads it.
+        /// The game state, read back through the GameState property.
         /// </summary>
         protected EngineGameState gameState = null;
 

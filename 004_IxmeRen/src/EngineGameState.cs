@@ -1153,8 +1153,7 @@ namespace IxmeRen
 
       public bool SaveLevel(String filename)
       {
-         string saveFileName = filename;
-         return levelData.Save(saveFileName);
+         return levelData.Save(filename);
       }
 
       #endregion

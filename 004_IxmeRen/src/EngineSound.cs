@@ -307,8 +307,7 @@ namespace IxmeRen
             if (mute)
                 return false;
 
-            // Calls Clear on its own without stopping music; music is never null after
-            // construction.
+            // music is never null after construction, so this check always passes.
             if (music != null)
             {
                 // return if it doesn't exist

@@ -182,7 +182,7 @@ namespace IxmeRen
 
             Vector3 orientedCamPos = cameraPosition - cameraNode.Position;
             // Measured after the move, so the caller can tell when the camera has settled.
-            return (float)System.Math.Max(orientedCamPos.Length, (targetPosition - targetNode.Position).Length);
+            return System.Math.Max(orientedCamPos.Length, (targetPosition - targetNode.Position).Length);
         }
     }
 }

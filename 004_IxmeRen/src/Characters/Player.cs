@@ -283,7 +283,7 @@ namespace IxmeRen.Characters
                     Vector3 targetPos = Position + cameraPosition + Direction * 50;
 
                     // Uses the engine's update time rather than the frame time passed in.
-                    float distance = exCam.Update((float)EngineGameState.UpdateTime, camPos, targetPos);
+                    float distance = exCam.Update(EngineGameState.UpdateTime, camPos, targetPos);
                     // Tightness rises each frame, so the glide speeds up until the distance check
                     // passes.
                     exCam.Tightness += .01f;
