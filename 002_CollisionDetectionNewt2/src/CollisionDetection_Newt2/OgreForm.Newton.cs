@@ -52,7 +52,7 @@ namespace CollisionDetection_Newt2
             this.Size = new System.Drawing.Size(800, 600);
             this.Disposed += new EventHandler(OgreForm_Disposed);
             this.Resize += this.OgreForm_Resize;
-            en = en = new System.Globalization.CultureInfo("en-US");
+            en = new System.Globalization.CultureInfo("en-US");
         }
 
 
