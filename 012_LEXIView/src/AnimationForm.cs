@@ -1036,7 +1036,7 @@ namespace LEXIView
             MeshPtr srcMesh = (MeshPtr)MeshManager.Singleton.GetByName(m_MainForm.MeshName);
             Pose p = srcMesh.GetPose( poseIndex );
             m_ManualPoseKeyFrame = m_lManualPoseKeyFrames[p.Target];
-            m_ManualPoseKeyFrame.UpdatePoseReference((ushort)poseIndex, new_weight);
+            m_ManualPoseKeyFrame.UpdatePoseReference(poseIndex, new_weight);
             // The time position doesn't change, so the animation state set is marked dirty to make
             // the new weight apply at the next render.
             m_PoseManualState.Parent._notifyDirty();

@@ -431,8 +431,8 @@ namespace LEXIView
 
             // Update the distances if we are looking at the back of the mesh.
 
-            // From the calculated distances back off by the z coord of the corner the we are looking
-            // at, so not the mesh is just inside the viewport.
+            // Back off from the calculated distance by the z of the box corner facing the camera,
+            // so the mesh just fits inside the viewport.
 
             if (fCalculatedDistanceByFOV > fCalculatedDistanceByFOVVert)
             {

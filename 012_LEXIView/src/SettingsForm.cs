@@ -247,17 +247,13 @@ namespace LEXIView
         {
             get
             {
-                uint defaultLevel = MaterialManager.Singleton.DefaultAnisotropy;
-                int iDefaultLevel = (int)defaultLevel;
-                return iDefaultLevel;
+                return (int)MaterialManager.Singleton.DefaultAnisotropy;
             }
             set
             {
                 if (OgreAnisotropicLevel != value)
                 {
-                    int nValue = value;
-                    uint nDefaultLevel = (uint)nValue;
-                    MaterialManager.Singleton.DefaultAnisotropy = nDefaultLevel;
+                    MaterialManager.Singleton.DefaultAnisotropy = (uint)value;
                     m_MainForm.Render();
                 }
             }
