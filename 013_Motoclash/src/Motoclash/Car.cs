@@ -510,7 +510,7 @@ namespace Motoclash
             m_chassis.getPositionOrientation(ref pos, ref orient);
             velocity = orient.Inverse() * velocity;
             // Sideways velocity loses count/12 per step; with all four tires down a third is
-            // removed, with none airborne nothing.
+            // removed, with all four airborne nothing.
             velocity.z = velocity.z - ((count * velocity.z) / 12.0f);
             velocity = orient * velocity;
             m_chassis.setVelocity(velocity);
@@ -759,8 +759,8 @@ namespace Motoclash
             mNode = mSceneManager.RootSceneNode.CreateChildSceneNode("ChassisNode" + (mEntityCount++).ToString());
             SceneNode node1 = this.mNode.CreateChildSceneNode("ChassisCenter" + mEntityCount);
             node1.AttachObject(ent1);
-            // Negative x and z scale turn the mesh round; the wheel offsets in setup use this
-            // scale and its absolute value is unimportant there only as sign times magnitude.
+            // Negative x and z scale turn the mesh round; setup derives the wheel offsets from
+            // this scale, so both its sign and its size matter there.
             this.mNode.SetScale(-4, 4, -4);
             node1.SetPosition(node1.Position.x + 0.5f, node1.Position.y, node1.Position.z);
 

@@ -696,8 +696,7 @@ namespace Motoclash
                 SceneNode n = mGrid.CreateChildSceneNode("RendGridNode.y." + i);
                 m.Begin("GridLineMaterial", RenderOperation.OperationTypes.OT_LINE_LIST);
                 m.Position(new Vector3(0, 0, (float)i));
-                // 10000 matches GridSize * GridUnit only with the current field values.
-                m.Position(new Vector3(10000, 0, (float)i));
+                m.Position(new Vector3((GridSize * GridUnit), 0, (float)i));
                 m.End();
                 n.AttachObject(m);
             }

@@ -580,7 +580,7 @@ namespace Motoclash
 
             // Health is drawn at 2 pixels per point, so the two bar parts always add up to 200
             // wide. This assumes health stays within 0 to 100.
-            int carHealth = (int)mMainCar[0].Health * 2;
+            int carHealth = mMainCar[0].Health * 2;
             OverlayElement olE = OverlayManager.Singleton.GetOverlayElement("GUI/ActualHealth");
             olE.Width = carHealth;
             olE = OverlayManager.Singleton.GetOverlayElement("GUI/HealthBarThing");
@@ -589,7 +589,7 @@ namespace Motoclash
             
             if (useSplitScreen)
             {
-                carHealth = (int)mMainCar[1].Health * 2;
+                carHealth = mMainCar[1].Health * 2;
                 olE = OverlayManager.Singleton.GetOverlayElement("GUI/ActualHealth2");
                 olE.Width = carHealth;
                 olE = OverlayManager.Singleton.GetOverlayElement("GUI/HealthBarThing2");

@@ -182,9 +182,9 @@ namespace Motoclash
 
                 if (mType == WeaponType.WEAPON_FIRE || mType == WeaponType.WEAPON_TRACKING)
                 {
-                    Vector3 pspeed = new Vector3();
+                    Vector3 ownerPos = new Vector3();
                     Quaternion orient = new Quaternion();
-                    ownerbody.getPositionOrientation(ref pspeed, ref orient);
+                    ownerbody.getPositionOrientation(ref ownerPos, ref orient);
 
                     // Adds 100 units of speed along the owner's forward axis.
                     mBody.setVelocity(mBody.getVelocity() + orient * new Vector3(100.0f, 0, 0));
