@@ -76,7 +76,7 @@ namespace PLSM2Helper
     public void Dispose()
     {
       Dispose(true);
-      GC.SuppressFinalize((object)this);
+      GC.SuppressFinalize(this);
     }
   }
 }
