@@ -2439,11 +2439,7 @@ namespace LanvoRio.Script
 				Eval_funCall(m_functionNameTable[i]);
 				return;
 			}
-			// rootの初期化
-			string root = Fname;
-
-			// rootの値に基づいてケース分け
-			switch (root)
+			switch (Fname)
 			{
 				case "sin":
 					localNM = Eval_func(S, Math.Sin(Eval(m_argData[0]).val), sT);

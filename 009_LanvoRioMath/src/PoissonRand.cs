@@ -49,7 +49,7 @@ namespace LanvoRio.Math
 
             // Generates sequential random numbers, and multiplies them.  
             // Stops when they have a product < the value of C
-            // Returns the number of multiplications it took to reach the stopping condition
+            // Returns one less than the number of multiplications it took to reach the stopping condition
             while (true)
             {
                 // Knuth's method: multiplying uniforms in [0,1) until the product drops below

@@ -252,8 +252,7 @@ namespace LanvoRio.SmallTactics.GameObject
         private static Type DecideUnitToProduct()
         {
             int tempCriticalLevel = 0;
-            // Integer hit points are cast to float first to avoid integer division.
-            float hpPercent = (float)m_computerFortress.HitPoint / m_computerFortress.MaxHitPoint * 100;
+            float hpPercent = m_computerFortress.HitPoint / m_computerFortress.MaxHitPoint * 100;
             // Scans from the last level down and takes the highest index whose HP limit is at or
             // above current HP, so later entries are expected to have lower limits. If none match,
             // level 0 is used.

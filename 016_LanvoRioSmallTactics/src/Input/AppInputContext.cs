@@ -303,7 +303,6 @@ namespace LanvoRio.SmallTactics.Input
         /// </summary>
         public static VirtualButton Button_Space
         {
-            // The button is named "Space" even though the summary above spells it "Spcae".
             get { return Instance.m_spaceButton; }
         }
 

@@ -57,7 +57,7 @@ namespace LanvoRio.SmallTactics.Scene
                 // The stage number arrives boxed as a double inside the params dictionary, so it
                 // is unboxed as double before the int cast. A direct (int) unbox would throw
                 // InvalidCastException.
-                ReadStageSettings((int)(double)((Dictionary<string, object>)e.SceneParams)["StageNumber"]);
+                ReadStageSettings((int)(double)e.SceneParams["StageNumber"]);
 
                 // The ortho window is fixed at 1024x768, so the background size and the image
                 // centre of (512, 384) below are in these units and not in window pixels.

@@ -895,7 +895,7 @@ namespace LanvoRio.SmallTactics.Scene
         /// <returns></returns>
         private object ExtractFrontObjectWithFilter(RaySceneQueryResult rayQueryResult)
         {
-            Object object__ = null;
+            Object frontObject = null;
             // While units are selected, the nearest enemy unit or path-selectable chip is taken
             // and other hits are skipped. With no selection, the nearest unit of either side or
             // any map chip is taken. Either branch returns null if nothing matches.
@@ -908,7 +908,7 @@ namespace LanvoRio.SmallTactics.Scene
 
                     if (isEnemeyMovableUnit || canCommandPosition)
                     {
-                        object__ = item.movable.UserObject;
+                        frontObject = item.movable.UserObject;
                         break;
                     }
                 }
@@ -932,13 +932,13 @@ namespace LanvoRio.SmallTactics.Scene
 
                     if (hitSomething)
                     {
-                        object__ = userObject;
+                        frontObject = userObject;
                         break;
                     }
                 }
             }
 
-            return object__;
+            return frontObject;
         }
 
         #region UI EVENT HANDLERS

@@ -27,8 +27,7 @@ namespace LanvoRio.SmallTactics.Scene
             // must check for null.
             try
             {
-                StageSettingsType settingsType = (StageSettingsType)SerializationUtil.Deserialize(ResourceUtil.ReadAsBytes(fileName), typeof(StageSettingsType));
-                return settingsType;
+                return (StageSettingsType)SerializationUtil.Deserialize(ResourceUtil.ReadAsBytes(fileName), typeof(StageSettingsType));
             }
             catch (Exception e)
             {

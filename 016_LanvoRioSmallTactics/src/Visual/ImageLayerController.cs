@@ -266,7 +266,7 @@ namespace LanvoRio.SmallTactics.Visual {
         /// <summary>
         /// Zooms around the cursor: the offset from the base node to the cursor grows by the scale
         /// factor, and the node moves back by the growth. With factor 1.25 and the cursor 100 away,
-        /// the node shifts 25 toward it.
+        /// the node shifts 25 away from it.
         /// </summary>
         public void DoZoom() {
             Vector3 currentScale = m_baseNode.GetScale();
@@ -356,8 +356,8 @@ namespace LanvoRio.SmallTactics.Visual {
         Vector3 WindowCoordsToViewPortCoords(System.Drawing.Point windowCoords) {
             // Maps window pixels to ortho camera units with y flipped, since window y grows
             // downward and viewport y upward.
-            float viewportCoordX = (1 * ((float)AppContext.OgreWindow.Camera.OrthoWindowWidth / (float)AppContext.OgreWindow.ClientSize.Width * windowCoords.X));
-            float viewportCoordY = (1 * ((float)AppContext.OgreWindow.Camera.OrthoWindowHeight / (float)AppContext.OgreWindow.ClientSize.Height * (AppContext.OgreWindow.ClientSize.Height - windowCoords.Y)));
+            float viewportCoordX = AppContext.OgreWindow.Camera.OrthoWindowWidth / AppContext.OgreWindow.ClientSize.Width * windowCoords.X;
+            float viewportCoordY = AppContext.OgreWindow.Camera.OrthoWindowHeight / AppContext.OgreWindow.ClientSize.Height * (AppContext.OgreWindow.ClientSize.Height - windowCoords.Y);
 
             return new Vector3(viewportCoordX, viewportCoordY, 0);
         }

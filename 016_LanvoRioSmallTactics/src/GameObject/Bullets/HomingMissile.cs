@@ -60,9 +60,9 @@ namespace LanvoRio.SmallTactics.GameObject.Bullets
             }
 
             // ターゲットに到達したかチェック
-            Vector2 tempVector2 = new Vector2(this.SceneNode.Position.x, this.SceneNode.Position.z);
-            Vector2 tempVector = new Vector2(Target.SceneNode.Position.x, Target.SceneNode.Position.z);
-            float distance = (tempVector2 - tempVector).Length;
+            Vector2 missilePosition2D = new Vector2(this.SceneNode.Position.x, this.SceneNode.Position.z);
+            Vector2 targetPosition2D = new Vector2(Target.SceneNode.Position.x, Target.SceneNode.Position.z);
+            float distance = (missilePosition2D - targetPosition2D).Length;
             if (distance <= 0.2f)
             {
                 this.Target.Damage(this.AttackPoint);

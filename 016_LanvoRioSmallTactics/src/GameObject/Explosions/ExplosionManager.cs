@@ -71,10 +71,10 @@ namespace LanvoRio.SmallTactics.GameObject.Explosions
 
         public static void DestroyAllExplosions()
         {
-            foreach (AbstractExplosion bullet in m_explosionList)
+            foreach (AbstractExplosion explosion in m_explosionList)
             {
-                bullet.State = ExplosionState.Terminated;
-                bullet.DestroyVisualAndSceneNode();
+                explosion.State = ExplosionState.Terminated;
+                explosion.DestroyVisualAndSceneNode();
             }
             m_explosionList.Clear();
         }

@@ -14,22 +14,22 @@ namespace LanvoRio.SmallTactics.GameObject.MovableUnits {
         /// Side field is set here, not in SetupParameters.
         /// </summary>
         public override MovableObject CreateVisual(SceneManager sceneManager, string visualUID, MovableUnitSide side) {
-            Entity gunner = sceneManager.CreateEntity(visualUID, "Bomber.mesh");
+            Entity entity = sceneManager.CreateEntity(visualUID, "Bomber.mesh");
 
             if (side == MovableUnitSide.Player) {
                 MaterialName = "Application/Materials/MovableUnit/Player";
                 HighlightedMaterialName = "Application/Materials/MovableUnit/Player/Highlighted";
-                gunner.SetMaterialName(MaterialName);
+                entity.SetMaterialName(MaterialName);
             }
             else {
                 MaterialName = "Application/Materials/MovableUnit/Computer";
                 HighlightedMaterialName = "Application/Materials/MovableUnit/Computer/Highlighted";
-                gunner.SetMaterialName(MaterialName);
+                entity.SetMaterialName(MaterialName);
             }
 
             Side = side;
 
-            return gunner;
+            return entity;
         }
 
         /// <summary>
