@@ -588,8 +588,8 @@ namespace GalleTra
 				int num9 = AufpListe.akt_AModel.m_AnzAPkte - 1;
 				for (int i = num9; i >= akt_APkt_ind; i += -1)
 				{
-					int anzAPkte = AufpListe.AnzAPos;
-					for (int j = 1; j <= anzAPkte; j++)
+					int anzAPos = AufpListe.AnzAPos;
+					for (int j = 1; j <= anzAPos; j++)
 					{
 						AufpListe.APktPos_Array[AufpListe.akt_AModel_ind, i + 1, j] = AufpListe.APktPos_Array[AufpListe.akt_AModel_ind, i, j];
 					}

@@ -83,8 +83,7 @@ namespace GalleTra
 
         public Double getDichte()
         {
-            Double meinedichte = dichte;
-            return meinedichte;
+            return dichte;
         }
     }
 

@@ -107,7 +107,7 @@ namespace GalleTra
 
         public static void kill_grwfeld()
         {
-            GewListe.grwfeld = (grwtyp[])null;
+            GewListe.grwfeld = null;
             GewListe.sizeofgrwfeld = 0;
         }
 
@@ -182,9 +182,7 @@ namespace GalleTra
                 int index = 1;
                 while (index <= num)
                 {
-                    object obj = GewListe.grwfeld[index] is null
-                        ? null
-                        : (grwtyp)GewListe.grwfeld[index];
+                    object obj = GewListe.grwfeld[index];
                     GewListe.FIO.WriteClass(ref obj);
                     GewListe.grwfeld[index] = (grwtyp)obj;
                     ++index;
@@ -207,9 +205,7 @@ namespace GalleTra
                     // The array grows by one per record, so entry num sits at index num.
                     GewListe.grwfeld = (GewListe.grwtyp[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)GewListe.grwfeld, (Array)new GewListe.grwtyp[num + 1]);
                     GewListe.grwfeld[num] = new GewListe.grwtyp();
-                    object obj = GewListe.grwfeld[num] is null
-                        ? null
-                        : (GewListe.grwtyp)GewListe.grwfeld[num];
+                    object obj = GewListe.grwfeld[num];
                     GewListe.FIO.ReadClass(ref obj);
                     GewListe.grwfeld[num] = (GewListe.grwtyp)obj;
                 }

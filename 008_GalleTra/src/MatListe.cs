@@ -54,7 +54,7 @@ namespace GalleTra
 
         public static void kill_matfeld()
         {
-            MatListe.matfeld = (MatListe.mattyp[])null;
+            MatListe.matfeld = null;
             MatListe.sizeofmatfeld = 0;
         }
 
@@ -119,13 +119,13 @@ namespace GalleTra
 
                 for (int index = 0; index <= sizeofmatfeld1; ++index)
                     MatListe.mathfeld[index] = MatListe.matfeld[index];
-                MatListe.matfeld = (MatListe.mattyp[])null;
+                MatListe.matfeld = null;
                 MatListe.matfeld = (MatListe.mattyp[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)MatListe.matfeld, (Array)new MatListe.mattyp[MatListe.sizeofmatfeld + 1]);
                 int sizeofmatfeld2 = MatListe.sizeofmatfeld;
 
                 for (int index = 0; index <= sizeofmatfeld2; ++index)
                     MatListe.matfeld[index] = MatListe.mathfeld[index];
-                MatListe.mathfeld = (MatListe.mattyp[])null;
+                MatListe.mathfeld = null;
                 // Keeps the current index within 1..size after the last entry is removed.
                 if (MatListe.aktmati > MatListe.sizeofmatfeld)
                     MatListe.aktmati = MatListe.sizeofmatfeld;
@@ -160,9 +160,7 @@ namespace GalleTra
 
                     for (int index = 1; index <= sizeofmatfeld; ++index)
                     {
-                        object obj = MatListe.matfeld[index] is null
-                            ? null
-                            : (mattyp)MatListe.matfeld[index];
+                        object obj = MatListe.matfeld[index];
                         MatListe.FIO.WriteClass(ref obj);
                         MatListe.matfeld[index] = (mattyp)obj;
                     }
@@ -211,7 +209,7 @@ namespace GalleTra
                         MatListe.aktmat.m_rho = 0.0f;
                         var temp = MatListe.aktmat;
                         MatListe.new_mat_item(ref temp);
-                        MatListe.aktmat = (MatListe.mattyp)temp;
+                        MatListe.aktmat = temp;
                     }
                     MatListe.FIO.Close();
                     // Loading always leaves the first entry current.

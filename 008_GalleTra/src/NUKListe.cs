@@ -54,7 +54,7 @@ namespace GalleTra
 
         public static void kill_NUKfeld()
         {
-            NUKListe.NUKfeld = (NUKListe.NUKtyp[])null;
+            NUKListe.NUKfeld = null;
             NUKListe.sizeofNUKfeld = 0;
         }
 
@@ -123,13 +123,13 @@ namespace GalleTra
 
                 for (int index = 0; index <= sizeofNukfeld1; ++index)
                     NUKListe.NUKfeld_tmp[index] = NUKListe.NUKfeld[index];
-                NUKListe.NUKfeld = (NUKListe.NUKtyp[])null;
+                NUKListe.NUKfeld = null;
                 NUKListe.NUKfeld = (NUKListe.NUKtyp[])Microsoft.VisualBasic.CompilerServices.Utils.CopyArray((Array)NUKListe.NUKfeld, (Array)new NUKListe.NUKtyp[NUKListe.sizeofNUKfeld + 1]);
                 int sizeofNukfeld2 = NUKListe.sizeofNUKfeld;
 
                 for (int index = 0; index <= sizeofNukfeld2; ++index)
                     NUKListe.NUKfeld[index] = NUKListe.NUKfeld_tmp[index];
-                NUKListe.NUKfeld_tmp = (NUKListe.NUKtyp[])null;
+                NUKListe.NUKfeld_tmp = null;
                 // Clamp so the current index still points into the shrunk list. If the last entry
                 // was removed, this becomes the new last one.
                 if (NUKListe.aktNUKi > NUKListe.sizeofNUKfeld)
@@ -152,9 +152,7 @@ namespace GalleTra
 
             for (int index = 1; index <= sizeofNukfeld; ++index)
             {
-                object obj = NUKListe.NUKfeld[index] is null
-                    ? null
-                    : (NUKListe.NUKtyp)NUKListe.NUKfeld[index];
+                object obj = NUKListe.NUKfeld[index];
                 NUKListe.FIO.WriteClass(ref obj);
                 NUKListe.NUKfeld[index] = (NUKListe.NUKtyp)obj;
 
@@ -244,7 +242,7 @@ namespace GalleTra
 
         public static void kill_RPSFtyp()
         {
-            NUKListe.RPSF_array = (NUKListe.RPSFtyp[,,])null;
+            NUKListe.RPSF_array = null;
         }
 
         /// <summary>

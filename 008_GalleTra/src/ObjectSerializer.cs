@@ -33,7 +33,6 @@ namespace GalleTra
             catch (FileNotFoundException ex)
             {
                 ProjectData.SetProjectError((Exception)ex);
-                FileNotFoundException caughtException = ex;
                 object obj = (object)false;
                 ProjectData.ClearProjectError();
                 return obj;
@@ -74,7 +73,7 @@ namespace GalleTra
                     do
                     {
                         obj1 = array.GetValue(Position);
-                        FieldInfo field1 = (FieldInfo)null;
+                        FieldInfo field1 = null;
                         this.FOperate(ref obj1, ref field1, bread);
                         if (bread)
                             array.SetValue(obj1, Position);
@@ -139,7 +138,7 @@ namespace GalleTra
                     byte[] bytes = BitConverter.GetBytes((float)obj);
                     if (bread)
                     {
-                        int num = (int)this.stream.Read(bytes, 0, bytes.Length);
+                        int num = this.stream.Read(bytes, 0, bytes.Length);
                         obj = (object)BitConverter.ToSingle(bytes, 0);
                     }
                     else
@@ -150,7 +149,7 @@ namespace GalleTra
                     byte[] bytes = BitConverter.GetBytes((double)obj);
                     if (bread)
                     {
-                        int num = (int)this.stream.Read(bytes, 0, bytes.Length);
+                        int num = this.stream.Read(bytes, 0, bytes.Length);
                         obj = (object)BitConverter.ToDouble(bytes, 0);
                     }
                     else
@@ -161,7 +160,7 @@ namespace GalleTra
                     byte[] bytes = BitConverter.GetBytes((long)obj);
                     if (bread)
                     {
-                        int num = (int)this.stream.Read(bytes, 0, bytes.Length);
+                        int num = this.stream.Read(bytes, 0, bytes.Length);
                         obj = (object)BitConverter.ToInt64(bytes, 0);
                     }
                     else
@@ -172,7 +171,7 @@ namespace GalleTra
                     byte[] bytes = BitConverter.GetBytes((int)obj);
                     if (bread)
                     {
-                        int num = (int)this.stream.Read(bytes, 0, bytes.Length);
+                        int num = this.stream.Read(bytes, 0, bytes.Length);
                         obj = (object)BitConverter.ToInt32(bytes, 0);
                     }
                     else
@@ -200,14 +199,14 @@ namespace GalleTra
         public void WriteClass(ref object obj)
         {
 
-            FieldInfo field = (FieldInfo)null;
+            FieldInfo field = null;
             this.FOperate(ref obj, ref field, false);
         }
 
         public void ReadClass(ref object obj)
         {
 
-            FieldInfo field = (FieldInfo)null;
+            FieldInfo field = null;
             this.FOperate(ref obj, ref field, true);
         }
 

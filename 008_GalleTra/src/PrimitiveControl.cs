@@ -190,22 +190,22 @@ namespace GalleTra
             switch (myart)
             {
                 case FormArtEnum.Kreis:
-                    var returnValue = new GraphicsPath();
+                    var ellipsePath = new GraphicsPath();
 
                     checked
                     {
                         // Insets the ellipse by 2 on each side. For example, 162x150 gives an
                         // ellipse at 2,2 sized 157x145.
-                        returnValue.AddEllipse(2, 2, (Width - 5), (Height - 5));
+                        ellipsePath.AddEllipse(2, 2, (Width - 5), (Height - 5));
                     }
-                    Region = new Region(returnValue);
+                    Region = new Region(ellipsePath);
                     break;
 
                 default:
-                    GraphicsPath returnValue2 = new GraphicsPath();
+                    GraphicsPath rectPath = new GraphicsPath();
                     Rectangle rt = new Rectangle(0, 0, Width, Height);
-                    returnValue2.AddRectangle(rt);
-                    Region = new Region(returnValue2);
+                    rectPath.AddRectangle(rt);
+                    Region = new Region(rectPath);
                     break;
             }
         }
