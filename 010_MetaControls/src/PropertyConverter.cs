@@ -113,7 +113,7 @@ namespace MetaControls
 
         void PropertyConverter.SetObjectFromDD(PropertyDescriptor PropDesc, Object obj, CDDObject pSourceData, string sKey)
         {
-            PropDesc.SetValue(obj, (string)pSourceData.GetString(sKey));
+            PropDesc.SetValue(obj, pSourceData.GetString(sKey));
         }
     }
 
