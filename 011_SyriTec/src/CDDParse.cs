@@ -167,7 +167,7 @@ namespace SyriTec
 
 		private void ParseUnknown( string sType, string sID, CDDObject pObj )
 		{
-			if( Module1.iswdigit( (char)sType[0] ) == 0 )
+			if( Module1.iswdigit( sType[0] ) == 0 )
 			{
 				pObj.SetString( sID, sType );
 			}

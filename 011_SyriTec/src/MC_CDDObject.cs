@@ -66,8 +66,7 @@ namespace SyriTec
 			{
 				if( m_pHashData.ContainsKey(pObj.Key) && bOverwrite == true )
 				{
-						KeyValuePair<string, Object> pRemObj = pObj;
-						m_pHashData.Remove(pRemObj.Key);
+						m_pHashData.Remove(pObj.Key);
 						m_pHashData.Add(pObj.Key, pObj.Value);
 				}
 				else
