@@ -114,8 +114,6 @@ namespace IxmeRen
 
                     float* pReal;
 
-                    byte* vertexOriginal = vertex;
-
                     // Steps one whole vertex at a time, so the position element is found inside
                     // each vertex by its own offset.
                     for (int j = 0; j < (int)vertex_data.vertexCount;
@@ -153,25 +151,9 @@ namespace IxmeRen
                         }
                     }
 
-                    byte[] vertexCopy = null;
-                    if (useSoftwareBlendBuffers)
-                    {
-                        vertexCopy = new byte[vertex_data.vertexCount * vbuf.VertexSize];
-                        System.Runtime.InteropServices.Marshal.Copy((IntPtr)vertexOriginal, vertexCopy, 0, vertexCopy.Length);
-                    }
-
+                    // On write-back the buffer was locked for writing, so unlocking uploads the
+                    // positions written above.
                     vbuf.Unlock();
-
-                    if (useSoftwareBlendBuffers)
-                    {
-                        // Writes the whole vertex range back from a copy of the locked memory
-                        // taken before unlocking. With discard set to true, the old contents may be
-                        // dropped.
-                        fixed (byte* pCopy = vertexCopy)
-                        {
-                            vbuf.WriteData(0, vertex_data.vertexCount * vbuf.VertexSize, pCopy, true);
-                        }
-                    }
 
                     // The next non-shared block starts after this one. For shared data it advances
                     // only the first time.
