@@ -88,11 +88,7 @@ namespace GalleTra
             // index aktgrwz.
             FileSystem.FileOpen(1, Settings.projektverzeichnis + "agrw.dat", OpenMode.Random, OpenAccess.Default, OpenShare.Default, 4);
             FileSystem.FileGet(1, ref GewListe.aktgrwz, 1L);
-            if (FileSystem.LOF(1) >= 4L)
-            {
-                FileSystem.FileGet(1, ref GewListe.aktgrwz, 1L);
-            }
-            else
+            if (FileSystem.LOF(1) < 4L)
             {
                 // If the file does not hold a whole record 1, the index starts at 1 and is written
                 // back so the next start finds it.
