@@ -512,8 +512,8 @@ namespace LEXIView
 
         /// <summary>
         /// Must run while the "LoadedMesh" entity still exists, since the tag points hang on its
-        /// bones. Each visualizer is detached from its bone by name, which also frees its tag
-        /// point, and then destroyed.
+        /// bones. Each visualizer is detached from its bone, which also frees its tag point, and
+        /// then destroyed.
         /// </summary>
         private void HideSkeleton()
         {
