@@ -424,7 +424,10 @@ namespace LanvoRio.Script
 						m_sourceScriptPosition++;
 					}
 					m_sourceScriptPosition++;
-
+					if (m_sourceScriptPosition >= m_sourceScript.Length)
+					{
+						return s;
+					}
 				}
 				else if (m_sourceScript[m_sourceScriptPosition] == '\'')
 				{
@@ -539,7 +542,7 @@ namespace LanvoRio.Script
 			string s = "";
 			while (m_sourceStatemantPosition < m_sourceStatement.Length)
 			{
-				if (m_sourceStatement[m_sourceStatemantPosition] == '\'' || m_sourceStatement[m_sourceStatemantPosition] == ' ' || m_sourceStatement[m_sourceStatemantPosition] == '　' || m_sourceStatement[m_sourceStatemantPosition] == '\n' || m_sourceStatement[m_sourceStatemantPosition] == '\r')
+				if (m_sourceStatement[m_sourceStatemantPosition] == '\'' || m_sourceStatement[m_sourceStatemantPosition] == ' ' || m_sourceStatement[m_sourceStatemantPosition] == '　' || m_sourceStatement[m_sourceStatemantPosition] == '\t' || m_sourceStatement[m_sourceStatemantPosition] == '\n' || m_sourceStatement[m_sourceStatemantPosition] == '\r')
 				{
 					break;
 				}
@@ -990,9 +993,9 @@ namespace LanvoRio.Script
 			if (m_ptrPolishStack > 0)
 			{
 				// The <= test pops operators of equal priority first, which makes them
-				// left-associative: 8-3-2 gives 3. A ( waiting on the stack has priority 0, so it
-				// stops the popping.
-				while (m_ptrPolishStack > 0 && (TK.priority <= m_polishStack[m_ptrPolishStack - 1].priority) && (TK.operation != "("))
+				// left-associative: 8-3-2 gives 3. Only = is right-associative, so a = b = 1 sets
+				// both. A ( waiting on the stack has priority 0, so it stops the popping.
+				while (m_ptrPolishStack > 0 && (TK.priority < m_polishStack[m_ptrPolishStack - 1].priority || TK.priority == m_polishStack[m_ptrPolishStack - 1].priority && TK.operation != "=") && (TK.operation != "("))
 				{
 					AddToPolishBuffer(PopPolishStack());
 				}
@@ -1006,7 +1009,7 @@ namespace LanvoRio.Script
 		private void popProcS()
 		{
 			TokenData TK = PopPolishStack();
-			while (m_ptrPolishStack >= 0)
+			while (TK.operation != "Empty")
 			{
 				if (TK.operation == "(")
 				{
@@ -1028,7 +1031,7 @@ namespace LanvoRio.Script
 		private void popProcF()
 		{
 			TokenData TK = PopPolishStack();
-			while (m_ptrPolishStack >= 0)
+			while (TK.operation != "Empty")
 			{
 				if (TK.operation == "Func")
 				{
@@ -1043,7 +1046,7 @@ namespace LanvoRio.Script
 		private void popProcBlock()
 		{
 			TokenData TK = PopPolishStack();
-			while (m_ptrPolishStack >= 0)
+			while (TK.operation != "Empty")
 			{
 				if (TK.operation == "Block")
 				{
@@ -2395,7 +2398,7 @@ namespace LanvoRio.Script
 			{
 				V_P--;
 			}
-			if (m_nameTable[V_P].name != P.name)
+			if (V_P < 0 || m_nameTable[V_P].name != P.name)
 			{
 				m_evalErrorMessageList.Add("変数" + P.name + "が見つかりません.");
 				m_nameTable[I].type = "Number";

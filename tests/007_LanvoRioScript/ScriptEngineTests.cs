@@ -46,6 +46,15 @@ public class ScriptEngineTests
     }
 
     [Fact]
+    public void TabsContinuationsAndStrayDelimitersParse()
+    {
+        var e = Run("a\t= 1 + _\n2\nif\ta == 3 then\nb = 1)\nendif\nc = 1, 2\nd = 4 + _");
+        Assert.Equal(3, Val(e, "a"));
+        Assert.Equal(1, Val(e, "b"));
+        Assert.Equal(1, Val(e, "c"));
+    }
+
+    [Fact]
     public void ControlFlow()
     {
         var e = Run(
@@ -77,13 +86,14 @@ public class ScriptEngineTests
     [Fact]
     public void FunctionsRecurseAndTakeNamedArgumentsByReference()
     {
-        var e = Run("y = 1 + add(2, 3) * 2\nv = 5\ninc(v)\nw = fact(4)\nz = add(1)\nend\n" +
+        var e = Run("y = 1 + add(2, 3) * 2\nv = 5\ninc(v)\nw = fact(4)\nz = add(1)\nu = inc(nowhere)\nend\n" +
             "function add(p, q)\nreturn p + q\nfunction inc(r)\nr += 1\nreturn 0\n" +
             "function fact(n)\nif n <= 1 then\nreturn 1\nendif\nreturn n * fact(n - 1)");
         Assert.Equal(11, Val(e, "y"));
         Assert.Equal(6, Val(e, "v"));
         Assert.Equal(24, Val(e, "w"));
         Assert.Contains("引数の数が合いません.", e.EvalErrorMessageList);
+        Assert.Contains("変数nowhereが見つかりません.", e.EvalErrorMessageList);
     }
 
     [Fact]
@@ -91,7 +101,7 @@ public class ScriptEngineTests
     {
         var e = Run("x = sin(0) + cos(0) + abs(-3)\nt = ToString(12)\nMsgBox('hi ' + x)\n" +
             "q = 7 mod 3 + 7 % 4\nf = 1e2 + 1e+1 + .5\nl = (1 < 2) and not (2 => 3) or 0\nxo = 1 %% 1\n" +
-            "sc = 'abc' < 'abd'\nms = 'a' == 1\nh = 10\nh -= 4\nh /= 2\np = ++h\no = h--");
+            "sc = 'abc' < 'abd'\nms = 'a' == 1\nca = 5\nca = cb = 3\nh = 10\nh -= 4\nh /= 2\np = ++h\no = h--");
         Assert.Equal(4, Val(e, "x"));
         Assert.Equal("12", e.FindNameData("t").text);
         Assert.Contains("hi 4", e.EvalErrorMessageList);
@@ -101,6 +111,8 @@ public class ScriptEngineTests
         Assert.Equal(0, Val(e, "xo"));
         Assert.Equal(1, Val(e, "sc"));
         Assert.Equal(0, Val(e, "ms"));
+        Assert.Equal(3, Val(e, "ca"));
+        Assert.Equal(3, Val(e, "cb"));
         Assert.Equal(4, Val(e, "p"));
         Assert.Equal(4, Val(e, "o"));
         Assert.Equal(3, Val(e, "h"));
