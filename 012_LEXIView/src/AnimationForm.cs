@@ -763,7 +763,7 @@ namespace LEXIView
                                 }
                                 else
                                 {
-                                    m_ManualPoseKeyFrame = vectTrack.GetVertexPoseKeyFrame(0);
+                                    m_ManualPoseKeyFrame = m_lManualPoseKeyFrames[currPose.Target];
                                 }
                             }
                         }
@@ -1286,25 +1286,37 @@ namespace LEXIView
 
         private void SkelRateTextBox_OnTextChanged(object sender, EventArgs e)
         {
-            // Convert.ToSingle parses with the current culture and throws on text that is not a
-            // number, leaving the rate unchanged. The text is then rewritten in normalized form,
-            // for example "1.50" becomes "1.5". A rate of 0 freezes playback while the state still
-            // counts as playing.
-            m_fSkelAnimationRate = Convert.ToSingle(m_RateTextBoxSkel.Text);
+            // The text is parsed with the current culture; text that is not a number leaves the
+            // rate unchanged. The text is then rewritten in normalized form, for example "1.50"
+            // becomes "1.5", and bad text shows the kept rate again. A rate of 0 freezes playback
+            // while the state still counts as playing.
+            float rate;
+            if (float.TryParse(m_RateTextBoxSkel.Text, out rate))
+            {
+                m_fSkelAnimationRate = rate;
+            }
             m_RateTextBoxSkel.Text = m_fSkelAnimationRate.ToString();
         }
 
         private void MorphRateTextBox_OnTextChanged(object sender, EventArgs e)
         {
             // Same parsing and normalizing as the skeletal rate.
-            m_fMorphAnimationRate = Convert.ToSingle(m_RateTextBoxMorph.Text);
+            float rate;
+            if (float.TryParse(m_RateTextBoxMorph.Text, out rate))
+            {
+                m_fMorphAnimationRate = rate;
+            }
             m_RateTextBoxMorph.Text = m_fMorphAnimationRate.ToString();
         }
 
         private void RateTextBoxPose_OnTextChanged(object sender, System.EventArgs e)
         {
             // Same parsing and normalizing as the skeletal rate.
-            m_fPoseAnimationRate = Convert.ToSingle(m_RateTextBoxPose.Text);
+            float rate;
+            if (float.TryParse(m_RateTextBoxPose.Text, out rate))
+            {
+                m_fPoseAnimationRate = rate;
+            }
             m_RateTextBoxPose.Text = m_fPoseAnimationRate.ToString();
         }
 

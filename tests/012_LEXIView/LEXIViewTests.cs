@@ -105,6 +105,7 @@ public class LEXIViewTests : IDisposable
         {
             mesh.Add(Chunk(0x6000, "test.skeleton"));
             mesh.Add(Chunk(0xC000, Chunk(0xC100, "Smile", (ushort)0, Chunk(0xC111, 2, 0f, 0.5f, 0f)),
+                Chunk(0xC100, "Wink", (ushort)2, Chunk(0xC111, 0, 0f, 0.1f, 0f)),
                 Chunk(0xC100, "Blink", (ushort)0, Chunk(0xC111, 3, 0f, -0.5f, 0f))));
             mesh.Add(Chunk(0xD000, morph, Chunk(0xD100, "SmileAnim", 1f, Chunk(0xD110, (ushort)2, (ushort)0,
                 Chunk(0xD112, 0f, Chunk(0xD113, (ushort)0, 0f)), Chunk(0xD112, 1f, Chunk(0xD113, (ushort)0, 1f))))));
@@ -315,6 +316,10 @@ public class LEXIViewTests : IDisposable
         AnimationState state = Scene.GetEntity("LoadedMesh").GetAnimationState("Wave");
         Field<TextBox>(anim, "m_RateTextBoxSkel").Text = "2";
         Call(anim, "SkelRateTextBox_OnTextChanged", null, EventArgs.Empty);
+        // Text that is no number keeps the rate and shows it again.
+        Field<TextBox>(anim, "m_RateTextBoxSkel").Text = "fast";
+        Call(anim, "SkelRateTextBox_OnTextChanged", null, EventArgs.Empty);
+        Assert.Equal("2", Field<TextBox>(anim, "m_RateTextBoxSkel").Text);
         Field<Button>(anim, "m_PlayButtonSkel").PerformClick();
         Pump(0, () => state.TimePosition > 0.1f);
         Assert.True(state.TimePosition > 0.1f);
@@ -335,12 +340,14 @@ public class LEXIViewTests : IDisposable
         Assert.Equal(Mogre.Animation.InterpolationMode.IM_SPLINE, Mogre.Animation.DefaultInterpolationMode);
 
         // A weight typed into the pose panel reaches the "manual" key frame of the pose's target.
+        // Each target's track, Wink's last, holds the references of its own poses only.
         Edit(Field<MetaControl>(anim, "m_PoseMetaControl"), "Blink", d => d.SetFloat("Blink", 0.75f));
-        VertexPoseKeyFrame manual = Scene.GetEntity("LoadedMesh").GetMesh().GetAnimation("manual").GetVertexTrackIterator()
-            .Single().GetVertexPoseKeyFrame(0);
-        var refs = (IList<KeyValuePair<ushort, float>>)typeof(VertexPoseKeyFrame)
-            .GetProperty("PoseReferences", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manual);
-        Assert.Equal(new[] { new KeyValuePair<ushort, float>(0, 0f), new KeyValuePair<ushort, float>(1, 0.75f) }, refs);
+        var refs = Scene.GetEntity("LoadedMesh").GetMesh().GetAnimation("manual").GetVertexTrackIterator()
+            .Select(t => (IList<KeyValuePair<ushort, float>>)typeof(VertexPoseKeyFrame)
+                .GetProperty("PoseReferences", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(t.GetVertexPoseKeyFrame(0)))
+            .ToList();
+        Assert.Equal(new[] { new KeyValuePair<ushort, float>(0, 0f), new KeyValuePair<ushort, float>(2, 0.75f) }, refs[0]);
+        Assert.Equal(new[] { new KeyValuePair<ushort, float>(1, 0f) }, refs[1]);
     }
 
     [Fact]
