@@ -335,6 +335,7 @@ public partial class SmallTacticsTests
             Assert.Null(map.SearchPath(start, start));
             Assert.Null(map.SearchPath(start, chips["7,3"]));
             map.Terminate();
+            Assert.Throws<SmallTacticsExeption>(() => new Map().Load(new MemoryStream(), File.OpenRead("data/stages/MapChipDefs.xml")));
         });
     }
 

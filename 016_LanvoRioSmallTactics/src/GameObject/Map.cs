@@ -57,9 +57,9 @@ namespace LanvoRio.SmallTactics.GameObject
             }
             catch (System.Exception ex)
             {
-                // The exception is only logged, not rethrown, so a failed load leaves Data null or
-                // holding the previous map.
+                // The exception is logged and rethrown, so the caller never goes on with no map.
                 logger.ErrorFormat("Loading Map data failed. mapDataFileName: {0} mapChipDefFileName: {1} Exception: {2}", mapDataFileName, mapChipDefFileName, ex.ToString());
+                throw;
             }
         }
 
@@ -72,6 +72,7 @@ namespace LanvoRio.SmallTactics.GameObject
             catch (System.Exception ex)
             {
                 logger.ErrorFormat("Exception: Message: {0}", ex.ToString());
+                throw;
             }
         }
 
