@@ -50,11 +50,11 @@ public class MotoclashTests
     static readonly string GameDir = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..",
         "013_Motoclash", "bin", new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory).Parent.Name, "net48"));
 
-    /// <summary>Runs the app in the game folder; the LevelFile there is put back afterwards.</summary>
+    /// <summary>Runs the app in the game folder; the LevelFile there, if any, is put back afterwards.</summary>
     static void Run(Framework app)
     {
         string cwd = Environment.CurrentDirectory;
-        string level = File.ReadAllText(Path.Combine(GameDir, "LevelFile"));
+        string level = File.Exists(Path.Combine(GameDir, "LevelFile")) ? File.ReadAllText(Path.Combine(GameDir, "LevelFile")) : null;
         try
         {
             Environment.CurrentDirectory = GameDir;
@@ -65,7 +65,7 @@ public class MotoclashTests
             // The game leaves its LevelFile reader open; Mono refuses writes to the file until it is collected.
             GC.Collect();
             GC.WaitForPendingFinalizers();
-            File.WriteAllText(Path.Combine(GameDir, "LevelFile"), level);
+            if (level != null) File.WriteAllText(Path.Combine(GameDir, "LevelFile"), level);
             Environment.CurrentDirectory = cwd;
         }
     }
@@ -414,6 +414,37 @@ public class MotoclashTests
         Assert.Same(nearest.ChassisNode, carGoal);
     }
 
+    [Fact]
+    public void AComputerCarTurnsTowardTheCrateAtItsSide()
+    {
+        ScriptedGame game = new ScriptedGame(false);
+        Weapon crate = null;
+        double bearing = 0;
+        game.Script = f =>
+        {
+            Car[] cars = Cars(game);
+            switch (f)
+            {
+                case 2: Key(game, Keys.Space, true); break;
+                case 3: Key(game, Keys.Space, false); break;
+                case 60:
+                    cars[2].setCurrentWeapon(Weapon.WeaponType.NONE);
+                    game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, 1, Position(cars[2]) + cars[2].ChassisNode.Orientation * new Vector3(30, 0, 80));
+                    ArrayList weapons = Field<ArrayList>(game.WeaponManager, "mWeaponList");
+                    crate = (Weapon)weapons[weapons.Count - 1];
+                    break;
+            }
+            if (crate != null)
+            {
+                Vector3 local = cars[2].ChassisNode.Orientation.Inverse() * (crate.Node.Position - Position(cars[2]));
+                bearing = System.Math.Atan2(local.z, local.x) * 180 / System.Math.PI;
+            }
+            return f < 240;
+        };
+        Run(game);
+        Assert.InRange(bearing, -20, 20);
+    }
+
     /// <summary>LevelFile: mesh, "x y z", "w x y z", "sx sy sz" per piece; the editor and the game place the pieces so.</summary>
     [Fact]
     public void EditorAndGameReadTheLevelFilePieces()
@@ -453,6 +484,17 @@ public class MotoclashTests
             Run(game);
             Assert.Equal(second, placed);
             Assert.Equal(0.7071068f, turned.y, 5);
+
+            // Before the first save there is no level file: the editor starts with no pieces.
+            File.Delete(level);
+            editor = new ScriptedEditor();
+            editor.Script = f =>
+            {
+                pieces = Field<System.Collections.Generic.Dictionary<string, Entity>>(editor, "mTileList").Values.ToArray();
+                return false;
+            };
+            Run(editor);
+            Assert.Empty(pieces);
         }
         finally
         {

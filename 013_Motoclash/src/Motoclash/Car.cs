@@ -641,7 +641,7 @@ namespace Motoclash
                     // Get the axes of the scene node's orientation
                     ChassisNode.Orientation.ToAxes(out forward, out left, out up);
 
-                    float dotprodx = dir.x * goal.x - dir.y * goal.y;
+                    float dotprodx = dir.DotProduct(forward);
                     float angule = Mogre.Math.ATan2(dotprodx, dir.DotProduct(up)).ValueDegrees - 90;
 
                     // move into -90 to 90 range

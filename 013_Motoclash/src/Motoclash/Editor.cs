@@ -629,6 +629,11 @@ namespace Motoclash
 
         private void LoadWorld()
         {
+            // Before the first save there is no level file, and the editor starts empty.
+            if (!File.Exists("LevelFile"))
+            {
+                return;
+            }
             StreamReader sr = new StreamReader("LevelFile");
 
             // Expects whole records of four lines; a short final record gives null lines and fails
