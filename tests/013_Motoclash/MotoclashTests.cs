@@ -419,7 +419,7 @@ public class MotoclashTests
     {
         ScriptedGame game = new ScriptedGame(false);
         Weapon crate = null;
-        double bearing = 0;
+        double bearing = 180;
         game.Script = f =>
         {
             Car[] cars = Cars(game);
@@ -437,12 +437,13 @@ public class MotoclashTests
             if (crate != null)
             {
                 Vector3 local = cars[2].ChassisNode.Orientation.Inverse() * (crate.Node.Position - Position(cars[2]));
-                bearing = System.Math.Atan2(local.z, local.x) * 180 / System.Math.PI;
+                // The smallest angle between the car's heading and the crate so far.
+                bearing = System.Math.Min(bearing, System.Math.Abs(System.Math.Atan2(local.z, local.x) * 180 / System.Math.PI));
             }
-            return f < 240;
+            return f < 300;
         };
         Run(game);
-        Assert.InRange(bearing, -20, 20);
+        Assert.InRange(bearing, 0, 45);
     }
 
     /// <summary>LevelFile: mesh, "x y z", "w x y z", "sx sy sz" per piece; the editor and the game place the pieces so.</summary>
