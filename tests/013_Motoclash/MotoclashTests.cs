@@ -112,6 +112,14 @@ public class MotoclashTests
 
     static bool Started(MotoWindow game) { return Field<bool>(game, "GameStarted"); }
 
+    /// <summary>Drops a crate of the given type at a position and returns it.</summary>
+    static Weapon NewCrate(MotoWindow game, int type, Vector3 position)
+    {
+        game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, type, position);
+        ArrayList weapons = Field<ArrayList>(game.WeaponManager, "mWeaponList");
+        return (Weapon)weapons[weapons.Count - 1];
+    }
+
     [Fact]
     public void EditorPlacesDragsRotatesRetypesDeletesDropsAndSavesTiles()
     {
@@ -316,15 +324,14 @@ public class MotoclashTests
         game.Script = f =>
         {
             Car[] cars = Cars(game);
-            ArrayList weapons = Field<ArrayList>(game.WeaponManager, "mWeaponList");
             Body body0 = cars[0].getChassisBody(), body1 = cars[1].getChassisBody();
             Vector3 ahead = cars[1].ChassisNode.Orientation * new Vector3(50, 0, 0);
             switch (f)
             {
                 case 2: Key(game, Keys.Space, true); break;
                 case 3: Key(game, Keys.Space, false); break;
-                case 90: game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, 0, Position(cars[0])); crate = (Weapon)weapons[weapons.Count - 1]; break;
-                case 100: armed = cars[0].WeaponType; game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, 2, Position(cars[0])); second = (Weapon)weapons[weapons.Count - 1]; break;
+                case 90: crate = NewCrate(game, 0, Position(cars[0])); break;
+                case 100: armed = cars[0].WeaponType; second = NewCrate(game, 2, Position(cars[0])); break;
                 case 110:
                     stillArmed = cars[0].WeaponType;
                     body0.setPositionOrientation(Position(cars[1]) + ahead, body1.Orientation);
@@ -396,9 +403,7 @@ public class MotoclashTests
                 case 2: Key(game, Keys.Space, true); break;
                 case 3: Key(game, Keys.Space, false); break;
                 case 60:
-                    game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, 1, Position(cars[2]) + cars[2].ChassisNode.Orientation * new Vector3(60, 0, 0));
-                    ArrayList weapons = Field<ArrayList>(game.WeaponManager, "mWeaponList");
-                    crate = (Weapon)weapons[weapons.Count - 1];
+                    crate = NewCrate(game, 1, Position(cars[2]) + cars[2].ChassisNode.Orientation * new Vector3(60, 0, 0));
                     cars[2].setCurrentWeapon(Weapon.WeaponType.NONE);
                     break;
                 case 62: crateGoal = Field<SceneNode>(cars[2], "mGoal"); cars[2].setCurrentWeapon(Weapon.WeaponType.ITEM_DROP); break;
@@ -429,9 +434,7 @@ public class MotoclashTests
                 case 3: Key(game, Keys.Space, false); break;
                 case 60:
                     cars[2].setCurrentWeapon(Weapon.WeaponType.NONE);
-                    game.WeaponManager.CreateItem("box.mesh", game.weaponMaterial, 1, Position(cars[2]) + cars[2].ChassisNode.Orientation * new Vector3(30, 0, 80));
-                    ArrayList weapons = Field<ArrayList>(game.WeaponManager, "mWeaponList");
-                    crate = (Weapon)weapons[weapons.Count - 1];
+                    crate = NewCrate(game, 1, Position(cars[2]) + cars[2].ChassisNode.Orientation * new Vector3(30, 0, 80));
                     break;
             }
             if (crate != null)
